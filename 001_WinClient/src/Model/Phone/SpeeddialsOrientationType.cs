@@ -1,0 +1,14 @@
+namespace WinClient.Model.Phone
+{
+    /// <summary>
+    /// Speeddials orientation types.
+    /// </summary>
+    public enum SpeeddialsOrientationType
+    {
+        /// <summary>
+        /// Horizontal or vertical layout of the speed dial buttons.
+        /// </summary>
+        Horizontal,
+        Vertical
+    }
+}

@@ -1,0 +1,23 @@
+namespace QUAROZO.Domain.Models.IPC.Messages
+{
+    /// <summary>
+    /// Presence state with its status text, sent over the general channel.
+    /// </summary>
+    public class PresenceState
+    {
+        public static string ID = "PresenceState";
+
+        /// <summary>
+        /// Gets or sets Message.
+        /// </summary>
+        public string Message { get; set; }
+        /// <summary>
+        /// Gets or sets State.
+        /// </summary>
+        public int State { get; set; }
+
+        public PresenceState()
+        {
+        }
+    }
+}

@@ -1,0 +1,14 @@
+namespace QUAROZO.Domain.Models.IPC.Messages
+{
+    /// <summary>
+    /// Speed-dials message, carrying only its ID.
+    /// </summary>
+    public class Speeddials
+    {
+        public static string ID = "Speeddials";
+
+        public Speeddials()
+        {
+        }
+    }
+}

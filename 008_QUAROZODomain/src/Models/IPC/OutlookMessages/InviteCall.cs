@@ -1,0 +1,21 @@
+using System;
+
+namespace QUAROZO.Domain.Models.IPC.OutlookMessages
+{
+    /// <summary>
+    /// Message from the e-mail add-in asking to dial Number.
+    /// </summary>
+    public class InviteCall
+    {
+        public static String ID = "InviteCall";
+
+        /// <summary>
+        /// Gets or sets Number.
+        /// </summary>
+        public String Number { get; set; }
+
+        public InviteCall()
+        {
+        }
+    }
+}

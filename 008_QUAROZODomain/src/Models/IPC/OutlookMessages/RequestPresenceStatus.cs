@@ -1,0 +1,14 @@
+namespace QUAROZO.Domain.Models.IPC.OutlookMessages
+{
+    /// <summary>
+    /// Request for the current presence, without a payload.
+    /// </summary>
+    public class RequestPresenceStatus
+    {
+        public static string ID = "RequestPresenceStatus";
+
+        public RequestPresenceStatus()
+        {
+        }
+    }
+}

@@ -1,0 +1,14 @@
+namespace QUAROZO.Domain.Models.IPC.OutlookMessages
+{
+    /// <summary>
+    /// Notice that the user is unregistered.
+    /// </summary>
+    public class UserUnregistered
+    {
+        public static string ID = "UserUnregistered";
+
+        public UserUnregistered()
+        {
+        }
+    }
+}

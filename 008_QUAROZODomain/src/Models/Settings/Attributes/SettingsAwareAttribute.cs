@@ -1,0 +1,9 @@
+using System;
+
+namespace QUAROZO.Domain.Models.Settings.Attributes
+{
+    [AttributeUsage(AttributeTargets.Class)]
+    public class SettingsAwareAttribute : Attribute
+    {
+    }
+}

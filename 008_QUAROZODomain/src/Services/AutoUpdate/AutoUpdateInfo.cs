@@ -1,0 +1,11 @@
+namespace QUAROZO.Domain.Services.AutoUpdate
+{
+    public record AutoUpdateInfo (
+        string ClientVersion,
+        string DownloadPath,
+        bool PreRelease,
+        string ReleaseNotesFormat,
+        string ReleaseNotes,
+        string ReleaseNotesUrl
+    );
+}

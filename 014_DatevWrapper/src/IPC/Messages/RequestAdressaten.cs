@@ -1,0 +1,13 @@
+using Datev.Sdd.Data.ClientInterfaces.DSD.MtekPublic;
+using System.Windows.Forms;
+
+namespace DatevWrapper.IPC.Messages
+{
+    public class RequestAdressaten
+    {
+        /// <summary>
+        /// Type prefix sent before the colon for this request.
+        /// </summary>
+        public static string ID = "RequestAdressaten";
+    }
+}
