@@ -1,0 +1,15 @@
+[InstallShield Silent]
+Version=v7.00
+File=Response File
+[File Transfer]
+OverwrittenReadOnly=NoToAll
+[{B303639A-2CDF-42A1-8532-0E3338CE5A6D}-DlgOrder]
+Dlg0={B303639A-2CDF-42A1-8532-0E3338CE5A6D}-MessageBox-0
+Count=2
+Dlg1={B303639A-2CDF-42A1-8532-0E3338CE5A6D}-SdFinish-0
+[{B303639A-2CDF-42A1-8532-0E3338CE5A6D}-MessageBox-0]
+Result=6
+[{B303639A-2CDF-42A1-8532-0E3338CE5A6D}-SdFinish-0]
+Result=1
+bOpt1=0
+bOpt2=0
