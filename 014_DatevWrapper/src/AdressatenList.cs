@@ -90,13 +90,13 @@ namespace DatevWrapper
                                                                     </FilterExpression>";
 
         /// <summary>
-        /// Any filter value other than ActiveOnly loads every entry without filtering.
+        /// Any filter value other than OnlyActiveAdressaten loads every entry without filtering.
         /// </summary>
         public void Init(IRequestHelper requestHelper, IRequestHandler requestHandler, AdressatenFilter filter)
         {
             // Create a request to get all KontaktDetail
             string XQuery;
-            if (filter == AdressatenFilter.ActiveOnly)
+            if (filter == AdressatenFilter.OnlyActiveAdressaten)
             {
                 XQuery = filterExpressionOnlyActiveAdressaten;
             }

@@ -1,4 +1,3 @@
-using Datev.Sdd.Data.ClientInterfaces.DSD.MtekPublic;
 using System.Windows.Forms;
 
 namespace DatevWrapper.IPC.Messages
