@@ -1,5 +1,4 @@
 using log4net;
-using SfTechGrp.Utils.Formatting;
 using QUAROZO.Domain.Models.CallHistory;
 using QUAROZO.Domain.Models.Contacts;
 using QUAROZO.Domain.Models.Messaging;

@@ -1,6 +1,6 @@
 using Microsoft.Win32;
 using PhoneNumbers;
-using SolvaRia.Utils;
+using SfTechGrp.Utils.Utils;
 using QUAROZO.Domain.Models.Others;
 
 namespace QUAROZO.Domain.Models.Settings

@@ -36,7 +36,7 @@ namespace QUAROZO.Domain.Services.Phone
     /// Outlook, DATEV and plugin updates. Work handed to Enqueue is passed one item at a time to
     /// HandleQueuedObjectAsync, which awaits each item there.
     /// </summary>
-    public class Telephony : SolvaRia.Utils.Utils.AsyncQueue<Func<Task>>, IDisposable
+    public class Telephony : SfTechGrp.Utils.Utils.AsyncQueue<Func<Task>>, IDisposable
     {
         private enum CallAction
         {
