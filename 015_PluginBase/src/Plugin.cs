@@ -16,7 +16,8 @@ namespace PluginBase
         {
             PhoneBookConnector,
             EventConnector,
-            Unknown
+            Unknown,
+            CLICKTODIAL
         }
 
         /// <summary>
