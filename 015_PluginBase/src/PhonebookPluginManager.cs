@@ -68,6 +68,11 @@ namespace PluginBase
             return GetInstance(pluginId, context)?.GetList(context, firstChunk);
         }
 
+        public List<PhonebookEntry> Search(string pluginId, string context, string searchParams)
+        {
+            return GetInstance(pluginId, context)?.Search(context, searchParams);
+        }
+
         public void OpenSettings(string pluginId, string context)
         {
             GetInstance(pluginId, context)?.OpenSettings(context);
