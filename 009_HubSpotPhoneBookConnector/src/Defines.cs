@@ -16,6 +16,8 @@ namespace HubSpotPhoneBookConnector
             get { return "Software\\" + WhitelabelCompanyNameShort + "\\HubSpotConnector\\"; }
         }
         public static readonly string REGISTRY_KEY_ACCESS_TOKEN = "accessToken";
+        // When present, replaces HubSpotApi.baseUrl (e.g. a local stand-in).
+        public static readonly string REGISTRY_KEY_BASE_URL = "baseUrl";
 
         public static readonly string REG_KEY_LANGUAGE = "language";
     };

@@ -84,6 +84,8 @@ namespace HubSpotPhoneBookConnector
                     SetLanguage("deu");
                 }
             }
+            // Loads the token and the base URL before the first GetList builds its URL.
+            Utils.LoadValues(context);
             _isInitialized = true;      
         }
 
@@ -291,7 +293,7 @@ namespace HubSpotPhoneBookConnector
         /// </summary>
         private PhonebookEntry CreatePhonebbokEntry(HubSpotContact contact) => new PhonebookEntry
         {
-            Source = DataSourceType.DST_HUBSPOT,
+            Source = DataSourceType.HubSpot,
             Firstname = contact.Properties.Firstname,
             Lastname = contact.Properties.Lastname,
             City = contact.Properties.City,
@@ -301,8 +303,8 @@ namespace HubSpotPhoneBookConnector
             Company = contact.Properties.Company,
             Numbers = new List<PhoneNumber>()
                 {
-                    new PhoneNumber { Number = contact.Properties.Phone, Type = PhoneNumberType.PNT_OFFICE },
-                    new PhoneNumber { Number = contact.Properties.Mobilephone, Type = PhoneNumberType.PNT_MOBILE }
+                    new PhoneNumber { Number = contact.Properties.Phone, Type = PhoneNumberType.Business },
+                    new PhoneNumber { Number = contact.Properties.Mobilephone, Type = PhoneNumberType.Mobile }
                 }
         };
 

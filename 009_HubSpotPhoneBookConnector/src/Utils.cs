@@ -69,6 +69,9 @@ namespace HubSpotPhoneBookConnector
             }
 
             PluginImpl.AccessToken = LoadValue(regKeyAppRoot, Defines.REGISTRY_KEY_ACCESS_TOKEN);
+            string baseUrl = LoadValue(regKeyAppRoot, Defines.REGISTRY_KEY_BASE_URL);
+            if (baseUrl != string.Empty)
+                HubSpotApi.baseUrl = baseUrl;
 
             // If not valid => Load values from root
             if (!string.IsNullOrEmpty(context) && string.IsNullOrEmpty(PluginImpl.AccessToken))
