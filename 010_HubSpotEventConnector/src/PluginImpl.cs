@@ -466,11 +466,11 @@ namespace HubSpotEventConnector
 									""properties"": {{
 										""hs_timestamp"":""{Utils.GetUTCTimeString(info.CallStartTime != DateTime.MinValue ? info.CallStartTime : info.CallEndTime)}"",
 										""hs_call_duration"":""{Convert.ToString(info.Duration * 1000)}"",
-										""hs_call_to_number"":{ToJsonString(info.CallDirection == EventConnectorCallDirection.In ? info.MyNumber : info.CallerNumber)},
-										""hs_call_from_number"":{ToJsonString(info.CallDirection == EventConnectorCallDirection.In ? info.CallerNumber : info.MyNumber)},
+										""hs_call_to_number"":{ToJsonString(info.CallDirection == EventConnectorCallDirection.Incoming ? info.MyNumber : info.CallerNumber)},
+										""hs_call_from_number"":{ToJsonString(info.CallDirection == EventConnectorCallDirection.Incoming ? info.CallerNumber : info.MyNumber)},
 										""hs_call_status"":""{Utils.TranslateCallEndReasonToHubSpotStatus(info.CallEndReason)}"",
 										""hs_call_disposition"":""{Utils.TranslateCallEndReasonToHubSpotDisposition(info.CallEndReason)}"",
-										""hs_call_direction"":""{(info.CallDirection == EventConnectorCallDirection.In ? "INBOUND" : "OUTBOUND")}""
+										""hs_call_direction"":""{(info.CallDirection == EventConnectorCallDirection.Incoming ? "INBOUND" : "OUTBOUND")}""
 									}},
 									""associations"": [
 										{{

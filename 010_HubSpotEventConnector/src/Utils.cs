@@ -74,6 +74,9 @@ namespace HubSpotEventConnector
 			{
 				// The cast throws if the value was stored with a non-string registry type.
 				PluginImpl.AccessToken = (string)(regKeyAppRoot.GetValue(Defines.REGISTRY_KEY_ACCESS_TOKEN) ?? string.Empty);
+
+				string baseUrl = LoadValue(regKeyAppRoot, Defines.REGISTRY_KEY_BASE_URL);
+				if (baseUrl != string.Empty) HubSpotApi.baseUrl = baseUrl;
 			}
 		}
 
@@ -193,11 +196,11 @@ namespace HubSpotEventConnector
 		{
 			switch (reason)
 			{
-				case EventConnectorCallEndReason.Accepted: return "f240bbac-87c9-4f6e-bf70-924b57d47db7"; // Connected
-				case EventConnectorCallEndReason.Cancelled: return "73a0d17f-1163-4015-bdd5-ec830791da20"; // No answer
+				case EventConnectorCallEndReason.CallEndReasonEndedByLocalOrRemoteUser: return "f240bbac-87c9-4f6e-bf70-924b57d47db7"; // Connected
+				case EventConnectorCallEndReason.CallEndReasonEndedByCallerAbort: return "73a0d17f-1163-4015-bdd5-ec830791da20"; // No answer
 				// Interrupted calls are recorded the same way as cancelled ones.
-				case EventConnectorCallEndReason.Interrupted: return "73a0d17f-1163-4015-bdd5-ec830791da20"; // No answer
-				case EventConnectorCallEndReason.Busy: return "9d9162e7-6cf3-4944-bf63-4dff82258764"; // Busy
+				case EventConnectorCallEndReason.CallEndReasonEndedByNoUser: return "73a0d17f-1163-4015-bdd5-ec830791da20"; // No answer
+				case EventConnectorCallEndReason.CallEndReasonEndedByRemoteBusy: return "9d9162e7-6cf3-4944-bf63-4dff82258764"; // Busy
 				// Any reason not listed above, including new ones, is recorded as this fallback
 				// value.
 				default: return "17b47fee-58de-441e-a44c-c6300d46f273"; // Network error
@@ -208,10 +211,10 @@ namespace HubSpotEventConnector
 		{
 			switch (reason)
 			{
-				case EventConnectorCallEndReason.Accepted: return "COMPLETED";
-				case EventConnectorCallEndReason.Cancelled: return "NO_ANSWER";
-				case EventConnectorCallEndReason.Interrupted: return "NO_ANSWER";
-				case EventConnectorCallEndReason.Busy: return "BUSY";
+				case EventConnectorCallEndReason.CallEndReasonEndedByLocalOrRemoteUser: return "COMPLETED";
+				case EventConnectorCallEndReason.CallEndReasonEndedByCallerAbort: return "NO_ANSWER";
+				case EventConnectorCallEndReason.CallEndReasonEndedByNoUser: return "NO_ANSWER";
+				case EventConnectorCallEndReason.CallEndReasonEndedByRemoteBusy: return "BUSY";
 				// Must stay in step with the disposition mapping above so that status and
 				// disposition agree.
 				default: return "FAILED";
