@@ -10,7 +10,7 @@ using Microsoft.Identity.Client;
 using PluginBase;
 using Microsoft.Graph;
 using Microsoft.Graph.Models;
-using Directory = Microsoft.Graph.Directory;
+using Prompt = Microsoft.Identity.Client.Prompt;
 using Microsoft.Kiota.Abstractions.Authentication;
 using System.Linq;
 using Microsoft.Kiota.Abstractions;
@@ -161,9 +161,8 @@ namespace MicrosoftCloudPhoneBookConnector
 				Version = "1.0",
 				InterfaceVersion = 2,
 				PluginId = "54D65F76-F7D2-4810-B9D1-4604B70F2B84",
-				Capabilities = PluginCapabilitiesType.pctPhonebookConnector
-							   | PluginCapabilitiesType.pctWindowsPhonebookConnector
-							   | PluginCapabilitiesType.pctPhonebookConnectorSearch,
+				Capabilities = (int)(PhoneBookConnectorCaps.HasGetList
+								   | PhoneBookConnectorCaps.HasSettingsDialog),
 				Icon = GetIcon()
 			};
 		}
@@ -356,7 +355,7 @@ namespace MicrosoftCloudPhoneBookConnector
 							foreach (var contact in contacts.Value)
 							{
 								PhonebookEntry entry = new PhonebookEntry();
-								entry.Source = DataSourceType.dsCSVImport;
+								entry.Source = DataSourceType.MicrosoftCloud;
 								entry.Lastname = contact.Surname ?? string.Empty;
 								entry.Firstname = contact.GivenName ?? string.Empty;
 								entry.Address1 = BuildAddress(contact.BusinessAddress);
@@ -385,7 +384,7 @@ namespace MicrosoftCloudPhoneBookConnector
 									PhoneNumber number = new PhoneNumber();
 									number.Number = businessNum;
 									number.IsDefault = true;
-									number.Type = PhoneNumberType.ptBusiness;
+									number.Type = PhoneNumberType.Business;
 									number.UnknownTypeString = string.Empty;
 									entry.Numbers.Add(number);
 									numberTypes++;
@@ -395,7 +394,7 @@ namespace MicrosoftCloudPhoneBookConnector
 									PhoneNumber number = new PhoneNumber();
 									number.Number = homeNum;
 									number.IsDefault = false;
-									number.Type = PhoneNumberType.ptHome;
+									number.Type = PhoneNumberType.Private;
 									number.UnknownTypeString = string.Empty;
 									entry.Numbers.Add(number);
 									numberTypes++;
@@ -405,7 +404,7 @@ namespace MicrosoftCloudPhoneBookConnector
 									PhoneNumber number = new PhoneNumber();
 									number.Number = mobileNum;
 									number.IsDefault = false;
-									number.Type = PhoneNumberType.ptMobile;
+									number.Type = PhoneNumberType.Mobile;
 									number.UnknownTypeString = string.Empty;
 									entry.Numbers.Add(number);
 									numberTypes++;
