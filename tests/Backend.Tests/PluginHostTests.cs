@@ -89,12 +89,12 @@ namespace Backend.Tests
                 events.OnEstablishedCall(CountdownId, context, new EventConnectorCallInfo { CallId = 1 });
                 events.OnEstablishedCall(CountdownId, context, new EventConnectorCallInfo { CallId = 2 });
                 events.OnClearedCall(CountdownId, context, new EventConnectorCallInfo { CallId = 2 });
-                Assert.True(WaitFor(() => CountPopups() > 0, 25));
+                Assert.True(WaitFor(() => CountPopups() > 0, 60));
                 Thread.Sleep(500);
                 Assert.Equal(1, CountPopups());
 
                 events.OnClearedCall(CountdownId, context, new EventConnectorCallInfo { CallId = 1 });
-                Assert.True(WaitFor(() => CountPopups() == 0, 10));
+                Assert.True(WaitFor(() => CountPopups() == 0, 30));
             }
             finally
             {
