@@ -7,13 +7,14 @@ using System.Threading.Tasks;
 using QUAROZO.Domain.Models.Database.Settings;
 using QUAROZO.Domain.Models.Messaging;
 using QUAROZO.Domain.Models.Others;
-using QUAROZO.Domain.Models.Others.AppEvents;
+using static QUAROZO.Domain.Models.Others.AppEvents;
 using QUAROZO.Domain.Services.Logging;
 using QUAROZO.Domain.Services.Rest;
 using QUAROZO.Domain.Services.Settings;
 using QUAROZO.Language;
 using QUAROZO.Utilities;
 using RedirectionProfile = QUAROZO.Domain.Models.Others.RedirectionProfile;
+using Type = System.Type;
 
 namespace QUAROZO.Domain.Utilities
 {

@@ -1,4 +1,3 @@
-using DATEV.Interop.DatevCtiBuddy;
 using QUAROZO.Domain.Services.Messaging.Interfaces;
 
 namespace QUAROZO.Domain.Models.CallHistory

@@ -59,30 +59,28 @@ namespace QUAROZO.Domain.Models.Contacts
             ApplicationBaseX.Instance().EVENTS.CloneUpdate += OnCloneUpdate;
         }
         /// <summary>
-        /// Copy constructor: the copy shares Id and UniqueId, so OnCloneUpdate treats both as the
-        /// same source.
+        /// Builds the source from its stored row: it shares Id and UniqueId with the row, so
+        /// OnCloneUpdate treats all instances built from it as the same source.
         /// </summary>
-        public ContactSource(ContactSource contactSource)
+        public ContactSource(Database.Settings.ContactSource contactSource)
         {
             Id = contactSource.Id;
             UniqueId = contactSource.UniqueId;
             Name = contactSource.Name;
-            DisplayName = contactSource.DisplayName;
             Description = contactSource.Description;
             PluginId = contactSource.PluginId;
-            // Assigning Active here goes through the setter, so copying an active source starts a
+            // Assigning Active here goes through the setter, so loading an active source starts a
             // phonebook connector for the new instance.
-            Active = contactSource.Active;
-            Type = contactSource.Type;
-            SortIndex = contactSource.SortIndex;
-            ReplicationSchedule = contactSource.ReplicationSchedule;
-            ReplicationCyclicValue = contactSource.ReplicationCyclicValue;
-            ReplicationCyclicUnit = contactSource.ReplicationCyclicUnit;
-            LastRun = contactSource.LastRun;
-            ReplicationRunning = contactSource.ReplicationRunning;
-            ContactCount = contactSource.ContactCount;
-            LastRunFailed = contactSource.LastRunFailed;
-            LastRunFailedTimestamp = contactSource.LastRunFailedTimestamp;
+            Active = contactSource.Active == 1;
+            Type = (ContactRepositorySourceType)(contactSource.Type ?? 0);
+            SortIndex = (int)(contactSource.SortIndex ?? 0);
+            ReplicationSchedule = (ReplicationSchedule)(contactSource.ReplicationSchedule ?? 0);
+            ReplicationCyclicValue = (int)(contactSource.ReplicationCyclicValue ?? 0);
+            ReplicationCyclicUnit = (ReplicationCyclicUnit)(contactSource.ReplicationCyclicUnit ?? 0);
+            LastRun = new DateTime(contactSource.LastRun ?? 0);
+            ReplicationRunning = contactSource.ReplicationRunning == 1;
+            LastRunFailed = contactSource.LastRunFailed == 1;
+            LastRunFailedTimestamp = new DateTime(contactSource.LastRunFailedTimestamp ?? 0);
 
             ApplicationBaseX.Instance().EVENTS.CloneUpdate += OnCloneUpdate;
         }

@@ -6,8 +6,6 @@ using QUAROZO.Domain.Models.Contacts;
 using System.Windows.Media;
 using log4net;
 using QUAROZO.Domain.Utilities;
-using QUAROZO.Domain.Services.Sim;
-using QUAROZO.Domain.Services.Telephones;
 using QUAROZO.Domain.Services.Messaging;
 using QUAROZO.Domain.Services.Contacts;
 using QUAROZO.Domain.Models.Others;

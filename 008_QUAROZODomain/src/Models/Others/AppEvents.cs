@@ -3,6 +3,7 @@ using System.Windows.Input;
 
 using QUAROZO.Domain.Models.CallCenter;
 using QUAROZO.Domain.Models.Contacts;
+using Datev.Cti.Buddylib;
 using QUAROZO.Domain.Models.Datev;
 using QUAROZO.Domain.Models.Messaging;
 using QUAROZO.Domain.Models.Phone;

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using QUAROZO.Domain.Models.Database.Settings;
-using QUAROZO.Domain.Services.Abstract.Webservice;
 using QUAROZO.Domain.Services.Logging;
 using QUAROZO.Domain.Services.Rest;
 using QUAROZO.Domain.Services.Settings;

@@ -11,7 +11,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
-using static QUAROZO.Domain.Services.BusinessLogicModul;
 
 namespace QUAROZO.Domain.Models.Others
 {

@@ -1,6 +1,7 @@
 using System;
+using Datev.Cti.Buddylib;
 using QUAROZO.Domain.Models.Datev;
-using QUAROZO.Domain.Services.Phone.Telephony;
+using static QUAROZO.Domain.Services.Phone.Telephony;
 
 namespace QUAROZO.Domain.Models.Phone
 {

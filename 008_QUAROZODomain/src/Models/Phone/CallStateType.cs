@@ -1,4 +1,3 @@
-using DATEV.Interop.DatevCtiBuddy;
 
 namespace QUAROZO.Domain.Models.Phone
 {

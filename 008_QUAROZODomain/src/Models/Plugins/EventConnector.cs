@@ -34,18 +34,17 @@ namespace QUAROZO.Domain.Models.Plugins
         }
 
         /// <summary>
-        /// Copy constructor sets the fields directly, so no notifications fire and no connector is
-        /// started.
+        /// Builds the connector from its stored row; sets the fields directly, so no notifications
+        /// fire and no connector is started.
         /// </summary>
-        public EventConnector(EventConnector connector)
+        public EventConnector(Database.Settings.EventConnector connector)
         {
             Id = connector.Id;
             _uniqueId = connector.UniqueId;
             _name = connector.Name;
-            _displayName = connector.DisplayName;
             _description = connector.Description;
             _pluginId = connector.PluginId;
-            _active = connector.Active;
+            _active = connector.Active == 1;
         }
 
         /// <summary>

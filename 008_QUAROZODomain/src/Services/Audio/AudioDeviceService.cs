@@ -18,6 +18,7 @@ using QUAROZO.Domain.Services.Audio.Interfaces;
 using QUAROZO.Domain.Services.Logging;
 using QUAROZO.Domain.Services.Settings;
 using QUAROZO.Domain.Utilities;
+using AudioProfile = QUAROZO.Domain.Models.Audio.AudioProfile;
 
 
 namespace QUAROZO.Domain.Services.Audio

@@ -498,7 +498,7 @@ public class HistorieHandler
             if (_historie.Chats.TryGetValue(otherParty.Bare, out Chat? chat))
             {
                 // Storage is written only when SetDisplayed reports that something changed.
-                if (chat.SetDisplayed())
+                if (chat.SetDisplayed(true))
                 {
                     await _applicationBase.XMPPInterface.StoreChatSecureAsync(chat);
                 }
@@ -539,7 +539,7 @@ public class HistorieHandler
                 {
                     OtherParty = otherParty
                 };
-                chat.SetDisplayed();
+                chat.SetDisplayed(true);
                 _historie.Chats.Add(otherParty.Bare, chat);
             }
             chat.Secure = secure;

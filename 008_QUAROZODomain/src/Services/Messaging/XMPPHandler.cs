@@ -5,12 +5,11 @@ using System.Threading.Tasks;
 
 using Newtonsoft.Json;
 
-using QUAROZO.Domain.Extensions;
 using QUAROZO.Domain.Models.Configuration;
 using QUAROZO.Domain.Models.Database.Settings;
 using QUAROZO.Domain.Models.Messaging;
 using QUAROZO.Domain.Models.Others;
-using QUAROZO.Domain.Models.Others.AppEvents;
+using static QUAROZO.Domain.Models.Others.AppEvents;
 using QUAROZO.Domain.Models.Others.Exceptions;
 using QUAROZO.Domain.Services.Logging;
 using QUAROZO.Domain.Services.Settings;

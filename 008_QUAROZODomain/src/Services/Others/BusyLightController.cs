@@ -8,8 +8,6 @@ using QUAROZO.Domain.Services.Logging;
 using static System.Reflection.MethodBase;
 using QUAROZO.Domain.Models.Others;
 using QUAROZO.Domain.Services.Settings;
-using QUAROZO.Domain.Services.Sip.Tel;
-using QUAROZO.Domain.Services.Tel;
 using QUAROZO.Domain.Services.Sip.Interfaces;
 
 namespace QUAROZO.Domain.Services.Others

@@ -1,9 +1,9 @@
 using QUAROZO.Domain.Models.Messaging;
 using QUAROZO.Domain.Models.Others;
-using QUAROZO.Domain.Models.Others.AppEvents;
+using static QUAROZO.Domain.Models.Others.AppEvents;
 using QUAROZO.Domain.Services.IPC;
-using QUAROZO.Domain.Services.IPC.SocketClient;
-using QUAROZO.Domain.Services.IPC.SocketServer;
+using static QUAROZO.Domain.Services.IPC.SocketClient;
+using static QUAROZO.Domain.Services.IPC.SocketServer;
 using QUAROZO.Domain.Services.Logging;
 using QUAROZO.Domain.Utilities;
 using System;

@@ -26,11 +26,13 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using System.Xml.Serialization;
-using static QUAROZO.Domain.Utilities.Interop;
 using static QUAROZO.Utilities.RegistryUtils;
 using Application = System.Windows.Application;
+using HotKey = QUAROZO.Domain.Models.Others.HotKey;
 using Point = System.Windows.Point;
 using Rectangle = System.Drawing.Rectangle;
+using Setting = QUAROZO.Domain.Models.Settings.Setting;
+using Type = System.Type;
 
 namespace QUAROZO.Domain.Services.Settings
 {

@@ -3,7 +3,7 @@ using System.Text;
 using System.Runtime.InteropServices;
 using QUAROZO.Domain.Models.Others;
 using System.Threading.Tasks;
-using QUAROZO.Domain.Services.Phone.Telephony;
+using static QUAROZO.Domain.Services.Phone.Telephony;
 
 namespace QUAROZO.Domain.Services.Sip
 {

@@ -5,7 +5,7 @@ namespace QUAROZO.Domain.Services.Xmpp.Interfaces
     using System.Threading.Tasks;
 
     using QUAROZO.Domain.Models.Messaging;
-    using QUAROZO.Domain.Services.Messaging.ChatHandler;
+    using static QUAROZO.Domain.Services.Messaging.ChatHandler;
 
     #endregion
 

@@ -1,4 +1,4 @@
-namespace WinClient.Model.Phone
+namespace QUAROZO.Domain.Models.Others
 {
     /// <summary>
     /// Speeddials orientation types.

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace WinClient.Model.Other
+namespace QUAROZO.Domain.Models.Others
 {
     /// <summary>
     /// Describes a call by line status, direction and both parties. Unmapped fields can go into
