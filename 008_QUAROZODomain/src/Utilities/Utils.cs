@@ -29,6 +29,7 @@ using QUAROZO.Utilities;
 using PhonebookEntry = PluginBase.PhonebookEntry;
 using PhoneNumber = PluginBase.PhoneNumber;
 using Color = System.Windows.Media.Color;
+using Localization = QUAROZO.Language.Localization;
 
 namespace QUAROZO.Domain.Utilities
 {

@@ -11,6 +11,7 @@ using QUAROZO.Domain.Utilities;
 using QUAROZO.Language;
 using QUAROZO.Domain.Models.Others;
 using QUAROZO.Domain.Services.Settings;
+using Localization = QUAROZO.Language.Localization;
 
 #endregion
 

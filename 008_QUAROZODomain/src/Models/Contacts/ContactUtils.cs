@@ -74,7 +74,7 @@ public static class ContactUtils
     /// </summary>
     /// <returns>The corresponding new contact.</returns>
     /// <param name="phonebookEntry">The eentry of the plugin.</param>
-    public static ContactNextGeneration PhonebookEntry2Contact(PhonebookEntry phonebookEntry)
+    public static ContactNextGeneration PhonebookEntry2Contact(this PhonebookEntry phonebookEntry)
     {
         // Id 0 is passed because a plugin entry carries no local contact id.
         var contact = new ContactNextGeneration(0);
@@ -105,7 +105,7 @@ public static class ContactUtils
                 {
                     Number = number.Number,
                     IsDefault = number.IsDefault,
-                    Type = number.Type,
+                    Type = (ContactNumberTypes.NumberType)number.Type,
                     UnknownTypeString = number.UnknownTypeString,
                 });
             }
@@ -209,7 +209,7 @@ public static class ContactUtils
     /// </summary>
     /// <returns>The corresponding phone book entry.</returns>
     /// <param name="contact">The new contact.</param>
-    public static PhonebookEntry Contact2PhonebookEntry(ContactNextGeneration contact)
+    public static PhonebookEntry Contact2PhonebookEntry(this ContactNextGeneration contact)
     {
         var phonebookEntry = new PhonebookEntry();
         Contact2PhonebookEntry(contact, phonebookEntry);
@@ -243,7 +243,7 @@ public static class ContactUtils
                 {
                     Number = number.Number,
                     IsDefault = number.IsDefault,
-                    Type = number.Type,
+                    Type = (PhoneNumberType)number.Type,
                     UnknownTypeString = number.UnknownTypeString,
                 });
             }

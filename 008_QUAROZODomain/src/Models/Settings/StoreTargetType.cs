@@ -1,6 +1,5 @@
 using Microsoft.Win32;
 using PhoneNumbers;
-using SolvaRia.Utils;
 using QUAROZO.Domain.Models.Others;
 
 namespace QUAROZO.Domain.Models.Settings

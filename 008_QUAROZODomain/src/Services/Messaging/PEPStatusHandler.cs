@@ -20,6 +20,7 @@ using QUAROZO.Domain.Utilities;
 using QUAROZO.Language;
 using QUAROZO.Utilities;
 using Timer = System.Timers.Timer;
+using Localization = QUAROZO.Language.Localization;
 
 namespace QUAROZO.Domain.Services.Messaging;
 

@@ -13,6 +13,7 @@ using QUAROZO.Domain.Services.Xmpp;
 using QUAROZO.Domain.Services.Xmpp.Interfaces;
 using static System.Reflection.MethodBase;
 using Constants = QUAROZO.Domain.Utilities.Constants;
+using Exceptions = QUAROZO.Domain.Models.Others.Exceptions;
 
 namespace QUAROZO.Domain.Services.Others
 {

@@ -5,6 +5,7 @@ using QUAROZO.Domain.Services.IPC;
 using static QUAROZO.Domain.Services.IPC.SocketClient;
 using static QUAROZO.Domain.Services.IPC.SocketServer;
 using QUAROZO.Domain.Services.Logging;
+using QUAROZO.Domain.Services.Messaging;
 using QUAROZO.Domain.Utilities;
 using System;
 using System.Collections.Generic;

@@ -25,6 +25,8 @@ using Datev.Cti.Buddylib;
 using static QUAROZO.Domain.Models.IPC.OutlookMessages.CallState;
 using static QUAROZO.Domain.Services.Logging.LoggerService;
 using static QUAROZO.Domain.Services.Settings.Settings;
+using Localization = QUAROZO.Language.Localization;
+using OutlookMessages = QUAROZO.Domain.Models.IPC.OutlookMessages;
 
 namespace QUAROZO.Domain.Services.Phone
 {
@@ -354,7 +356,7 @@ namespace QUAROZO.Domain.Services.Phone
                         CallStartTime = call.StartTime,
                         CallEndTime = call.EndTime,
                         CallConnectedTime = call.ConnectedTime,
-                        CallEndReason = call.CallEndReason,
+                        CallEndReason = (EventConnectorCallEndReason)call.CallEndReason,
                         Duration = (int)(call.EndTime - call.StartTime).TotalSeconds,
                         MyNumber = ApplicationBaseX.Instance().MyNumber,
                         MyName = ApplicationBaseX.Instance().MyHumanReadableName,

@@ -33,6 +33,7 @@ using Point = System.Windows.Point;
 using Rectangle = System.Drawing.Rectangle;
 using Setting = QUAROZO.Domain.Models.Settings.Setting;
 using Type = System.Type;
+using Localization = QUAROZO.Language.Localization;
 
 namespace QUAROZO.Domain.Services.Settings
 {

@@ -1,6 +1,6 @@
 using System;
 
-namespace WinClient.Tools
+namespace QUAROZO.Domain.Utilities
 {
     public static class DateTimeExtensions
     {
