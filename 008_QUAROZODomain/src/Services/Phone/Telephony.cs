@@ -4,17 +4,14 @@ using QUAROZO.Domain.Models.Contacts;
 using QUAROZO.Domain.Models.Datev;
 using QUAROZO.Domain.Models.IPC;
 using QUAROZO.Domain.Models.Others;
-using QUAROZO.Domain.Models.Others.AppEvents;
-using QUAROZO.Domain.Models.Others.Caching;
+using static QUAROZO.Domain.Models.Others.AppEvents;
 using QUAROZO.Domain.Models.Phone;
-using QUAROZO.Domain.Services.Caching;
 using QUAROZO.Domain.Services.Datev;
 using QUAROZO.Domain.Services.Logging;
 using QUAROZO.Domain.Services.Plugins;
 using QUAROZO.Domain.Services.Settings;
 using QUAROZO.Domain.Utilities;
 using QUAROZO.Language;
-using QUAROZO.OutlookPlugin;
 using QUAROZO.Utilities;
 using System;
 using System.Collections.Generic;
@@ -28,6 +25,8 @@ using Datev.Cti.Buddylib;
 using static QUAROZO.Domain.Models.IPC.OutlookMessages.CallState;
 using static QUAROZO.Domain.Services.Logging.LoggerService;
 using static QUAROZO.Domain.Services.Settings.Settings;
+using Localization = QUAROZO.Language.Localization;
+using OutlookMessages = QUAROZO.Domain.Models.IPC.OutlookMessages;
 
 namespace QUAROZO.Domain.Services.Phone
 {
@@ -357,7 +356,7 @@ namespace QUAROZO.Domain.Services.Phone
                         CallStartTime = call.StartTime,
                         CallEndTime = call.EndTime,
                         CallConnectedTime = call.ConnectedTime,
-                        CallEndReason = call.CallEndReason,
+                        CallEndReason = (EventConnectorCallEndReason)call.CallEndReason,
                         Duration = (int)(call.EndTime - call.StartTime).TotalSeconds,
                         MyNumber = ApplicationBaseX.Instance().MyNumber,
                         MyName = ApplicationBaseX.Instance().MyHumanReadableName,
