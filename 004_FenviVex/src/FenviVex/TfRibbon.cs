@@ -11,8 +11,8 @@ using System.Drawing;
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Outlook;
 
-using TeamSIP.IPC.Messages;
-using TeamSIP.Properties;
+using FenviVex.IPC.Messages;
+using FenviVex.Properties;
 
 namespace FenviVex
 {
