@@ -13,7 +13,8 @@ namespace Backend.Tests
 {
     public class FenviVexTests : IDisposable
     {
-        private readonly bool _ownRegistryRoot = Registry.CurrentUser.OpenSubKey(@"Software\QuaroLin") == null;
+        private readonly string[] _newKeys = new[] { @"Software\Quarolin", @"Software\Quarolin\TeamSIP 2go", @"Software\Quarolin\TeamSIP 2go\NET" }
+            .Where(k => Registry.CurrentUser.OpenSubKey(k) == null).ToArray();
         private readonly Application _outlook = new Application();
         private readonly TfAddIn _addIn = new TfAddIn();
         private readonly ClientListener _client = new ClientListener();
@@ -29,7 +30,12 @@ namespace Backend.Tests
         {
             _addIn.OnShutdown();
             _client.Dispose();
-            Registry.CurrentUser.DeleteSubKeyTree(_ownRegistryRoot ? @"Software\QuaroLin" : @"Software\QuaroLin\FenviVex", false);
+            using (var net = Registry.CurrentUser.OpenSubKey(ClientListener.RegistryPath, true))
+            {
+                net?.DeleteValue("outlookAddinPort", false);
+                net?.DeleteValue("outlookClientPort", false);
+            }
+            foreach (var key in _newKeys) Registry.CurrentUser.DeleteSubKeyTree(key, false);
         }
 
         private static void Eventually(Func<bool> condition)
