@@ -14,6 +14,9 @@ namespace PluginBase
         SpeedDials,
         CallHistory,
         MicrosoftCloud,
-        HubSpot
+        HubSpot,
+        ExchangeWebService,
+        File,
+        Server
     }
 }

@@ -443,24 +443,24 @@ namespace QUAROZO.Domain.Utilities
                 rProfile.ExternAdditionalNumber = item.Extern.AdditionalNumber;
                 // The flags are applied in order of precedence: forward to an alternate number
                 // first, then voicemail, otherwise Active.
-                rProfile.ExternActionUnaccessible = item.Extern.Unaccessible ? RedirectionProfile.RedirectionAction.AlternateNumber : (item.Extern.VoicemailUnaccessible ? RedirectionProfile.RedirectionAction.Voicemail : RedirectionProfile.RedirectionAction.Active);
-                rProfile.ExternActionBusy = item.Extern.Busy ? RedirectionProfile.RedirectionAction.AlternateNumber : (item.Extern.VoicemailBusy ? RedirectionProfile.RedirectionAction.Voicemail : RedirectionProfile.RedirectionAction.Active);
+                rProfile.ExternActionUnaccessible = item.Extern.Unaccessible ? RedirectionProfile.RedirectionAction.Number : (item.Extern.VoicemailUnaccessible ? RedirectionProfile.RedirectionAction.Voicemail : RedirectionProfile.RedirectionAction.No);
+                rProfile.ExternActionBusy = item.Extern.Busy ? RedirectionProfile.RedirectionAction.Number : (item.Extern.VoicemailBusy ? RedirectionProfile.RedirectionAction.Voicemail : RedirectionProfile.RedirectionAction.No);
                 rProfile.ExternTargetNumberBusy = item.Extern.TargetNumberBusy;
                 rProfile.ExternTargetNumberUnaccessible = item.Extern.TargetNumberUnaccessible;
                 rProfile.ExternRingAdditionalNumber = item.Extern.RingAdditionalNumber;
                 rProfile.ExternDelay = item.Extern.UnaccessibleSeconds;
                 // A delay greater than 0 seconds makes forwarding delayed; 0 or less makes it
                 // instant.
-                rProfile.ExternUnaccessibleInstant = item.Extern.UnaccessibleSeconds > 0 ? RedirectionProfile.RedirectionTime.Delayed : RedirectionProfile.RedirectionTime.Instantly;
+                rProfile.ExternUnaccessibleInstant = item.Extern.UnaccessibleSeconds > 0 ? RedirectionProfile.RedirectionTime.Delay : RedirectionProfile.RedirectionTime.Instant;
 
                 rProfile.InternAdditionalNumber = item.Intern.AdditionalNumber;
-                rProfile.InternActionUnaccessible = item.Intern.Unaccessible ? RedirectionProfile.RedirectionAction.AlternateNumber : (item.Intern.VoicemailUnaccessible ? RedirectionProfile.RedirectionAction.Voicemail : RedirectionProfile.RedirectionAction.Active);
-                rProfile.InternActionBusy = item.Intern.Busy ? RedirectionProfile.RedirectionAction.AlternateNumber : (item.Intern.VoicemailBusy ? RedirectionProfile.RedirectionAction.Voicemail : RedirectionProfile.RedirectionAction.Active);
+                rProfile.InternActionUnaccessible = item.Intern.Unaccessible ? RedirectionProfile.RedirectionAction.Number : (item.Intern.VoicemailUnaccessible ? RedirectionProfile.RedirectionAction.Voicemail : RedirectionProfile.RedirectionAction.No);
+                rProfile.InternActionBusy = item.Intern.Busy ? RedirectionProfile.RedirectionAction.Number : (item.Intern.VoicemailBusy ? RedirectionProfile.RedirectionAction.Voicemail : RedirectionProfile.RedirectionAction.No);
                 rProfile.InternTargetNumberBusy = item.Intern.TargetNumberBusy;
                 rProfile.InternTargetNumberUnaccessible = item.Intern.TargetNumberUnaccessible;
                 rProfile.InternRingAdditionalNumber = item.Intern.RingAdditionalNumber;
                 rProfile.InternDelay = item.Intern.UnaccessibleSeconds;
-                rProfile.InternUnaccessibleInstant = item.Intern.UnaccessibleSeconds > 0 ? RedirectionProfile.RedirectionTime.Delayed : RedirectionProfile.RedirectionTime.Instantly;
+                rProfile.InternUnaccessibleInstant = item.Intern.UnaccessibleSeconds > 0 ? RedirectionProfile.RedirectionTime.Delay : RedirectionProfile.RedirectionTime.Instant;
             }
 
             LegacySettingsHandler.Instance()._redirectProfileSettings.Clear();

@@ -592,7 +592,7 @@ namespace QUAROZO.Domain.Utilities
             // and shown with a localised error heading; the code itself is appended.
             if (message.Text.Length > 1 && message.Text.Substring(0, 1) == "-")
             {
-                if (message.Direction == Enums.TextMessageDirection.Incoming)
+                if (message.Direction == DirectionType.In)
                 {
                     mtext = Localization.GetString("Error_Decrypt_Message");
                 }

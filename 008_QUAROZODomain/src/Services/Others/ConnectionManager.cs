@@ -83,7 +83,7 @@ namespace QUAROZO.Domain.Services.Others
     public async Task ConnectXmppAsync(string server, string username, string password)
     {
       // When IM is disabled, no XMPP connection is attempted and the flag stays false.
-      if (XmppLoginService.ImFeatureMode == XmppLoginService.IMFeatureMode.disabled) return;
+      if (XmppLoginService.ImFeatureMode == ChatHandler.ImFeatureMode.None) return;
 
       var account = new XmppAccount()
       {
@@ -134,7 +134,7 @@ namespace QUAROZO.Domain.Services.Others
 
     public async Task XmppReconnect()
     {
-      if (XmppLoginService.ImFeatureMode == XmppLoginService.IMFeatureMode.disabled) return;
+      if (XmppLoginService.ImFeatureMode == ChatHandler.ImFeatureMode.None) return;
 
       // Credentials are fetched again from the web service, because this class keeps no XMPP
       // password.
@@ -220,7 +220,7 @@ namespace QUAROZO.Domain.Services.Others
           if (info != null)
           {
             var source = (PresenceStateSourceType?)PEPStatusHandler.Instance().GetPEPStateSource(jid.Bare);
-            await PEPStatusHandler.Instance().SetPEPStateAsync(info.State, info.Statemessage, source != PresenceStateSourceType.undefined ? source.Value : PresenceStateSourceType.application, info.ValidUntil);
+            await PEPStatusHandler.Instance().SetPEPStateAsync(info.State, info.Statemessage, source != PresenceStateSourceType.Unknown ? source.Value : PresenceStateSourceType.AppStart, info.ValidUntil);
           }
         }
       }).ConfigureAwait(false);

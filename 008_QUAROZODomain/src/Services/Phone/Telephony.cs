@@ -83,6 +83,19 @@ namespace QUAROZO.Domain.Services.Phone
             Busy = 3
         }
 
+        /// <summary>
+        /// Error codes the phone engine returns from Dial instead of a call id.
+        /// </summary>
+        public enum ExitCode
+        {
+            MediaError = -1,
+            AudioDeviceError = -2,
+            VideoDeviceError = -3,
+            SIPError = -4,
+            NATError = -5,
+            NotRegisteredError = -6
+        }
+
         private static readonly LoggerService log = GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
         private static readonly object s_calllistLock = new object();
         private static readonly object _selfDestructTimerLock = new object();

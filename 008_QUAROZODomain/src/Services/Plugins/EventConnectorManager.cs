@@ -147,12 +147,12 @@ namespace QUAROZO.Domain.Services.Plugins
             if (pluginInfo != null)
             {
                 // Capabilities is read as EventConnectorCaps flags, so HasFlag checks individual
-                // bits. For example, a value holding both AutoEnabled and
-                // ConfigurableViaProperties triggers both branches.
+                // bits. For example, a value holding both IsDefaultActive and
+                // InitialzeSettingsWhenCreated triggers both branches.
                 var capabilities = (PluginBase.EventConnectorCaps)pluginInfo.Capabilities;
-                eventConnector.Active = capabilities.HasFlag(PluginBase.EventConnectorCaps.AutoEnabled);
+                eventConnector.Active = capabilities.HasFlag(PluginBase.EventConnectorCaps.IsDefaultActive);
 
-                if (capabilities.HasFlag(PluginBase.EventConnectorCaps.ConfigurableViaProperties))
+                if (capabilities.HasFlag(PluginBase.EventConnectorCaps.InitialzeSettingsWhenCreated))
                 {
                     applicationBase.PluginManager.EventPluginManager.InitialzeSettings(eventConnector.PluginId, eventConnector.UniqueId);
                 }

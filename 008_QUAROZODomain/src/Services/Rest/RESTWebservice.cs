@@ -3263,15 +3263,15 @@ namespace QUAROZO.Domain.Services.Rest
                         externSetting.MobileStatus ?? false,
                         externSetting.RedirectSipBusy,
                         externSetting.RedirectSip,
-                        (externSetting.Action == DialplanRedirectSettingActionModel.VOICEMAIL) ? RedirectionProfile.RedirectionAction.Voicemail : ((externSetting.Action == DialplanRedirectSettingActionModel.REDIRECT) ? RedirectionProfile.RedirectionAction.Number : RedirectionProfile.RedirectionAction.Ignore),
-                        (externSetting.ActionBusy == DialplanRedirectSettingActionModel.VOICEMAIL) ? RedirectionProfile.RedirectionAction.Voicemail : ((externSetting.ActionBusy == DialplanRedirectSettingActionModel.REDIRECT) ? RedirectionProfile.RedirectionAction.Number : RedirectionProfile.RedirectionAction.Ignore),
+                        (externSetting.Action == DialplanRedirectSettingActionModel.VOICEMAIL) ? RedirectionProfile.RedirectionAction.Voicemail : ((externSetting.Action == DialplanRedirectSettingActionModel.REDIRECT) ? RedirectionProfile.RedirectionAction.Number : RedirectionProfile.RedirectionAction.No),
+                        (externSetting.ActionBusy == DialplanRedirectSettingActionModel.VOICEMAIL) ? RedirectionProfile.RedirectionAction.Voicemail : ((externSetting.ActionBusy == DialplanRedirectSettingActionModel.REDIRECT) ? RedirectionProfile.RedirectionAction.Number : RedirectionProfile.RedirectionAction.No),
                         internSetting.MobileNumber,
                         (internSetting.Mode == DialplanRedirectSettingModeModel.SECONDS) ? internSetting.UnaccessibleSeconds ?? 0 : 0,
                         internSetting.MobileStatus ?? false,
                         internSetting.RedirectSipBusy,
                         internSetting.RedirectSip,
-                        (internSetting.Action == DialplanRedirectSettingActionModel.VOICEMAIL) ? RedirectionProfile.RedirectionAction.Voicemail : ((internSetting.Action == DialplanRedirectSettingActionModel.REDIRECT) ? RedirectionProfile.RedirectionAction.Number : RedirectionProfile.RedirectionAction.Ignore),
-                        (internSetting.ActionBusy == DialplanRedirectSettingActionModel.VOICEMAIL) ? RedirectionProfile.RedirectionAction.Voicemail : ((internSetting.ActionBusy == DialplanRedirectSettingActionModel.REDIRECT) ? RedirectionProfile.RedirectionAction.Number : RedirectionProfile.RedirectionAction.Ignore)
+                        (internSetting.Action == DialplanRedirectSettingActionModel.VOICEMAIL) ? RedirectionProfile.RedirectionAction.Voicemail : ((internSetting.Action == DialplanRedirectSettingActionModel.REDIRECT) ? RedirectionProfile.RedirectionAction.Number : RedirectionProfile.RedirectionAction.No),
+                        (internSetting.ActionBusy == DialplanRedirectSettingActionModel.VOICEMAIL) ? RedirectionProfile.RedirectionAction.Voicemail : ((internSetting.ActionBusy == DialplanRedirectSettingActionModel.REDIRECT) ? RedirectionProfile.RedirectionAction.Number : RedirectionProfile.RedirectionAction.No)
                         );
                 }
             }

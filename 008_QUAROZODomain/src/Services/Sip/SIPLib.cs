@@ -507,7 +507,7 @@ namespace QUAROZO.Domain.Services.Sip
         private void OnIncoming_(IntPtr number, IntPtr name, IntPtr redirectName, IntPtr redirectNumber, int callId, int type)
         {
             _applicationBase.EVENTS.RaiseOnSIPIncoming(Marshal.PtrToStringUni(number), Marshal.PtrToStringUni(name),
-                Marshal.PtrToStringUni(redirectName), Marshal.PtrToStringUni(redirectNumber), callId, type == 0 ? CallType.Internal : CallType.External);
+                Marshal.PtrToStringUni(redirectName), Marshal.PtrToStringUni(redirectNumber), callId, type == 0 ? CallType.Intern : CallType.Extern);
         }
 
         /// <summary>
