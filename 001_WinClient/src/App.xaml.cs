@@ -207,7 +207,7 @@ namespace WinClient
 
       // Logging
       _applicationBase.LoggerService = new LoggerService();
-      _applicationBase.LoggerService.Configure(_applicationBase.CONFIG.WhitelabelCompanyNameShort, _applicationBase.CONFIG.WhitelabelProductNameSanitised, 15, LoggerService.LogLevel.Info);
+      _applicationBase.LoggerService.Configure(_applicationBase.CONFIG.WhitelabelCompanyNameShort, _applicationBase.CONFIG.WhitelabelProductNameSanitised, 15, LoggerService.LogLevel.INFO);
       
       // NLog
       NLogConfigurator.Configure("..\\" + _applicationBase.CONFIG.WhitelabelCompanyNameShort, _applicationBase.CONFIG.WhitelabelProductNameSanitised, true, LogLevel.Info);

@@ -1235,7 +1235,7 @@ namespace WinClient
         {
             // DTMF is attempted only when the phone is neither connected nor idle. If sending
             // fails, or the state is connected or idle, the digit goes into the dial box instead.
-            if (_applicationBase.Telephony.CurrentState != CallStateType.CONNECTED && _applicationBase.Telephony.CurrentState != CallStateType.IDLE)
+            if (_applicationBase.Telephony.CurrentState != CallStateType.Active && _applicationBase.Telephony.CurrentState != CallStateType.Idle)
             {
                 if (_applicationBase.Telephony.SendDTMF(e.Value))
                 {
@@ -1315,7 +1315,7 @@ namespace WinClient
                 var queue = button.UserData as CallCenterQueue;
                 if (queue != null)
                 {
-                    await QUAROZO.Domain.Services.CallCenter.CallCenter.SetQueueStatusAsync(queue.Id, CallCenterAgentStatusType.Online, _applicationBase.ApplicationShutdowncancellationToken);
+                    await QUAROZO.Domain.Services.CallCenter.CallCenter.SetQueueStatusAsync(queue.Id, CallCenterAgentStatusType.Active, _applicationBase.ApplicationShutdowncancellationToken);
                 }
             }
             else if (button.Id == "AppInfo_Button_IgnoreForcedQueueLogout")

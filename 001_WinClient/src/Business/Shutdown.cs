@@ -31,7 +31,7 @@ namespace WinClient.Business
 
 
             // Perform automatic redirection change (as defined in settings GUI)
-            var redirectionAppCloseProfileId = applicationBase.RedirectionHelper.GetRedirectionProfileActionIdFromSetting(RedirectionHelper.RedirectionActionType.OnAppClose);
+            var redirectionAppCloseProfileId = applicationBase.RedirectionHelper.GetRedirectionProfileActionIdFromSetting(RedirectionHelper.RedirectionActionType.ApplicationStop);
             // A profile id of 0 means no on-close redirection action is configured.
             if (redirectionAppCloseProfileId != 0)
             {
@@ -64,7 +64,7 @@ namespace WinClient.Business
                     log.Debug("Logout all queues because of app close");
                     // Queue id 0 is passed to address all queues at once, matching the start-up
                     // logon.
-                    await CallCenter.SetQueueStatusAsync(0, CallCenterAgentStatusType.Logoff, applicationBase.ApplicationShutdowncancellationToken);
+                    await CallCenter.SetQueueStatusAsync(0, CallCenterAgentStatusType.Offline, applicationBase.ApplicationShutdowncancellationToken);
                 }
             }
 

@@ -190,7 +190,7 @@ namespace WinClient.Business
                 {
                     log.Debug("Logon all queues because of app start");
                     // Queue logon is fire-and-forget, unlike the awaited logoff on shutdown.
-                    _ = CallCenter.SetQueueStatusAsync(0, CallCenterAgentStatusType.LogonDefault, applicationBase.ApplicationShutdowncancellationToken);
+                    _ = CallCenter.SetQueueStatusAsync(0, CallCenterAgentStatusType.Active, applicationBase.ApplicationShutdowncancellationToken);
                 }
             }
         }
@@ -212,7 +212,7 @@ namespace WinClient.Business
 
 
             // Perform automatic redirection change (as defined in settings GUI)
-            var redirectionAppStartProfileId = applicationBase.RedirectionHelper.GetRedirectionProfileActionIdFromSetting(RedirectionHelper.RedirectionActionType.OnAppStart);
+            var redirectionAppStartProfileId = applicationBase.RedirectionHelper.GetRedirectionProfileActionIdFromSetting(RedirectionHelper.RedirectionActionType.ApplicationStart);
             // The on-start action runs after the server settings are applied so it overrides the
             // matched profile.
             if (redirectionAppStartProfileId != 0)

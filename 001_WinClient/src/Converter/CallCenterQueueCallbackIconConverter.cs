@@ -18,16 +18,16 @@ namespace WinClient.Converter
 
             switch (callbackState)
             {
-                case CallerHistoryInfoCallbackStatusType.None:
+                case CallerHistoryInfoCallbackStatusType.NoCallbackRequested:
                     return Skin.SVG_CallCenterQueueCallbackNone;
 
-                case CallerHistoryInfoCallbackStatusType.Requested:
+                case CallerHistoryInfoCallbackStatusType.CallbackRequested:
                     return Skin.SVG_CallCenterQueueCallbackRequested;
 
-                case CallerHistoryInfoCallbackStatusType.InProgress:
+                case CallerHistoryInfoCallbackStatusType.CallbackInProgress:
                     return Skin.SVG_CallCenterQueueCallbackInProgress;
 
-                case CallerHistoryInfoCallbackStatusType.Completed:
+                case CallerHistoryInfoCallbackStatusType.CallbackCompleted:
                     return Skin.SVG_CallCenterQueueCallbackCompleted;
 
                 // Values not listed in the enum get the None icon rather than an empty image.

@@ -18,16 +18,16 @@ namespace WinClient.Converter
 
             switch (callbackState)
             {
-                case CallerHistoryInfoCallbackStatusType.None:
+                case CallerHistoryInfoCallbackStatusType.NoCallbackRequested:
                     return Localization.GetString("CallCenterQueueCallbackView_Status_None");
 
-                case CallerHistoryInfoCallbackStatusType.Requested:
+                case CallerHistoryInfoCallbackStatusType.CallbackRequested:
                     return Localization.GetString("CallCenterQueueCallbackView_Status_Requested");
 
-                case CallerHistoryInfoCallbackStatusType.InProgress:
+                case CallerHistoryInfoCallbackStatusType.CallbackInProgress:
                     return Localization.GetString("CallCenterQueueCallbackView_Status_InProgress");
 
-                case CallerHistoryInfoCallbackStatusType.Completed:
+                case CallerHistoryInfoCallbackStatusType.CallbackCompleted:
                     return Localization.GetString("CallCenterQueueCallbackView_Status_Completed");
 
                 // Unlisted values read as None, matching the icon converter's fallback.

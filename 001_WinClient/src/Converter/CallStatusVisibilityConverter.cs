@@ -24,8 +24,8 @@ namespace WinClient.Converter
                     {
                         // Hold stays visible while on hold, so the same button can resume the
                         // call.
-                        if (callState == CallStateType.Established ||
-                           callState == CallStateType.OnHold)
+                        if (callState == CallStateType.Active ||
+                           callState == CallStateType.Hold)
                         {
                             return Visibility.Visible;
                         }
@@ -35,8 +35,8 @@ namespace WinClient.Converter
                 case "TRANSFER":
                     {
                         // Transfer is also offered for queued calls, not only connected ones.
-                        if (callState == CallStateType.Established ||
-                            callState == CallStateType.OnHold ||
+                        if (callState == CallStateType.Active ||
+                            callState == CallStateType.Hold ||
                             callState == CallStateType.Queued)
                         {
                             return Visibility.Visible;
@@ -48,7 +48,7 @@ namespace WinClient.Converter
                     {
                         // Recording and the keypad need an established call; held calls don't
                         // qualify.
-                        if (callState == CallStateType.Established)
+                        if (callState == CallStateType.Active)
                         {
                             return Visibility.Visible;
                         }
@@ -57,7 +57,7 @@ namespace WinClient.Converter
 
                 case "KEYPAD":
                     {
-                        if (callState == CallStateType.Established)
+                        if (callState == CallStateType.Active)
                         {
                             return Visibility.Visible;
                         }
@@ -68,13 +68,13 @@ namespace WinClient.Converter
                     {
                         // The callback message shows for every listed active or in-progress state.
                         // Any state not listed here hides it.
-                        if (callState == CallStateType.InitialCall ||
+                        if (callState == CallStateType.PreAlerting ||
                             callState == CallStateType.Ringing ||
-                            callState == CallStateType.Established ||
-                            callState == CallStateType.Transfering ||
+                            callState == CallStateType.Active ||
+                            callState == CallStateType.Transfer ||
                             callState == CallStateType.Transfered ||
                             callState == CallStateType.Forwarded ||
-                            callState == CallStateType.OnHold ||
+                            callState == CallStateType.Hold ||
                             callState == CallStateType.Queued ||
                             callState == CallStateType.Conference ||
                             callState == CallStateType.LeavingConference)

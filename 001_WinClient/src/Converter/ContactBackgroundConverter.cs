@@ -25,7 +25,7 @@ namespace WinClient.Converter
                 case StateType.Inactive:
                     return App.Current?.ApplicationBase.SKIN.Contact.ContactStateInactiveBackgroundColor ?? "Black";
 
-                case StateType.NoJID:
+                case StateType.NoJid:
                     return App.Current?.ApplicationBase.SKIN.Contact.ContactStateNoJidBackgroundColor ?? "Black";
 
                 // Any unlisted state uses the skin's unknown-state colour.

@@ -11,16 +11,16 @@ namespace WinClient.Converter
         {
             switch ((CallStateType)value)
             {
-                case CallStateType.Closed:
+                case CallStateType.Idle:
                 default:
-                    // Closed and any unlisted state both show the idle colour. App.Current is not
+                    // Idle and any unlisted state both show the idle colour. App.Current is not
                     // null-checked here, unlike the other converters.
                     return App.Current.ApplicationBase.SKIN.Telephony.LineIdleColor;
 
-                // Accepted, activated and offered calls all share the active colour.
-                case CallStateType.Accepted:
-                case CallStateType.Activated:
-                case CallStateType.Offered:
+                // Active, outgoing started and alerting calls all share the active colour.
+                case CallStateType.Active:
+                case CallStateType.OutgoingStarted:
+                case CallStateType.Alerting:
                     return App.Current.ApplicationBase.SKIN.Telephony.LineActiveColor;
 
                 case CallStateType.Ringing:

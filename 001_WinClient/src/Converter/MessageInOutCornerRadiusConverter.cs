@@ -14,11 +14,11 @@ namespace WinClient.Converter
             // incoming rounds top-left and bottom-left.
             switch ((DirectionType)value)
             {
-                case DirectionType.Outgoing:
+                case DirectionType.Out:
                     // Only the first radius read is null-guarded; the second reads App.Current
                     // directly and throws if it is null.
                     return new CornerRadius(0, (App.Current?.ApplicationBase.SKIN.Message.MessageCornerRadius ?? 0), App.Current.ApplicationBase.SKIN.Message.MessageCornerRadius, 0);
-                case DirectionType.Incoming:
+                case DirectionType.In:
                     return new CornerRadius((App.Current?.ApplicationBase.SKIN.Message.MessageCornerRadius ?? 0), 0, 0, App.Current.ApplicationBase.SKIN.Message.MessageCornerRadius);
                 default:
                     // Any other direction gets square corners.

@@ -20,7 +20,7 @@ namespace WinClient.Converter
             {
                 case ContactStatus.Phone.Busy:
                     return App.Current?.ApplicationBase.SKIN.Presence.PresenceOnPhoneColor ?? "Black";
-                case ContactStatus.Phone.Available:
+                case ContactStatus.Phone.Idle:
                     return App.Current?.ApplicationBase.SKIN.Presence.PresenceAvailableColor ?? "Black";
                 // Unavailable returns the same available colour as Available.
                 case ContactStatus.Phone.Unavailable:

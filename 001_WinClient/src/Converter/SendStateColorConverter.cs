@@ -19,13 +19,13 @@ namespace WinClient.Converter
             // This is an unboxing cast, so a null or non-SentStateType value throws here.
             switch ((SentStateType)value)
             {
-                case SentStateType.SENT:
+                case SentStateType.Sent:
                     return App.Current?.ApplicationBase.SKIN.Chat.MessageSentColor ?? "Black";
-                case SentStateType.DELIVERED:
+                case SentStateType.Delivered:
                     return App.Current?.ApplicationBase.SKIN.Chat.MessageDeliveredColor ?? "Black";
-                case SentStateType.READ:
+                case SentStateType.Read:
                     return App.Current?.ApplicationBase.SKIN.Chat.MessageReadColor ?? "Black";
-                case SentStateType.ERROR:
+                case SentStateType.Error:
                     return App.Current?.ApplicationBase.SKIN.Chat.MessageErrorColor ?? "Black";
                 default:
                     return App.Current?.ApplicationBase.SKIN.Chat.MessageErrorColor ?? "Black";

@@ -22,7 +22,7 @@ namespace WinClient.Converter
 
             if (item is CallHistoryItem)
             {
-                if (item.Direction == DirectionType.Incoming)
+                if (item.Direction == DirectionType.In)
                 {
                     // Only the Missed status changes the text for incoming calls.
                     if (((CallHistoryItem)item).Status == CallStatusType.Missed)

@@ -22,7 +22,7 @@ namespace WinClient.Converter
 
             if (item is CallHistoryItem)
             {
-                if (item.Direction == DirectionType.Incoming)
+                if (item.Direction == DirectionType.In)
                 {
                     if (((CallHistoryItem)item).Status == CallStatusType.Missed)
                     {

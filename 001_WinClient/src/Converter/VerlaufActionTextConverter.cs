@@ -16,11 +16,11 @@ namespace WinClient.Converter
         {
             switch ((VerlaufItem.ActionType)value)
             {
-                case VerlaufItem.ActionType.AnrufEingehend:
+                case VerlaufItem.ActionType.IncomingCall:
                     return Localization.GetString(@"Verlauf_Action_Incoming_Call");
-                case VerlaufItem.ActionType.AnrufAusgehend:
+                case VerlaufItem.ActionType.OutgoingCall:
                     return Localization.GetString(@"Verlauf_Action_Outgoing_Call");
-                case VerlaufItem.ActionType.AnrufVerpasst:
+                case VerlaufItem.ActionType.MissedCall:
                     return Localization.GetString(@"Verlauf_Action_MissedCall");
                 case VerlaufItem.ActionType.Chat:
                     return Localization.GetString(@"Verlauf_Action_Chat");

@@ -22,13 +22,13 @@ namespace WinClient.Converter
                     return "ts_chat";
                 case VerlaufItem.ActionType.UnreadChat:
                     return "ts_chat";
-                case VerlaufItem.ActionType.AnrufEingehend:
+                case VerlaufItem.ActionType.IncomingCall:
                     return "ts_call_incoming";
-                case VerlaufItem.ActionType.AnrufAusgehend:
+                case VerlaufItem.ActionType.OutgoingCall:
                     return "ts_call_outgoing";
                 case VerlaufItem.ActionType.Voicemail:
                     return "ts_voicemail"; 
-                case VerlaufItem.ActionType.AnrufVerpasst:
+                case VerlaufItem.ActionType.MissedCall:
                     return "ts_call_incoming";   
                 // Unknown values yield an empty key.
                 default:

@@ -18,10 +18,10 @@ namespace WinClient.Converter
             switch ((VerlaufItem.ActionType)value)
             {
                 case VerlaufItem.ActionType.Chat:
-                case VerlaufItem.ActionType.AnrufEingehend:
-                case VerlaufItem.ActionType.AnrufAusgehend:
+                case VerlaufItem.ActionType.IncomingCall:
+                case VerlaufItem.ActionType.OutgoingCall:
                     return App.Current?.ApplicationBase.SKIN.Verlauf.VerlaufTextColor ?? "Black";
-                case VerlaufItem.ActionType.AnrufVerpasst:
+                case VerlaufItem.ActionType.MissedCall:
                 case VerlaufItem.ActionType.Voicemail:
                     return App.Current?.ApplicationBase.SKIN.Verlauf.VerlaufMissedCallTextColor ?? "Black";
                 case VerlaufItem.ActionType.UnreadChat:

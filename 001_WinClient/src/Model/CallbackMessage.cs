@@ -44,7 +44,7 @@ namespace WinClient.Model
 
             // E-mail is used when it is configured, and also whenever the chat feature mode is
             // below ImPlusEmoji, even if chat was selected.
-            if ((applicationBase.Settings.GetStringValue(typeof(QUAROZO.Domain.Services.Settings.SettingCallbackAction)) ?? string.Empty) == "email" || applicationBase.ConnectionManager.XmppLoginService.ImFeatureMode < IXmppLoginService.ImFeatureModeOptions.ImPlusEmoji)
+            if ((applicationBase.Settings.GetStringValue(typeof(QUAROZO.Domain.Services.Settings.SettingCallbackAction)) ?? string.Empty) == "email" || applicationBase.ConnectionManager.XmppLoginService.ImFeatureMode < QUAROZO.Domain.Services.Messaging.ChatHandler.ImFeatureMode.Full)
             {
                 MailUtilities.Mailto((applicationBase.Settings.GetStringValue(typeof(QUAROZO.Domain.Services.Settings.SettingCallbackEmailAddress)) ?? string.Empty), callbackSubject, callbackBody);
             }

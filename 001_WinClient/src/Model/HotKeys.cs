@@ -96,50 +96,50 @@ namespace WinClient.Model
             // The ContainsKey guards let FillHotKeyList run again without duplicate-key
             // exceptions. Defaults such as F8 apply only when the entry is first created, before
             // stored data overwrites them.
-            if (!_hotKeys.ContainsKey(HotKeyActionType.PhoneOff))
-                _hotKeys.Add(HotKeyActionType.PhoneOff, new HotKey { Id = HotKeyActionType.PhoneOff, Description = Localization.GetString("HotKey_ActionPhoneOff") });
+            if (!_hotKeys.ContainsKey(HotKeyActionType.HOT_KEY_FUNC_PHONE_OFF))
+                _hotKeys.Add(HotKeyActionType.HOT_KEY_FUNC_PHONE_OFF, new HotKey { Id = HotKeyActionType.HOT_KEY_FUNC_PHONE_OFF, Description = Localization.GetString("HotKey_ActionPhoneOff") });
 
-            if (!_hotKeys.ContainsKey(HotKeyActionType.PhoneOn))
-                _hotKeys.Add(HotKeyActionType.PhoneOn, new HotKey { Id = HotKeyActionType.PhoneOn, Description = Localization.GetString("HotKey_ActionPhoneOn") });
+            if (!_hotKeys.ContainsKey(HotKeyActionType.HOT_KEY_FUNC_PHONE_ON))
+                _hotKeys.Add(HotKeyActionType.HOT_KEY_FUNC_PHONE_ON, new HotKey { Id = HotKeyActionType.HOT_KEY_FUNC_PHONE_ON, Description = Localization.GetString("HotKey_ActionPhoneOn") });
 
-            if (!_hotKeys.ContainsKey(HotKeyActionType.DialHighlightedNumber))
-                _hotKeys.Add(HotKeyActionType.DialHighlightedNumber, new HotKey { Id = HotKeyActionType.DialHighlightedNumber, Description = Localization.GetString("HotKey_ActionDialHighlightedNumber"), Shortcut = "F8" });
+            if (!_hotKeys.ContainsKey(HotKeyActionType.HOT_KEY_FUNC_DIAL_HIGHLIGHTED_NUMBER))
+                _hotKeys.Add(HotKeyActionType.HOT_KEY_FUNC_DIAL_HIGHLIGHTED_NUMBER, new HotKey { Id = HotKeyActionType.HOT_KEY_FUNC_DIAL_HIGHLIGHTED_NUMBER, Description = Localization.GetString("HotKey_ActionDialHighlightedNumber"), Shortcut = "F8" });
 
-            if (!_hotKeys.ContainsKey(HotKeyActionType.BringToFront))
-                _hotKeys.Add(HotKeyActionType.BringToFront, new HotKey { Id = HotKeyActionType.BringToFront, Description = Localization.GetString("HotKey_ActionBringToFront") });
+            if (!_hotKeys.ContainsKey(HotKeyActionType.HOT_KEY_FUNC_BRING_TO_FRONT))
+                _hotKeys.Add(HotKeyActionType.HOT_KEY_FUNC_BRING_TO_FRONT, new HotKey { Id = HotKeyActionType.HOT_KEY_FUNC_BRING_TO_FRONT, Description = Localization.GetString("HotKey_ActionBringToFront") });
 
-            if (!_hotKeys.ContainsKey(HotKeyActionType.ToggleCti))
-                _hotKeys.Add(HotKeyActionType.ToggleCti, new HotKey { Id = HotKeyActionType.ToggleCti, Description = Localization.GetString("HotKey_ActionToggleCti") });
+            if (!_hotKeys.ContainsKey(HotKeyActionType.HOT_KEY_FUNC_TOGGLE_CTI))
+                _hotKeys.Add(HotKeyActionType.HOT_KEY_FUNC_TOGGLE_CTI, new HotKey { Id = HotKeyActionType.HOT_KEY_FUNC_TOGGLE_CTI, Description = Localization.GetString("HotKey_ActionToggleCti") });
 
-            if (!_hotKeys.ContainsKey(HotKeyActionType.PresenceAvailable))
-                _hotKeys.Add(HotKeyActionType.PresenceAvailable, new HotKey { Id = HotKeyActionType.PresenceAvailable, Description = Localization.GetString("HotKey_ActionPresenceAvailable") });
+            if (!_hotKeys.ContainsKey(HotKeyActionType.HOT_KEY_FUNC_PRESENCE_AVAILABLE))
+                _hotKeys.Add(HotKeyActionType.HOT_KEY_FUNC_PRESENCE_AVAILABLE, new HotKey { Id = HotKeyActionType.HOT_KEY_FUNC_PRESENCE_AVAILABLE, Description = Localization.GetString("HotKey_ActionPresenceAvailable") });
 
-            if (!_hotKeys.ContainsKey(HotKeyActionType.PresenceAway))
-                _hotKeys.Add(HotKeyActionType.PresenceAway, new HotKey { Id = HotKeyActionType.PresenceAway, Description = Localization.GetString("HotKey_ActionPresenceAway") });
+            if (!_hotKeys.ContainsKey(HotKeyActionType.HOT_KEY_FUNC_PRESENCE_AWAY))
+                _hotKeys.Add(HotKeyActionType.HOT_KEY_FUNC_PRESENCE_AWAY, new HotKey { Id = HotKeyActionType.HOT_KEY_FUNC_PRESENCE_AWAY, Description = Localization.GetString("HotKey_ActionPresenceAway") });
 
-            if (!_hotKeys.ContainsKey(HotKeyActionType.PresenceDnd))
-                _hotKeys.Add(HotKeyActionType.PresenceDnd, new HotKey { Id = HotKeyActionType.PresenceDnd, Description = Localization.GetString("HotKey_ActionPresenceDnd") });
+            if (!_hotKeys.ContainsKey(HotKeyActionType.HOT_KEY_FUNC_PRESENCE_DND))
+                _hotKeys.Add(HotKeyActionType.HOT_KEY_FUNC_PRESENCE_DND, new HotKey { Id = HotKeyActionType.HOT_KEY_FUNC_PRESENCE_DND, Description = Localization.GetString("HotKey_ActionPresenceDnd") });
 
-            if (!_hotKeys.ContainsKey(HotKeyActionType.LoginQueue))
-                _hotKeys.Add(HotKeyActionType.LoginQueue, new HotKey { Id = HotKeyActionType.LoginQueue, Description = Localization.GetString("HotKey_ActionQueueLogin") });
+            if (!_hotKeys.ContainsKey(HotKeyActionType.HOT_KEY_FUNC_QUEUE_LOGIN))
+                _hotKeys.Add(HotKeyActionType.HOT_KEY_FUNC_QUEUE_LOGIN, new HotKey { Id = HotKeyActionType.HOT_KEY_FUNC_QUEUE_LOGIN, Description = Localization.GetString("HotKey_ActionQueueLogin") });
 
-            if (!_hotKeys.ContainsKey(HotKeyActionType.LogoutQueue))
-                _hotKeys.Add(HotKeyActionType.LogoutQueue, new HotKey { Id = HotKeyActionType.LogoutQueue, Description = Localization.GetString("HotKey_ActionQueueLogout") });
+            if (!_hotKeys.ContainsKey(HotKeyActionType.HOT_KEY_FUNC_QUEUE_LOGOUT))
+                _hotKeys.Add(HotKeyActionType.HOT_KEY_FUNC_QUEUE_LOGOUT, new HotKey { Id = HotKeyActionType.HOT_KEY_FUNC_QUEUE_LOGOUT, Description = Localization.GetString("HotKey_ActionQueueLogout") });
 
-            if (!_hotKeys.ContainsKey(HotKeyActionType.MicroMute))
-                _hotKeys.Add(HotKeyActionType.MicroMute, new HotKey { Id = HotKeyActionType.MicroMute, Description = Localization.GetString("HotKey_ActionMute") });
+            if (!_hotKeys.ContainsKey(HotKeyActionType.HOT_KEY_FUNC_MUTE))
+                _hotKeys.Add(HotKeyActionType.HOT_KEY_FUNC_MUTE, new HotKey { Id = HotKeyActionType.HOT_KEY_FUNC_MUTE, Description = Localization.GetString("HotKey_ActionMute") });
 
-            if (!_hotKeys.ContainsKey(HotKeyActionType.RedirectionProfile_1))
-                _hotKeys.Add(HotKeyActionType.RedirectionProfile_1, new HotKey { Id = HotKeyActionType.RedirectionProfile_1, Description = Localization.GetString("HotKey_Action_1") });
+            if (!_hotKeys.ContainsKey(HotKeyActionType.HOT_KEY_FUNC_REDIRECT_1))
+                _hotKeys.Add(HotKeyActionType.HOT_KEY_FUNC_REDIRECT_1, new HotKey { Id = HotKeyActionType.HOT_KEY_FUNC_REDIRECT_1, Description = Localization.GetString("HotKey_Action_1") });
 
-            if (!_hotKeys.ContainsKey(HotKeyActionType.RedirectionProfile_2))
-                _hotKeys.Add(HotKeyActionType.RedirectionProfile_2, new HotKey { Id = HotKeyActionType.RedirectionProfile_2, Description = Localization.GetString("HotKey_Action_2") });
+            if (!_hotKeys.ContainsKey(HotKeyActionType.HOT_KEY_FUNC_REDIRECT_2))
+                _hotKeys.Add(HotKeyActionType.HOT_KEY_FUNC_REDIRECT_2, new HotKey { Id = HotKeyActionType.HOT_KEY_FUNC_REDIRECT_2, Description = Localization.GetString("HotKey_Action_2") });
 
-            if (!_hotKeys.ContainsKey(HotKeyActionType.RedirectionProfile_3))
-                _hotKeys.Add(HotKeyActionType.RedirectionProfile_3, new HotKey { Id = HotKeyActionType.RedirectionProfile_3, Description = Localization.GetString("HotKey_Action_3") });
+            if (!_hotKeys.ContainsKey(HotKeyActionType.HOT_KEY_FUNC_REDIRECT_3))
+                _hotKeys.Add(HotKeyActionType.HOT_KEY_FUNC_REDIRECT_3, new HotKey { Id = HotKeyActionType.HOT_KEY_FUNC_REDIRECT_3, Description = Localization.GetString("HotKey_Action_3") });
 
-            if (!_hotKeys.ContainsKey(HotKeyActionType.SwitchAudioProfile))
-                _hotKeys.Add(HotKeyActionType.SwitchAudioProfile, new HotKey { Id = HotKeyActionType.SwitchAudioProfile, Description = Localization.GetString("HotKey_ActionSwitchAudioProfile") });
+            if (!_hotKeys.ContainsKey(HotKeyActionType.HOT_KEY_FUNC_SWITCH_AUDIO_PROFILE))
+                _hotKeys.Add(HotKeyActionType.HOT_KEY_FUNC_SWITCH_AUDIO_PROFILE, new HotKey { Id = HotKeyActionType.HOT_KEY_FUNC_SWITCH_AUDIO_PROFILE, Description = Localization.GetString("HotKey_ActionSwitchAudioProfile") });
 
             // Loading runs after the defaults exist, because only actions already in _hotKeys pick
             // up stored values. Database rows for unknown action ids are ignored.
@@ -469,45 +469,45 @@ namespace WinClient.Model
                 // awaited, so their failures never reach this method.
                 switch ((HotKeyActionType)id)
                 {
-                    case HotKeyActionType.PhoneOff:
+                    case HotKeyActionType.HOT_KEY_FUNC_PHONE_OFF:
                         OnHotKeyPhoneOff();
                         break;
-                    case HotKeyActionType.PhoneOn:
+                    case HotKeyActionType.HOT_KEY_FUNC_PHONE_ON:
                         OnHotKeyPhoneOn();
                         break;
-                    case HotKeyActionType.DialHighlightedNumber:
+                    case HotKeyActionType.HOT_KEY_FUNC_DIAL_HIGHLIGHTED_NUMBER:
                         OnHotKeyDialHighlightedNumber();
                         break;
-                    case HotKeyActionType.SwitchAudioProfile:
+                    case HotKeyActionType.HOT_KEY_FUNC_SWITCH_AUDIO_PROFILE:
                         OnHotKeySwitchAudioProfile();
                         break;
-                    case HotKeyActionType.BringToFront:
+                    case HotKeyActionType.HOT_KEY_FUNC_BRING_TO_FRONT:
                         Utilities.BringToFront(Switcher.mainWindow);
                         break;
-                    case HotKeyActionType.ToggleCti:
+                    case HotKeyActionType.HOT_KEY_FUNC_TOGGLE_CTI:
                         _applicationBase.IsCtiActive = !_applicationBase.IsCtiActive;
                         break;
-                    case HotKeyActionType.PresenceAvailable:
+                    case HotKeyActionType.HOT_KEY_FUNC_PRESENCE_AVAILABLE:
                         PEPStatusHandler.Instance().SetPEPStateAsync(PresenceStateType.AVAILABLE);
                         break;
-                    case HotKeyActionType.PresenceAway:
+                    case HotKeyActionType.HOT_KEY_FUNC_PRESENCE_AWAY:
                         PEPStatusHandler.Instance().SetPEPStateAsync(PresenceStateType.AWAY);
                         break;
-                    case HotKeyActionType.PresenceDnd:
+                    case HotKeyActionType.HOT_KEY_FUNC_PRESENCE_DND:
                         PEPStatusHandler.Instance().SetPEPStateAsync(PresenceStateType.DND);
                         break;
-                    case HotKeyActionType.LoginQueue:
-                        CallCenter.SetQueueStatusAsync(0, CallCenterAgentStatusType.AVAILABLE, _applicationBase.ApplicationShutdowncancellationToken);
+                    case HotKeyActionType.HOT_KEY_FUNC_QUEUE_LOGIN:
+                        CallCenter.SetQueueStatusAsync(0, CallCenterAgentStatusType.Active, _applicationBase.ApplicationShutdowncancellationToken);
                         break;
-                    case HotKeyActionType.LogoutQueue:
-                        CallCenter.SetQueueStatusAsync(0, CallCenterAgentStatusType.UNAVAILABLE, _applicationBase.ApplicationShutdowncancellationToken);
+                    case HotKeyActionType.HOT_KEY_FUNC_QUEUE_LOGOUT:
+                        CallCenter.SetQueueStatusAsync(0, CallCenterAgentStatusType.Offline, _applicationBase.ApplicationShutdowncancellationToken);
                         break;
-                    case HotKeyActionType.MicroMute:
+                    case HotKeyActionType.HOT_KEY_FUNC_MUTE:
                         _applicationBase.IsMicroMuted = _applicationBase.AudioDeviceService.ToggleMicrophoneMute();
                         break;
-                    case HotKeyActionType.RedirectionProfile_1:
-                    case HotKeyActionType.RedirectionProfile_2:
-                    case HotKeyActionType.RedirectionProfile_3:
+                    case HotKeyActionType.HOT_KEY_FUNC_REDIRECT_1:
+                    case HotKeyActionType.HOT_KEY_FUNC_REDIRECT_2:
+                    case HotKeyActionType.HOT_KEY_FUNC_REDIRECT_3:
                         // ExtraData holds the redirection profile id for this action. Without a
                         // matching profile, the press does nothing.
                         if (_hotKeys.TryGetValue((HotKeyActionType)id, out HotKey hotKey))

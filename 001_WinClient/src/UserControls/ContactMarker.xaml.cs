@@ -136,9 +136,9 @@ namespace WinClient.UserControls
         {
             // Reloads the contact only if none is set yet.
             LoadContactInfo(false);
-            Online.Visibility = state == ContactStatus.Phone.online ? Visibility.Visible : Visibility.Collapsed;
-            Ringing.Visibility = state == ContactStatus.Phone.ringing ? Visibility.Visible : Visibility.Collapsed;
-            Onphone.Visibility = state == ContactStatus.Phone.onphone ? Visibility.Visible : Visibility.Collapsed;
+            Online.Visibility = state == ContactStatus.Phone.Idle ? Visibility.Visible : Visibility.Collapsed;
+            Ringing.Visibility = state == ContactStatus.Phone.Ringing ? Visibility.Visible : Visibility.Collapsed;
+            Onphone.Visibility = state == ContactStatus.Phone.Busy ? Visibility.Visible : Visibility.Collapsed;
         }
         /// <summary>
         /// Marshalled to the UI thread the same way as OnPhoneStatusChanged, with exceptions
@@ -167,15 +167,15 @@ namespace WinClient.UserControls
                 if (IsExtern())
                 {
                     log.DebugEx(2, "SetPhoneState from: " + from.Bare + ", onPhone: " + Convert.ToString(onPhone));
-                    SetMyPhoneState(onPhone ? ContactStatus.Phone.onphone : ContactStatus.Phone.unknown);
+                    SetMyPhoneState(onPhone ? ContactStatus.Phone.Busy : ContactStatus.Phone.Unknown);
                 }
                 log.DebugEx(2, "HandlePresenceAsync from: " + from.Bare + ", state: " + Convert.ToString(state) + ", message: " + message);
                 // Only one presence badge shows at a time. A state that matches no known value
                 // hides all four.
-                Available.Visibility = state == (int)ContactStatus.Presence.available ? Visibility.Visible : Visibility.Collapsed;
-                Away.Visibility = state == (int)ContactStatus.Presence.away ? Visibility.Visible : Visibility.Collapsed;
-                Dnd.Visibility = state == (int)ContactStatus.Presence.dnd ? Visibility.Visible : Visibility.Collapsed;
-                Offline.Visibility = state == (int)ContactStatus.Presence.offline ? Visibility.Visible : Visibility.Collapsed;
+                Available.Visibility = state == (int)ContactStatus.Presence.Available ? Visibility.Visible : Visibility.Collapsed;
+                Away.Visibility = state == (int)ContactStatus.Presence.Away ? Visibility.Visible : Visibility.Collapsed;
+                Dnd.Visibility = state == (int)ContactStatus.Presence.Dnd ? Visibility.Visible : Visibility.Collapsed;
+                Offline.Visibility = state == (int)ContactStatus.Presence.Unknown ? Visibility.Visible : Visibility.Collapsed;
             }
         }
         /// <summary>

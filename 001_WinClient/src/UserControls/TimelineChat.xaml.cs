@@ -340,7 +340,7 @@ namespace WinClient.UserControls
 			{
 				new TextChunk()
 				{
-					Type = TextChunk.ChunkType.text,
+					Type = TextChunk.ChunkType.Text,
 					Text = text
 				}
 			};
@@ -348,9 +348,9 @@ namespace WinClient.UserControls
 			// formatted text
 			if (!message.Error)
 			{
-				Utils.SplitText(RegularExpression.EmailPattern, TextChunk.ChunkType.email, formattedText);
-				Utils.SplitText(RegularExpression.UriPattern, TextChunk.ChunkType.uri, formattedText);
-				Utils.SplitText(RegularExpression.PhonenumberPattern, TextChunk.ChunkType.phonenumber, formattedText);
+				Utils.SplitText(RegularExpression.EmailPattern, TextChunk.ChunkType.Email, formattedText);
+				Utils.SplitText(RegularExpression.UriPattern, TextChunk.ChunkType.Uri, formattedText);
+				Utils.SplitText(RegularExpression.PhonenumberPattern, TextChunk.ChunkType.Phonenumber, formattedText);
 			}
 
 			// calculate text width
@@ -387,11 +387,11 @@ namespace WinClient.UserControls
 				};
 				var len = run.Text.Length;
 
-				if (formatedTextPart.Type == TextChunk.ChunkType.text)
+				if (formatedTextPart.Type == TextChunk.ChunkType.Text)
 				{
 					paragraph.Inlines.Add(run);
 				}
-				else if (formatedTextPart.Type == TextChunk.ChunkType.uri)
+				else if (formatedTextPart.Type == TextChunk.ChunkType.Uri)
 				{
 					var hyperlink = new Hyperlink(run)
 					{
@@ -402,7 +402,7 @@ namespace WinClient.UserControls
 					hyperlink.Click += TextLink_Click;
 					paragraph.Inlines.Add(hyperlink);
 				}
-				else if (formatedTextPart.Type == TextChunk.ChunkType.email)
+				else if (formatedTextPart.Type == TextChunk.ChunkType.Email)
 				{
 					var hyperlink = new Hyperlink(run)
 					{
@@ -413,7 +413,7 @@ namespace WinClient.UserControls
 					hyperlink.Click += TextLink_Click;
 					paragraph.Inlines.Add(hyperlink);
 				}
-				else if (formatedTextPart.Type == TextChunk.ChunkType.phonenumber)
+				else if (formatedTextPart.Type == TextChunk.ChunkType.Phonenumber)
 				{
 					var hyperlink = new Hyperlink(run)
 					{
@@ -487,7 +487,7 @@ namespace WinClient.UserControls
 			if (chunk is null)
 				return;
 
-			if (chunk.Type == TextChunk.ChunkType.uri)
+			if (chunk.Type == TextChunk.ChunkType.Uri)
 			{
 				try
 				{
@@ -498,7 +498,7 @@ namespace WinClient.UserControls
 					log.Error("", ex);
 				}
 			}
-			else if (chunk.Type == TextChunk.ChunkType.email)
+			else if (chunk.Type == TextChunk.ChunkType.Email)
 			{
 				try
 				{
@@ -509,7 +509,7 @@ namespace WinClient.UserControls
 					log.Error("", ex);
 				}
 			}
-			else if (chunk.Type == TextChunk.ChunkType.phonenumber)
+			else if (chunk.Type == TextChunk.ChunkType.Phonenumber)
 			{
 				await this._applicationBaseUI.CallService.MakeCallAsync(chunk.Text);
 			}

@@ -59,17 +59,17 @@ namespace WinClient.View
         {
             // Queue id 0 addresses all of the agent's queues at once. The task is not awaited, so
             // a failure never reaches this handler.
-            _=CallCenter.SetQueueStatusAsync(0, CallCenterAgentStatusType.Login, _applicationBase.ApplicationShutdowncancellationToken);
+            _=CallCenter.SetQueueStatusAsync(0, CallCenterAgentStatusType.Active, _applicationBase.ApplicationShutdowncancellationToken);
         }
 
         private void btnLogout_Click(object sender, AppButtonClickedEventArgs e)
         {
-            _ = CallCenter.SetQueueStatusAsync(0, CallCenterAgentStatusType.Logout, _applicationBase.ApplicationShutdowncancellationToken);
+            _ = CallCenter.SetQueueStatusAsync(0, CallCenterAgentStatusType.Offline, _applicationBase.ApplicationShutdowncancellationToken);
         }
 
         private void btnPause_Click(object sender, AppButtonClickedEventArgs e)
         {
-            _ = CallCenter.SetQueueStatusAsync(0, CallCenterAgentStatusType.Pause, _applicationBase.ApplicationShutdowncancellationToken);
+            _ = CallCenter.SetQueueStatusAsync(0, CallCenterAgentStatusType.Paused, _applicationBase.ApplicationShutdowncancellationToken);
         }
 
         private void btnUnpause_Click(object sender, AppButtonClickedEventArgs e)
@@ -79,7 +79,7 @@ namespace WinClient.View
 
         private void btnRework_Click(object sender, AppButtonClickedEventArgs e)
         {
-            _ = CallCenter.SetQueueStatusAsync(0, CallCenterAgentStatusType.Rework, _applicationBase.ApplicationShutdowncancellationToken);
+            _ = CallCenter.SetQueueStatusAsync(0, CallCenterAgentStatusType.Reworking, _applicationBase.ApplicationShutdowncancellationToken);
         }
 
 
@@ -90,7 +90,7 @@ namespace WinClient.View
             {
                 // Tag is bound to the row item, so the cast holds only while the grid rows are
                 // CallCenterQueue objects.
-                _ = CallCenter.SetQueueStatusAsync(((CallCenterQueue)btn.Tag).Id, CallCenterAgentStatusType.Login, _applicationBase.ApplicationShutdowncancellationToken);
+                _ = CallCenter.SetQueueStatusAsync(((CallCenterQueue)btn.Tag).Id, CallCenterAgentStatusType.Active, _applicationBase.ApplicationShutdowncancellationToken);
             }
         }
 
@@ -99,7 +99,7 @@ namespace WinClient.View
             SVGButton btn = sender as SVGButton;
             if (btn != null)
             {
-                _ = CallCenter.SetQueueStatusAsync(((CallCenterQueue)btn.Tag).Id, CallCenterAgentStatusType.Logout, _applicationBase.ApplicationShutdowncancellationToken);
+                _ = CallCenter.SetQueueStatusAsync(((CallCenterQueue)btn.Tag).Id, CallCenterAgentStatusType.Offline, _applicationBase.ApplicationShutdowncancellationToken);
             }
         }
 
@@ -108,7 +108,7 @@ namespace WinClient.View
             SVGButton btn = sender as SVGButton;
             if (btn != null)
             {
-                _ = CallCenter.SetQueueStatusAsync(((CallCenterQueue)btn.Tag).Id, CallCenterAgentStatusType.Pause, _applicationBase.ApplicationShutdowncancellationToken);
+                _ = CallCenter.SetQueueStatusAsync(((CallCenterQueue)btn.Tag).Id, CallCenterAgentStatusType.Paused, _applicationBase.ApplicationShutdowncancellationToken);
             }
         }
 
@@ -126,7 +126,7 @@ namespace WinClient.View
             SVGButton btn = sender as SVGButton;
             if (btn != null)
             {
-                _ = CallCenter.SetQueueStatusAsync(((CallCenterQueue)btn.Tag).Id, CallCenterAgentStatusType.Rework, _applicationBase.ApplicationShutdowncancellationToken);
+                _ = CallCenter.SetQueueStatusAsync(((CallCenterQueue)btn.Tag).Id, CallCenterAgentStatusType.Reworking, _applicationBase.ApplicationShutdowncancellationToken);
             }
         }
 

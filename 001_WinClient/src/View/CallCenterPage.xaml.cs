@@ -125,17 +125,17 @@ namespace WinClient.View
 
         private void btnLogin_Click(object sender, AppButtonClickedEventArgs e)
         {
-            _ = CallCenter.SetQueueStatusAsync(0, CallCenterAgentStatusType.Login, _applicationBase.ApplicationShutdowncancellationToken);
+            _ = CallCenter.SetQueueStatusAsync(0, CallCenterAgentStatusType.Active, _applicationBase.ApplicationShutdowncancellationToken);
         }
 
         private void btnLogout_Click(object sender, AppButtonClickedEventArgs e)
         {
-            _ = CallCenter.SetQueueStatusAsync(0, CallCenterAgentStatusType.Logout, _applicationBase.ApplicationShutdowncancellationToken);
+            _ = CallCenter.SetQueueStatusAsync(0, CallCenterAgentStatusType.Offline, _applicationBase.ApplicationShutdowncancellationToken);
         }
 
         private void btnPause_Click(object sender, AppButtonClickedEventArgs e)
         {
-            _ = CallCenter.SetQueueStatusAsync(0, CallCenterAgentStatusType.Pause, _applicationBase.ApplicationShutdowncancellationToken);
+            _ = CallCenter.SetQueueStatusAsync(0, CallCenterAgentStatusType.Paused, _applicationBase.ApplicationShutdowncancellationToken);
         }
 
         private void btnUnpause_Click(object sender, AppButtonClickedEventArgs e)
@@ -145,7 +145,7 @@ namespace WinClient.View
 
         private void btnRework_Click(object sender, AppButtonClickedEventArgs e)
         {
-            _ = CallCenter.SetQueueStatusAsync(0, CallCenterAgentStatusType.Rework, _applicationBase.ApplicationShutdowncancellationToken);
+            _ = CallCenter.SetQueueStatusAsync(0, CallCenterAgentStatusType.Reworking, _applicationBase.ApplicationShutdowncancellationToken);
         }
 
 
@@ -154,7 +154,7 @@ namespace WinClient.View
             SVGButton btn = sender as SVGButton;
             if (btn != null)
             {
-                _ = CallCenter.SetQueueStatusAsync(((CallCenterQueue)btn.Tag).Id, CallCenterAgentStatusType.Login, _applicationBase.ApplicationShutdowncancellationToken);
+                _ = CallCenter.SetQueueStatusAsync(((CallCenterQueue)btn.Tag).Id, CallCenterAgentStatusType.Active, _applicationBase.ApplicationShutdowncancellationToken);
             }
         }
 
@@ -163,7 +163,7 @@ namespace WinClient.View
             SVGButton btn = sender as SVGButton;
             if (btn != null)
             {
-                _ = CallCenter.SetQueueStatusAsync(((CallCenterQueue)btn.Tag).Id, CallCenterAgentStatusType.Logout, _applicationBase.ApplicationShutdowncancellationToken);
+                _ = CallCenter.SetQueueStatusAsync(((CallCenterQueue)btn.Tag).Id, CallCenterAgentStatusType.Offline, _applicationBase.ApplicationShutdowncancellationToken);
             }
         }
 
@@ -172,7 +172,7 @@ namespace WinClient.View
             SVGButton btn = sender as SVGButton;
             if (btn != null)
             {
-                _ = CallCenter.SetQueueStatusAsync(((CallCenterQueue)btn.Tag).Id, CallCenterAgentStatusType.Pause, _applicationBase.ApplicationShutdowncancellationToken);
+                _ = CallCenter.SetQueueStatusAsync(((CallCenterQueue)btn.Tag).Id, CallCenterAgentStatusType.Paused, _applicationBase.ApplicationShutdowncancellationToken);
             }
         }
 
@@ -190,7 +190,7 @@ namespace WinClient.View
             SVGButton btn = sender as SVGButton;
             if (btn != null)
             {
-                _ = CallCenter.SetQueueStatusAsync(((CallCenterQueue)btn.Tag).Id, CallCenterAgentStatusType.Rework, _applicationBase.ApplicationShutdowncancellationToken);
+                _ = CallCenter.SetQueueStatusAsync(((CallCenterQueue)btn.Tag).Id, CallCenterAgentStatusType.Reworking, _applicationBase.ApplicationShutdowncancellationToken);
             }
         }
 

@@ -168,12 +168,12 @@ namespace WinClient.View
 
         private void filterIn_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            _viewModel.CallHistoryFilter = CallHistory.FilterType.CallIn;
+            _viewModel.CallHistoryFilter = CallHistory.FilterType.In;
         }
 
         private void filterOut_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            _viewModel.CallHistoryFilter = CallHistory.FilterType.CallOut;
+            _viewModel.CallHistoryFilter = CallHistory.FilterType.Out;
         }
 
         private void DataGridCallHistory_ScrollChanged(object sender, ScrollChangedEventArgs e)
@@ -285,7 +285,7 @@ namespace WinClient.View
                     chi.NewContact.Numbers.Add(new ContactNumber()
                     {
                         Number = chi.Number,
-                        Type = ContactNumberTypes.NumberType.Privat,
+                        Type = ContactNumberTypes.NumberType.Private,
                         IsDefault = false,
                     });
                 }

@@ -61,7 +61,7 @@ namespace WinClient.View
         public static Task<ChatPage> CreateAsync(ApplicationBase applicationBase, Jid otherParty, string messageText = "")
         {
             //check if all necessary parts are in place
-            if (applicationBase.GlobalViewModel.ImFeatureMode < ImFeatureMode.Chat)
+            if (applicationBase.GlobalViewModel.ImFeatureMode < ChatHandler.ImFeatureMode.Full)
             {
                 return null;
             }

@@ -160,7 +160,7 @@ namespace WinClient.View
                         // On approval the profile carries tokens instead of a password, and
                         // SavePassword is false, so the credential check in Login(LoginProfile)
                         // passes on RefreshToken alone.
-                        case QuickLoginResultStateType.ApprovedByUser:
+                        case QuickLoginResultStateType.Valid:
 
                             var loginProfile = new LoginProfile
                             {

@@ -56,11 +56,11 @@ namespace WinClient.ViewModel
             _applicationBase = applicationBase;
 
             _timeFilterList = Enum.GetValues(typeof(TimeFilter)).Cast<TimeFilter>().ToList();
-            _currentTimeFilter = TimeFilter.NoFilter;
+            _currentTimeFilter = TimeFilter.All;
 
             _callbackTypeFilterList = Enum.GetValues(typeof(CallbackTypeFilter)).Cast<CallbackTypeFilter>().ToList();
             // By default the history shows only entries marked for callback.
-            _currentCallbackTypeFilter = CallbackTypeFilter.OnlyCallback;
+            _currentCallbackTypeFilter = CallbackTypeFilter.CallbackRequested;
 
             
             _queues = (CollectionView)CollectionViewSource.GetDefaultView(_queuesRaw);
@@ -196,7 +196,7 @@ namespace WinClient.ViewModel
 
             switch (timeFilter)
             {
-                case TimeFilter.NoFilter:
+                case TimeFilter.All:
                     filterString = "";
                     break;
 
@@ -204,11 +204,11 @@ namespace WinClient.ViewModel
                     filterString = DateTime.Now.ToString("yyyy-MM-dd") + "T00:00:00Z";
                     break;
 
-                case TimeFilter.Last7Days:
+                case TimeFilter.LastSeven:
                     filterString = DateTime.Now.AddDays(-7).ToString("yyyy-MM-dd") + "T00:00:00Z";
                     break;
 
-                case TimeFilter.Last30Days:
+                case TimeFilter.LastThirty:
                     filterString = DateTime.Now.AddDays(-30).ToString("yyyy-MM-dd") + "T00:00:00Z";
                     break;
                 default:
@@ -232,21 +232,21 @@ namespace WinClient.ViewModel
 
         private List<CallerHistoryInfoCallbackStatusType> CreateCallerHistoryInfoCallbackStatusFilter(CallbackTypeFilter filter)
         {
-            // DoNotFilter, and any value not listed, leaves the list empty, so the callback status
+            // All, and any value not listed, leaves the list empty, so the callback status
             // is not restricted.
             var filterItems = new List<CallerHistoryInfoCallbackStatusType>();
             switch (filter)
             {
-                case CallbackTypeFilter.DoNotFilter:
+                case CallbackTypeFilter.All:
                     break;
-                case CallbackTypeFilter.OnlyCallback:
-                    filterItems.Add(CallerHistoryInfoCallbackStatusType.CALLBACK);
+                case CallbackTypeFilter.CallbackRequested:
+                    filterItems.Add(CallerHistoryInfoCallbackStatusType.CallbackRequested);
                     break;
-                case CallbackTypeFilter.DoNotCallback:
-                    filterItems.Add(CallerHistoryInfoCallbackStatusType.NO_CALLBACK);
+                case CallbackTypeFilter.CallbackCompleted:
+                    filterItems.Add(CallerHistoryInfoCallbackStatusType.CallbackCompleted);
                     break;
-                case CallbackTypeFilter.TryAgainLater:
-                    filterItems.Add(CallerHistoryInfoCallbackStatusType.TRY_AGAIN_LATER);
+                case CallbackTypeFilter.CallbackInProgress:
+                    filterItems.Add(CallerHistoryInfoCallbackStatusType.CallbackInProgress);
                     break;
                 default:
                     break;
@@ -377,23 +377,23 @@ namespace WinClient.ViewModel
 
             foreach (var queue in _queuesRaw)
             {
-                // Every status except NOT_IN_USE and unknown values counts as active. REWORKING
-                // and PAUSED are counted a second time in their own totals.
+                // Every status except Offline and unknown values counts as active. Reworking
+                // and Paused are counted a second time in their own totals.
                 switch (queue.Status)
                 {
-                    case CallCenterAgentStatusType.IN_ACTIVE:
+                    case CallCenterAgentStatusType.Active:
                         activeQueueCount++;
                         break;
 
-                    case CallCenterAgentStatusType.REWORKING:
+                    case CallCenterAgentStatusType.Reworking:
                         activeQueueCount++;
                         reworkingCount++;
                         break;
 
-                    case CallCenterAgentStatusType.NOT_IN_USE:
+                    case CallCenterAgentStatusType.Offline:
                         break;
 
-                    case CallCenterAgentStatusType.PAUSED:
+                    case CallCenterAgentStatusType.Paused:
                         activeQueueCount++;
                         pausedCount++;
                         break;

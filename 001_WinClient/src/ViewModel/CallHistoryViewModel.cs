@@ -256,11 +256,11 @@ namespace WinClient.ViewModel
                     break;
                 // Missed calls are shown only under Missed, so Incoming and Outgoing exclude them
                 // even though a missed call has a direction.
-                case CallHistory.FilterType.Incoming:
-                    retValue = historyItem.Status != CallStatusType.Missed && historyItem.Direction == DirectionType.Incoming;
+                case CallHistory.FilterType.In:
+                    retValue = historyItem.Status != CallStatusType.Missed && historyItem.Direction == DirectionType.In;
                     break;
-                case CallHistory.FilterType.Outgoing:
-                    retValue = historyItem.Status != CallStatusType.Missed && historyItem.Direction == DirectionType.Outgoing;
+                case CallHistory.FilterType.Out:
+                    retValue = historyItem.Status != CallStatusType.Missed && historyItem.Direction == DirectionType.Out;
                     break;
             }
 

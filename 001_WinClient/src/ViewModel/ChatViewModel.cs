@@ -167,9 +167,9 @@ namespace WinClient.ViewModel
         {
             foreach (var kontakt in _applicationBase.KontaktVerlaufHandler.Kontakte)
             {
-                if (kontakt.State == Kontakt.StateType.ACTIVE)
+                if (kontakt.State == Kontakt.StateType.Active)
                 {
-                    kontakt.State = Kontakt.StateType.INACTIVE;
+                    kontakt.State = Kontakt.StateType.Inactive;
                 }
             }
         }
@@ -192,7 +192,7 @@ namespace WinClient.ViewModel
             if (newKontakt == null)
             {
                 // Der Kontakt existiert nicht
-                newKontakt = AddNewKontaktToKontaktVerlauf(otherParty, name, Kontakt.StateType.ACTIVE);
+                newKontakt = AddNewKontaktToKontaktVerlauf(otherParty, name, Kontakt.StateType.Active);
                 scrollToEnd = true;
             }
             else
@@ -206,7 +206,7 @@ namespace WinClient.ViewModel
                 {
                     scrollToEnd = newKontakt.UnreadMessageCount > 0;
                 }
-                newKontakt.State = Kontakt.StateType.ACTIVE;
+                newKontakt.State = Kontakt.StateType.Active;
                 newKontakt.AlreadyOpened = true;
             }
 
@@ -241,11 +241,11 @@ namespace WinClient.ViewModel
             {
                 if (kontakt.Jid.Bare == _applicationBase.AktuellerKontakt?.Jid?.Bare)
                 {
-                    kontakt.State = Kontakt.StateType.ACTIVE;
+                    kontakt.State = Kontakt.StateType.Active;
                 }
                 else
                 {
-                    kontakt.State = Kontakt.StateType.INACTIVE;
+                    kontakt.State = Kontakt.StateType.Inactive;
                 }
             }
         }

@@ -275,7 +275,7 @@ namespace WinClient.ViewModel
 				{
 					return false;
 				}
-				return currentRedirectionSettings.InternActionBusy == RedirectionProfile.RedirectionAction.RING_NUMBER;
+				return currentRedirectionSettings.InternActionBusy == RedirectionProfile.RedirectionAction.Number;
 			}
 		}
 
@@ -288,7 +288,7 @@ namespace WinClient.ViewModel
 				{
 					return false;
 				}
-				return currentRedirectionSettings.InternActionBusy == RedirectionProfile.RedirectionAction.VOICEMAIL;
+				return currentRedirectionSettings.InternActionBusy == RedirectionProfile.RedirectionAction.Voicemail;
 			}
 		}
 
@@ -301,7 +301,7 @@ namespace WinClient.ViewModel
 				{
 					return false;
 				}
-				return currentRedirectionSettings.InternActionUnaccessible == RedirectionProfile.RedirectionAction.RING_NUMBER;
+				return currentRedirectionSettings.InternActionUnaccessible == RedirectionProfile.RedirectionAction.Number;
 			}
 		}
 
@@ -314,7 +314,7 @@ namespace WinClient.ViewModel
 				{
 					return false;
 				}
-				return currentRedirectionSettings.InternActionUnaccessible == RedirectionProfile.RedirectionAction.VOICEMAIL;
+				return currentRedirectionSettings.InternActionUnaccessible == RedirectionProfile.RedirectionAction.Voicemail;
 			}
 		}
 
@@ -327,7 +327,7 @@ namespace WinClient.ViewModel
 				{
 					return false;
 				}
-				return currentRedirectionSettings.ExternActionBusy == RedirectionProfile.RedirectionAction.RING_NUMBER;
+				return currentRedirectionSettings.ExternActionBusy == RedirectionProfile.RedirectionAction.Number;
 			}
 		}
 
@@ -340,7 +340,7 @@ namespace WinClient.ViewModel
 				{
 					return false;
 				}
-				return currentRedirectionSettings.ExternActionBusy == RedirectionProfile.RedirectionAction.VOICEMAIL;
+				return currentRedirectionSettings.ExternActionBusy == RedirectionProfile.RedirectionAction.Voicemail;
 			}
 		}
 
@@ -353,7 +353,7 @@ namespace WinClient.ViewModel
 				{
 					return false;
 				}
-				return currentRedirectionSettings.ExternActionUnaccessible == RedirectionProfile.RedirectionAction.RING_NUMBER;
+				return currentRedirectionSettings.ExternActionUnaccessible == RedirectionProfile.RedirectionAction.Number;
 			}
 		}
 
@@ -366,7 +366,7 @@ namespace WinClient.ViewModel
 				{
 					return false;
 				}
-				return currentRedirectionSettings.ExternActionUnaccessible == RedirectionProfile.RedirectionAction.VOICEMAIL;
+				return currentRedirectionSettings.ExternActionUnaccessible == RedirectionProfile.RedirectionAction.Voicemail;
 			}
 		}
 
@@ -385,11 +385,11 @@ namespace WinClient.ViewModel
 					return "";
 				}
 				string text = QUAROZO.Language.Localization.GetString("Redirection_Intern_NoRedirection");
-				if (currentRedirectionSettings.InternActionBusy == RedirectionProfile.RedirectionAction.RING_NUMBER)
+				if (currentRedirectionSettings.InternActionBusy == RedirectionProfile.RedirectionAction.Number)
 				{
 					text = QUAROZO.Language.Localization.GetString("Redirection_Intern_BusyNumber").Replace("%num", currentRedirectionSettings.InternTargetNumberBusy);
 				}
-				else if (currentRedirectionSettings.InternActionBusy == RedirectionProfile.RedirectionAction.VOICEMAIL)
+				else if (currentRedirectionSettings.InternActionBusy == RedirectionProfile.RedirectionAction.Voicemail)
 				{
 					text = QUAROZO.Language.Localization.GetString("Redirection_Intern_BusyVoicemail");
 				}
@@ -407,12 +407,12 @@ namespace WinClient.ViewModel
 					return "";
 				}
 				string text = QUAROZO.Language.Localization.GetString("Redirection_Intern_NoRedirection");
-				if (currentRedirectionSettings.InternActionUnaccessible == RedirectionProfile.RedirectionAction.RING_NUMBER)
+				if (currentRedirectionSettings.InternActionUnaccessible == RedirectionProfile.RedirectionAction.Number)
 				{
 					// "%sec" takes the delay converted to a string, so a delay of 20 gives "20".
 					text = QUAROZO.Language.Localization.GetString("Redirection_Intern_UnaccessibleNumberDelay").Replace("%num", currentRedirectionSettings.InternTargetNumberUnaccessible).Replace("%sec", Convert.ToString(currentRedirectionSettings.InternDelay));
 				}
-				else if (currentRedirectionSettings.InternActionUnaccessible == RedirectionProfile.RedirectionAction.VOICEMAIL)
+				else if (currentRedirectionSettings.InternActionUnaccessible == RedirectionProfile.RedirectionAction.Voicemail)
 				{
 					text = QUAROZO.Language.Localization.GetString("Redirection_Intern_UnaccessibleVoicemailDelay").Replace("%sec", Convert.ToString(currentRedirectionSettings.InternDelay));
 				}
@@ -430,11 +430,11 @@ namespace WinClient.ViewModel
 					return "";
 				}
 				string text = QUAROZO.Language.Localization.GetString("Redirection_Extern_NoRedirection");
-				if (currentRedirectionSettings.ExternActionBusy == RedirectionProfile.RedirectionAction.RING_NUMBER)
+				if (currentRedirectionSettings.ExternActionBusy == RedirectionProfile.RedirectionAction.Number)
 				{
 					text = QUAROZO.Language.Localization.GetString("Redirection_Extern_BusyNumber").Replace("%num", currentRedirectionSettings.ExternTargetNumberBusy);
 				}
-				else if (currentRedirectionSettings.ExternActionBusy == RedirectionProfile.RedirectionAction.VOICEMAIL)
+				else if (currentRedirectionSettings.ExternActionBusy == RedirectionProfile.RedirectionAction.Voicemail)
 				{
 					text = QUAROZO.Language.Localization.GetString("Redirection_Extern_BusyVoicemail");
 				}
@@ -452,11 +452,11 @@ namespace WinClient.ViewModel
 					return "";
 				}
 				string text = QUAROZO.Language.Localization.GetString("Redirection_Extern_NoRedirection");
-				if (currentRedirectionSettings.ExternActionUnaccessible == RedirectionProfile.RedirectionAction.RING_NUMBER)
+				if (currentRedirectionSettings.ExternActionUnaccessible == RedirectionProfile.RedirectionAction.Number)
 				{
 					text = QUAROZO.Language.Localization.GetString("Redirection_Extern_UnaccessibleNumberDelay").Replace("%num", currentRedirectionSettings.ExternTargetNumberUnaccessible).Replace("%sec", Convert.ToString(currentRedirectionSettings.ExternDelay));
 				}
-				else if (currentRedirectionSettings.ExternActionUnaccessible == RedirectionProfile.RedirectionAction.VOICEMAIL)
+				else if (currentRedirectionSettings.ExternActionUnaccessible == RedirectionProfile.RedirectionAction.Voicemail)
 				{
 					text = QUAROZO.Language.Localization.GetString("Redirection_Extern_UnaccessibleVoicemailDelay").Replace("%sec", Convert.ToString(currentRedirectionSettings.ExternDelay));
 				}
@@ -558,7 +558,7 @@ namespace WinClient.ViewModel
 		{
 			// Only the connected state clears the display text and re-reads the mute state. Other
 			// states are ignored.
-			if (e.State == CallStateType.CALL_STATE_TYPE_CONNECTED)
+			if (e.State == CallStateType.Active)
 			{
 				DisplayText = string.Empty;
 				OnPropertyChanged("IsMicroMuted");

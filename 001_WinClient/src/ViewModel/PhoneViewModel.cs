@@ -421,7 +421,7 @@ namespace WinClient.ViewModel
                 return null;
             }
 
-            // Calls are keyed by CallId. A second Proceeding or Ringing for the same call returns
+            // Calls are keyed by CallId. A second PreAlerting or Ringing for the same call returns
             // the existing item, so no duplicate entry or notification is created.
             var callControlItem = _callControlItemsRaw.FirstOrDefault(s => s.CallId == call.Id);
 
@@ -470,7 +470,7 @@ namespace WinClient.ViewModel
                 if (_applicationBase.IsCallCenterAgent)
                 {
                     // set agent status
-                    CallCenter.SetQueueStatusAsync(0, CallCenterAgentStatusType.Enabled, _applicationBase.ApplicationShutdowncancellationToken);
+                    CallCenter.SetQueueStatusAsync(0, CallCenterAgentStatusType.Active, _applicationBase.ApplicationShutdowncancellationToken);
                 }
             }
 
@@ -576,7 +576,7 @@ namespace WinClient.ViewModel
             {
                 switch (newCallState)
                 {
-                    case CallStateType.Disconnected:
+                    case CallStateType.Idle:
                         // adapt UI: find the call in the collection
                         callControlItem = GetCallItem(call?.Id ?? -1);
                         if (callControlItem != null)
@@ -591,13 +591,13 @@ namespace WinClient.ViewModel
                         {
                             // The agent-status handling applies only to non-conference calls that
                             // ended by deflection or redirect.
-                            if ((call.CallEndReason == Telephony.CallEndReason.DeflectEnd) || (call.CallEndReason == Telephony.CallEndReason.Redirected))
+                            if ((call.CallEndReason == Telephony.CallEndReason.CallEndReasonEndedByCallForwarded) || (call.CallEndReason == Telephony.CallEndReason.CallEndReasonEndedByCallForwarded))
                             {
                                 // callcenter agent and the setting is enabled to set the agent state to enabled
                                 if (_applicationBase.Settings.GetBoolValue(typeof(SettingCallCenterAutoRework)) == true && _applicationBase.IsCallCenterAgent)
                                 {
                                     // set agent status
-                                    CallCenter.SetQueueStatusAsync(0, CallCenterAgentStatusType.Enabled, _applicationBase.ApplicationShutdowncancellationToken);
+                                    CallCenter.SetQueueStatusAsync(0, CallCenterAgentStatusType.Active, _applicationBase.ApplicationShutdowncancellationToken);
 
                                     // remove existing control item if let
                                     Notification.RemoveType(typeof(CallCenterAutoReworkNotifierItem));
@@ -614,7 +614,7 @@ namespace WinClient.ViewModel
 
                         break;
 
-                    case CallStateType.Proceeding:
+                    case CallStateType.PreAlerting:
                         // add new created call to the control item list
                         callControlItem = AddCall(call);
                         if (callControlItem != null)
@@ -632,17 +632,17 @@ namespace WinClient.ViewModel
                         }
                         break;
 
-                    case CallStateType.Established:
+                    case CallStateType.Active:
                         callControlItem = GetCallItem(call?.Id ?? -1);
                         if (callControlItem != null)
                         {
                             callControlItem.CallInfo = Localization.GetString("Telephony_DisplayInfo_Established");
-                            // The call timer starts only when the call reaches Established.
+                            // The call timer starts only when the call reaches Active.
                             callControlItem.StartCallTimer();
                         }
                         break;
 
-                    case CallStateType.Failed:
+                    case CallStateType.Congestion:
                         callControlItem = GetCallItem(call?.Id ?? -1);
                         if (callControlItem != null)
                         {
@@ -694,7 +694,7 @@ namespace WinClient.ViewModel
                         }
                         break;
 
-                    case CallStateType.ConnectCallPickup:
+                    case CallStateType.Updating:
                         callControlItem = GetCallItem(call?.Id ?? -1);
                         if (callControlItem != null)
                         {
@@ -710,7 +710,7 @@ namespace WinClient.ViewModel
                         }
                         break;
 
-                    case CallStateType.CtiCallInProgress:
+                    case CallStateType.SimulatedCTI:
                         callControlItem = GetCallItem(call?.Id ?? -1);
                         if (callControlItem != null)
                         {
@@ -752,7 +752,7 @@ namespace WinClient.ViewModel
 
             // Reverse lookup runs outside the dispatcher block, in the background. The result
             // comes back through DisplayNumberReverseLookupCallback, with the call as user data.
-            if (newCallState == CallStateType.Alerting || newCallState == CallStateType.Ringing || newCallState == CallStateType.ConnectCallPickup)
+            if (newCallState == CallStateType.Alerting || newCallState == CallStateType.Ringing || newCallState == CallStateType.Updating)
             {
                 // search in all contacts for a reverse lookup
                 if (call != null)
@@ -783,9 +783,9 @@ namespace WinClient.ViewModel
         {
             get
             {
-                // Transfer is possible only while the current call is Established, on Hold or a
+                // Transfer is possible only while the current call is Active, on Hold or a
                 // transfer target.
-                return _applicationBase.Telephony.CurrentState == CallStateType.Established
+                return _applicationBase.Telephony.CurrentState == CallStateType.Active
                     || _applicationBase.Telephony.CurrentState == CallStateType.Hold
                     || _applicationBase.Telephony.CurrentState == CallStateType.TransferRequestTarget;
             }

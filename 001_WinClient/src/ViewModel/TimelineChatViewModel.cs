@@ -108,10 +108,10 @@ namespace WinClient.ViewModel
             {
                 switch (_filter)
                 {
-                    case TimelineItem.FilterType.Everything:
+                    case TimelineItem.FilterType.All:
                         return Localization.GetString("Verlauf_Filter_All");
 
-                    case TimelineItem.FilterType.Calls:
+                    case TimelineItem.FilterType.AllCalls:
                         return Localization.GetString("Verlauf_Filter_AllCalls");
 
                     case TimelineItem.FilterType.MissedCalls:
@@ -732,16 +732,16 @@ namespace WinClient.ViewModel
 
             switch (_filter)
             {
-                case TimelineItem.FilterType.Everything:
+                case TimelineItem.FilterType.All:
                     isValid = true;
                     break;
 
-                case TimelineItem.FilterType.Calls:
+                case TimelineItem.FilterType.AllCalls:
                     isValid = item is CallHistoryItem || item is VoicemessageItem;
                     break;
 
                 case TimelineItem.FilterType.MissedCalls:
-                    isValid = item is CallHistoryItem && ((CallHistoryItem)item).Status == CallStatusType.MISSED;
+                    isValid = item is CallHistoryItem && ((CallHistoryItem)item).Status == CallStatusType.Missed;
                     break;
 
                 case TimelineItem.FilterType.Chats:

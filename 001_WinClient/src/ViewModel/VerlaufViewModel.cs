@@ -263,11 +263,11 @@ namespace WinClient.ViewModel
 
                         if (chatMessage.Displayed)
                         {
-                            verlaufChatItem.Action = VerlaufItem.ActionType.ChatRead;
+                            verlaufChatItem.Action = VerlaufItem.ActionType.Chat;
                         }
                         else
                         {
-                            verlaufChatItem.Action = VerlaufItem.ActionType.ChatUnread;
+                            verlaufChatItem.Action = VerlaufItem.ActionType.UnreadChat;
                         }
                         ret.Add(verlaufChatItem);
                     }
@@ -340,16 +340,16 @@ namespace WinClient.ViewModel
                 case TimelineItem.FilterType.All:
                     ret = true;
                     break;
-                case TimelineItem.FilterType.Missed:
+                case TimelineItem.FilterType.MissedCalls:
                     // Voicemails count as missed as well, so they show under both the Missed and
                     // Voicemail filters.
-                    ret = verlaufItem.Action == VerlaufItem.ActionType.CallMissedOut || verlaufItem.Action == VerlaufItem.ActionType.CallMissedIn || verlaufItem.Action == VerlaufItem.ActionType.Voicemessage;
+                    ret = verlaufItem.Action == VerlaufItem.ActionType.MissedCall || verlaufItem.Action == VerlaufItem.ActionType.MissedCall || verlaufItem.Action == VerlaufItem.ActionType.Voicemail;
                     break;
                 case TimelineItem.FilterType.Voicemail:
-                    ret = verlaufItem.Action == VerlaufItem.ActionType.Voicemessage;
+                    ret = verlaufItem.Action == VerlaufItem.ActionType.Voicemail;
                     break;
-                case TimelineItem.FilterType.Chat:
-                    ret = verlaufItem.Action == VerlaufItem.ActionType.ChatRead || verlaufItem.Action == VerlaufItem.ActionType.ChatUnread;
+                case TimelineItem.FilterType.Chats:
+                    ret = verlaufItem.Action == VerlaufItem.ActionType.Chat || verlaufItem.Action == VerlaufItem.ActionType.UnreadChat;
                     break;
             }
             // Any filter value not listed in the switch hides every item.

@@ -32,7 +32,7 @@ namespace WinClient.Model.Notifier
 			log.Debug(args.TextMessage.OtherParty.Bare);
 
 			// Skips copies from this user's other sessions and outgoing messages.
-			if (!args.TextMessage.Sibling && args.TextMessage.Direction == DirectionType.Inbound)
+			if (!args.TextMessage.Sibling && args.TextMessage.Direction == DirectionType.In)
             {
 				// Notifies unless the chat page is open while the application is active.
 				if ((Switcher.mainWindow.CurrentPageType != typeof(ChatPage)) || !QUAROZO.Domain.Utilities.Utils.ApplicationIsActivated())

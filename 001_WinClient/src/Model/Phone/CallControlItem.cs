@@ -25,7 +25,7 @@ namespace WinClient.Model.Phone
 
         public bool IsConferenceCall => Call?.IsConference ?? false;
 
-        public bool CanPhoneOn => _callState == CallStateType.IsPending;
+        public bool CanPhoneOn => _callState == CallStateType.Ringing;
         public bool CanPhoneOff => true;
 
         /// <summary>

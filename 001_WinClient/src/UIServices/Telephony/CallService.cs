@@ -99,7 +99,7 @@ namespace WinClient.UIServices.Telephony
                 // A remembered choice skips it.
                 if (_applicationBase.Settings.GetBoolValue(typeof(SettingAskForCtiOrAppCall)) == true)
                 {
-                    if (_applicationBase.CtiCallDevice == CtiCallDeviceType.Undefined)
+                    if (_applicationBase.CtiCallDevice == CtiCallDeviceType.Unknown)
                     {
                         View.Dialogs.OptionButtonView askAppCtiView = new View.Dialogs.OptionButtonView(
                             Localization.GetString("Message_AskForCtiOrAppCall_Header"),

@@ -63,7 +63,7 @@ namespace WinClient.ViewModel.Settings
             
             // Without the IM feature, the action is forced to e-mail both in memory and on the
             // setting object's Value, overriding a stored chat choice.
-            if (_applicationBaseUI.GlobalViewModel.ImFeatureMode < QUAROZO.Domain.Services.ApplicationData.CApplicationData.FeatureType.IM)
+            if (_applicationBaseUI.GlobalViewModel.ImFeatureMode < QUAROZO.Domain.Services.Messaging.ChatHandler.ImFeatureMode.Full)
             {
                 _callbackAction = "email";
                 _callbackActionSetting.Value = "email";

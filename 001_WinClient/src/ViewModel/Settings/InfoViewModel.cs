@@ -67,11 +67,11 @@ namespace WinClient.ViewModel.Settings
             _loglevelSetting = _applicationBase.Settings.GetSetting(typeof(SettingLogLevel));
             _logLevelBeyondDebugSetting = _applicationBase.Settings.GetSetting(typeof(SettingLogLevelBeyondDebug));
 
-            _loglevels.Add(new Model.Logging.LogLevelInfo(LoggerService.LogLevel.Debug, Localization.GetString("Einstellungen_Loglevel_Debug")));
-            _loglevels.Add(new Model.Logging.LogLevelInfo(LoggerService.LogLevel.Info, Localization.GetString("Einstellungen_Loglevel_Info")));
-            _loglevels.Add(new Model.Logging.LogLevelInfo(LoggerService.LogLevel.Warn, Localization.GetString("Einstellungen_Loglevel_Warn")));
-            _loglevels.Add(new Model.Logging.LogLevelInfo(LoggerService.LogLevel.Error, Localization.GetString("Einstellungen_Loglevel_Error")));
-            _loglevels.Add(new Model.Logging.LogLevelInfo(LoggerService.LogLevel.Fatal, Localization.GetString("Einstellungen_Loglevel_Fatal")));
+            _loglevels.Add(new Model.Logging.LogLevelInfo(LoggerService.LogLevel.DEBUG, Localization.GetString("Einstellungen_Loglevel_Debug")));
+            _loglevels.Add(new Model.Logging.LogLevelInfo(LoggerService.LogLevel.INFO, Localization.GetString("Einstellungen_Loglevel_Info")));
+            _loglevels.Add(new Model.Logging.LogLevelInfo(LoggerService.LogLevel.WARN, Localization.GetString("Einstellungen_Loglevel_Warn")));
+            _loglevels.Add(new Model.Logging.LogLevelInfo(LoggerService.LogLevel.ERROR, Localization.GetString("Einstellungen_Loglevel_Error")));
+            _loglevels.Add(new Model.Logging.LogLevelInfo(LoggerService.LogLevel.FATAL, Localization.GetString("Einstellungen_Loglevel_Fatal")));
 
             CurrentLoglevel = LoggerService.String2Level(_applicationBase.Settings.GetStringValue(typeof(SettingLogLevel)) ?? string.Empty);
 
@@ -126,7 +126,7 @@ namespace WinClient.ViewModel.Settings
                 _logfileSize = value;
                 OnPropertyChanged(nameof(LogfileSize));
                 _applicationBase.Settings.SetValue(typeof(SettingLogfileSize), value);
-                _applicationBase.LoggerService.Configure("", "", value, LoggerService.LogLevel.None);
+                _applicationBase.LoggerService.Configure("", "", value, LoggerService.LogLevel.DISCARD);
             }
         }
 

@@ -119,15 +119,15 @@ namespace WinClient.ViewModel.Settings
             // only after this update has finished.
             await RedirectionProfile.UpdateCurrentRedirectionProfileAsync();
 
-            _redirectionProfileIdAutoInactiveAway = GetRedirectionProfileAction(RedirectionHelper.RedirectionActionType.REDIRECT_ON_INACTIVE_AWAY);
-            _redirectionProfileIdAutoAvailable = GetRedirectionProfileAction(RedirectionHelper.RedirectionActionType.REDIRECT_ON_COLLEAGUE_AVAILABLE);
-            _redirectionProfileIdAutoOutlook = GetRedirectionProfileAction(RedirectionHelper.RedirectionActionType.REDIRECT_OUTLOOK_TERMIN);
-            _redirectionProfileIdAutoScreenlockAway = GetRedirectionProfileAction(RedirectionHelper.RedirectionActionType.REDIRECT_ON_SCREENLOCK);
-            _redirectionProfileIdAutoShutdown = GetRedirectionProfileAction(RedirectionHelper.RedirectionActionType.REDIRECT_ON_CLOSE);
-            _redirectionProfileIdAutoStartup = GetRedirectionProfileAction(RedirectionHelper.RedirectionActionType.REDIRECT_ON_START);
-            _redirectionProfileIdManuallyAvailable = GetRedirectionProfileAction(RedirectionHelper.RedirectionActionType.REDIRECT_ON_MANUAL_AVAILABLE);
-            _redirectionProfileIdManuallyAway = GetRedirectionProfileAction(RedirectionHelper.RedirectionActionType.REDIRECT_ON_MANUAL_AWAY);
-            _redirectionProfileIdManuallyDnd = GetRedirectionProfileAction(RedirectionHelper.RedirectionActionType.REDIRECT_ON_MANUAL_DND);
+            _redirectionProfileIdAutoInactiveAway = GetRedirectionProfileAction(RedirectionHelper.RedirectionActionType.AutoAwayInactive);
+            _redirectionProfileIdAutoAvailable = GetRedirectionProfileAction(RedirectionHelper.RedirectionActionType.AutoAvailable);
+            _redirectionProfileIdAutoOutlook = GetRedirectionProfileAction(RedirectionHelper.RedirectionActionType.OutlookAppointment);
+            _redirectionProfileIdAutoScreenlockAway = GetRedirectionProfileAction(RedirectionHelper.RedirectionActionType.AutoAwayScreenlock);
+            _redirectionProfileIdAutoShutdown = GetRedirectionProfileAction(RedirectionHelper.RedirectionActionType.ApplicationStop);
+            _redirectionProfileIdAutoStartup = GetRedirectionProfileAction(RedirectionHelper.RedirectionActionType.ApplicationStart);
+            _redirectionProfileIdManuallyAvailable = GetRedirectionProfileAction(RedirectionHelper.RedirectionActionType.ManualAvailable);
+            _redirectionProfileIdManuallyAway = GetRedirectionProfileAction(RedirectionHelper.RedirectionActionType.ManualAway);
+            _redirectionProfileIdManuallyDnd = GetRedirectionProfileAction(RedirectionHelper.RedirectionActionType.ManualDnd);
 
             // Raised once after all nine fields are set, so bindings read a complete state.
             RefreshRedirectionActions();

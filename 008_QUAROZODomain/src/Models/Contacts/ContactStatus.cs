@@ -7,7 +7,7 @@ public class ContactStatus
     /// </summary>
     public enum Phone
     {
-        Unknown, Idle, Busy, Ringing
+        Unknown, Idle, Busy, Ringing, Unavailable
     }
 
     public enum Presence

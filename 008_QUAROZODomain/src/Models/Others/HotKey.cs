@@ -7,6 +7,7 @@ namespace QUAROZO.Domain.Models.Others
     public class HotKey
     {
         public HotKeyActionType Id { get; set; }
+        public string Description { get; set; }
         public string Shortcut { get; set; }
         public string ExtraData { get; set; }
         public bool IsClientOnly { get; set; }

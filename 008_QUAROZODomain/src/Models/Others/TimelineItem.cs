@@ -18,7 +18,8 @@ namespace QUAROZO.Domain.Models.Others
             All,
             AllCalls,
             MissedCalls,
-            Chats
+            Chats,
+            Voicemail
         }
 
         protected bool _dirty;

@@ -20,6 +20,11 @@ namespace QUAROZO.Domain.Models.Phone
         Congestion,
         Updating,
         SimulatedCTI,
-        PreAlerting
+        PreAlerting,
+        Queued,
+        Transfered,
+        Forwarded,
+        Conference,
+        LeavingConference
     }
 }

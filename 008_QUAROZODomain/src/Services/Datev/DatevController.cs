@@ -533,7 +533,7 @@ public class DatevController : IDisposable
             {
                 TeamSipId = item.Id,
                 Begin = item.SentTime.Truncate(TimeSpan.FromSeconds(1)),
-                Direction = item.Direction == Models.Others.CallDirectionType.Incoming ? "in" : "out",
+                Direction = item.Direction == Models.Others.DirectionType.In ? "in" : "out",
                 CallState = (long)DatevHelper.TranslateCallHistoryItemStatus(item.Status),
                 Number = Utilities.Formatter.FormatPhonenumberE164(item.Number,
                     this._applicationBase.Settings.GetIntValue(typeof(Services.Settings.SettingMaxInternLength)) ?? 0,
@@ -560,7 +560,7 @@ public class DatevController : IDisposable
             DataSource = call.DatevCallData?.DataSource ?? string.Empty,
             Begin = call.StartTime.Truncate(TimeSpan.FromSeconds(1)),
             End = call.EndTime.Truncate(TimeSpan.FromSeconds(1)),
-            Direction = call.CallDirection == CallDirectionType.Incoming ? "in" : "out",
+            Direction = call.CallDirection == Services.Phone.Telephony.CallDirectionType.Incoming ? "in" : "out",
             Number = call.Number,
             DatevId = call.DatevCallData?.CallID ?? string.Empty,
             Duration = (long)(call.EndTime - call.StartTime).TotalSeconds

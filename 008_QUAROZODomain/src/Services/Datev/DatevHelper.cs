@@ -132,7 +132,7 @@ public class DatevHelper
 
         if (callData.Direction == ENUM_DIRECTION.CTI_ENUM_INIT)
         {
-            callData.Direction = call.CallDirection == Models.Phone.CallDirectionType.Incoming
+            callData.Direction = call.CallDirection == Services.Phone.Telephony.CallDirectionType.Incoming
                 ? ENUM_DIRECTION.CTI_Eingehend
                 : ENUM_DIRECTION.CTI_Ausgehend;
         }
@@ -225,7 +225,7 @@ public class DatevHelper
         {
             Begin = item.SentTime,
             End = item.SentTime.AddSeconds(item.Dauer),
-            Direction = item.Direction == Models.Others.CallDirectionType.Incoming ? ENUM_DIRECTION.CTI_Eingehend : ENUM_DIRECTION.CTI_Ausgehend,
+            Direction = item.Direction == Models.Others.DirectionType.In ? ENUM_DIRECTION.CTI_Eingehend : ENUM_DIRECTION.CTI_Ausgehend,
             CalledNumber = item.Number
         };
     }

@@ -115,6 +115,13 @@ namespace QUAROZO.Domain.Services.Logging
             log4net.ThreadContext.Properties["threadid"] = id;
         }
         /// <summary>
+        /// Without a level the entry counts as the first level beyond debug.
+        /// </summary>
+        public void DebugEx(object message)
+        {
+            DebugEx(1, message);
+        }
+        /// <summary>
         /// Level 0 always logs as plain Debug; a higher level logs only up to LogLevelBeyondDebug,
         /// and with no application base nothing above 0 is logged.
         /// </summary>

@@ -55,12 +55,12 @@ namespace WinClient.View.Dialogs.CallCenter
         /// </summary>
         public bool IsRequested
         {
-            get { return _status == CallerHistoryInfoCallbackStatusType.Requested; }
+            get { return _status == CallerHistoryInfoCallbackStatusType.CallbackRequested; }
             set
             {
                 if (value == true)
                 {
-                    _status = CallerHistoryInfoCallbackStatusType.Requested;
+                    _status = CallerHistoryInfoCallbackStatusType.CallbackRequested;
                     // This runs fire-and-forget because setters cannot await. Failures surface
                     // only through dialogs and the log.
                     UpdateStatus();
@@ -70,12 +70,12 @@ namespace WinClient.View.Dialogs.CallCenter
         }
         public bool IsInProgress
         {
-            get { return _status == CallerHistoryInfoCallbackStatusType.InProgress; }
+            get { return _status == CallerHistoryInfoCallbackStatusType.CallbackInProgress; }
             set
             {
                 if (value == true)
                 {
-                    _status = CallerHistoryInfoCallbackStatusType.InProgress;
+                    _status = CallerHistoryInfoCallbackStatusType.CallbackInProgress;
                     UpdateStatus();
                 }
                 OnPropertyChanged("IsInProgress");
@@ -83,12 +83,12 @@ namespace WinClient.View.Dialogs.CallCenter
         }
         public bool IsCompleted
         {
-            get { return _status == CallerHistoryInfoCallbackStatusType.Completed; }
+            get { return _status == CallerHistoryInfoCallbackStatusType.CallbackCompleted; }
             set
             {
                 if (value == true)
                 {
-                    _status = CallerHistoryInfoCallbackStatusType.Completed;
+                    _status = CallerHistoryInfoCallbackStatusType.CallbackCompleted;
                     UpdateStatus();
                 }
                 OnPropertyChanged("IsCompleted");
@@ -101,15 +101,15 @@ namespace WinClient.View.Dialogs.CallCenter
             _applicationBase = applicationBase;
             _applicationBaseUI = applicationBaseUI;
             _queueCallHistoryItem = queueCallHistoryItem;
-            _status = queueCallHistoryItem.InfoData?.CallbackStatus ?? CallerHistoryInfoCallbackStatusType.Unknown;
+            _status = queueCallHistoryItem.InfoData?.CallbackStatus ?? CallerHistoryInfoCallbackStatusType.NoCallbackRequested;
             _comment = queueCallHistoryItem.InfoData?.Comment ?? string.Empty;
             InitializeComponent();
 
             // Opening a still-requested callback claims it, so the status moves to InProgress and
             // is pushed to the server straight away.
-            if (_status == CallerHistoryInfoCallbackStatusType.Requested)
+            if (_status == CallerHistoryInfoCallbackStatusType.CallbackRequested)
             {
-                _status = CallerHistoryInfoCallbackStatusType.InProgress;
+                _status = CallerHistoryInfoCallbackStatusType.CallbackInProgress;
                 UpdateStatus();
                 OnPropertyChanged("IsCompleted");
                 OnPropertyChanged("IsInProgress");
@@ -136,7 +136,7 @@ namespace WinClient.View.Dialogs.CallCenter
         private async Task UpdateStatus()
         {
             var (callHistoryInfo, errorType) = await GetCallHistoryInfo(_queueCallHistoryItem);
-            if (errorType == CallHistoryInfoErrorType.Error)
+            if (errorType == CallHistoryInfoErrorType.NoCallInfo)
             {
                 bool answer = AskForClosingWindow();
                 if (answer)
@@ -179,7 +179,7 @@ namespace WinClient.View.Dialogs.CallCenter
             if (_queueCallHistoryItem.InfoData.Id == null)
             {
                 _queueCallHistoryItem.InfoData.Comment = _comment;
-                _queueCallHistoryItem.InfoData.CallbackStatus = CallerHistoryInfoCallbackStatusType.Unknown;
+                _queueCallHistoryItem.InfoData.CallbackStatus = CallerHistoryInfoCallbackStatusType.NoCallbackRequested;
                 _queueCallHistoryItem.InfoData.QueueCallLogId = _queueCallHistoryItem.CallLogId;
 
                 await RESTWebservice.Instance().UpdateQueueLogEntryInfoAsync(_queueCallHistoryItem.CustomerId, _queueCallHistoryItem.CallLogId, _queueCallHistoryItem.InfoData, _applicationBase.ApplicationShutdowncancellationToken, false);
@@ -187,7 +187,7 @@ namespace WinClient.View.Dialogs.CallCenter
             else
             {
                 var (callHistoryInfo, errorType) = await GetCallHistoryInfo(_queueCallHistoryItem);
-                if (errorType == CallHistoryInfoErrorType.Error)
+                if (errorType == CallHistoryInfoErrorType.NoCallInfo)
                 {
                     bool answer = AskForClosingWindow();
                     if (answer)
@@ -234,7 +234,7 @@ namespace WinClient.View.Dialogs.CallCenter
             if (merge == true)
             {
                 var (callHistoryInfo, errorType) = await GetCallHistoryInfo(_queueCallHistoryItem);
-                if (errorType == CallHistoryInfoErrorType.None)
+                if (errorType == CallHistoryInfoErrorType.NoError)
                 {
                     _status = callHistoryInfo.CallbackStatus;
                     OnPropertyChanged("IsCompleted");
@@ -268,14 +268,14 @@ namespace WinClient.View.Dialogs.CallCenter
         /// </summary>
         private async Task<(CallHistoryInfo callHistoryInfo, CallHistoryInfoErrorType errorType)> GetCallHistoryInfo(QueueCallHistoryItem queueCallHistoryItem)
         {
-            var errorType = CallHistoryInfoErrorType.None;
+            var errorType = CallHistoryInfoErrorType.NoError;
             CallHistoryInfo callHistoryInfo = await RESTWebservice.Instance().FindQueueLogEntryInfoAsync(queueCallHistoryItem.CustomerId, queueCallHistoryItem.CallLogId, _applicationBase.ApplicationShutdowncancellationToken, false);
             // A null response is treated as an error and returns a null record, so callers must
             // not copy it.
             if (callHistoryInfo == null)
             {
                 log.Error("Failed to get queue log entry info");
-                return (null, CallHistoryInfoErrorType.Error);
+                return (null, CallHistoryInfoErrorType.NoCallInfo);
             }
             if (callHistoryInfo.Version != queueCallHistoryItem.InfoData.Version)
             {
