@@ -5,6 +5,7 @@ using QUAROZO.Domain.Models.Datev;
 using QUAROZO.Domain.Models.Phone;
 using QUAROZO.Domain.Utilities;
 using System.Diagnostics;
+using System.IO;
 
 
 /// <summary>
