@@ -65,6 +65,7 @@ namespace QUAROZO.Domain.Models.Others
         public bool IsTheVeryFirstRun { get; set; }
         public bool AppClosing { get; set; }
         public bool IgnoreKeyPress { get; set; }
+        public bool SettingsLoaded { get; set; }
 
         #endregion
 
@@ -219,7 +220,8 @@ namespace QUAROZO.Domain.Models.Others
         }
 
         /// <summary>
-        /// Releases the services of the session; on shutdown the IPC listeners stop as well.
+        /// Releases the services of the session; the Outlook listener started by OutlookHandler.Init
+        /// stops with them (the DATEV one stops when DatevController is disposed).
         /// </summary>
         public void Exit(bool shutdown)
         {
@@ -232,12 +234,7 @@ namespace QUAROZO.Domain.Models.Others
             OutlookHandler?.Dispose();
             OutlookCalendarPresence?.Dispose();
             BusyLightController?.Dispose();
-
-            if (shutdown)
-            {
-                OutlookSink.Stop();
-                DatevSink.Stop();
-            }
+            OutlookSink.Stop();
         }
     }
 }
