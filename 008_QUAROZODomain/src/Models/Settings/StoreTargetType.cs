@@ -1,6 +1,5 @@
 using Microsoft.Win32;
 using PhoneNumbers;
-using SfTechGrp.Utils.Utils;
 using QUAROZO.Domain.Models.Others;
 
 namespace QUAROZO.Domain.Models.Settings
