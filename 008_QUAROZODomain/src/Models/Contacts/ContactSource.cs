@@ -86,6 +86,33 @@ namespace QUAROZO.Domain.Models.Contacts
         }
 
         /// <summary>
+        /// Copy of another source, e.g. for a view; Active is taken over without starting the
+        /// connector again, which already runs for this UniqueId.
+        /// </summary>
+        public ContactSource(ContactSource contactSource)
+        {
+            Id = contactSource.Id;
+            UniqueId = contactSource.UniqueId;
+            Name = contactSource.Name;
+            DisplayName = contactSource._displayName;
+            Description = contactSource.Description;
+            PluginId = contactSource.PluginId;
+            _active = contactSource.Active;
+            Type = contactSource.Type;
+            SortIndex = contactSource.SortIndex;
+            ReplicationSchedule = contactSource.ReplicationSchedule;
+            ReplicationCyclicValue = contactSource.ReplicationCyclicValue;
+            ReplicationCyclicUnit = contactSource.ReplicationCyclicUnit;
+            LastRun = contactSource.LastRun;
+            ReplicationRunning = contactSource.ReplicationRunning;
+            ContactCount = contactSource.ContactCount;
+            LastRunFailed = contactSource.LastRunFailed;
+            LastRunFailedTimestamp = contactSource.LastRunFailedTimestamp;
+
+            ApplicationBaseX.Instance().EVENTS.CloneUpdate += OnCloneUpdate;
+        }
+
+        /// <summary>
         /// Builds a new row for insert; bools become 0/1 and DateTimes become Ticks, e.g.
         /// DateTime.MinValue is stored as 0. DisplayName is not stored.
         /// </summary>
