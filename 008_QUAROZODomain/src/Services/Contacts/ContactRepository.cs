@@ -207,7 +207,6 @@ namespace QUAROZO.Domain.Services.Contacts
                 _contactSources?.RemoveAll(s => s.UniqueId == uniqueId);
             }
             _capabilities.TryRemove(uniqueId, out _);
-            App.EVENTS.RaiseContactRepositoryChanged(EventArgs.Empty);
         }
 
         /// <summary>
@@ -436,13 +435,13 @@ namespace QUAROZO.Domain.Services.Contacts
         /// <summary>
         /// Contacts with the JID; with checkJidUser also those holding the JID's user part as a
         /// number (a colleague's extension). The callback, if given, gets the result too. Null for
-        /// a JID without address or on an error.
+        /// an invalid JID or on an error.
         /// </summary>
         public async Task<List<ContactNextGeneration>> FindForJidAsync(Jid jid, object userData = null, ReverseLookupCallback callback = null, bool checkJidUser = false)
         {
             var contacts = await Task.Run(() =>
             {
-                if (string.IsNullOrWhiteSpace(jid?.Bare))
+                if (jid == null || !jid.IsValid())
                 {
                     return null;
                 }
