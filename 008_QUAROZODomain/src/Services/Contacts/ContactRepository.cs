@@ -263,8 +263,8 @@ namespace QUAROZO.Domain.Services.Contacts
         }
 
         /// <summary>
-        /// Due: an active source that never ran, or whose last run is older than its schedule
-        /// allows; manual sources never are.
+        /// Due: an active source that never ran, or whose last run (a failed one included) is
+        /// older than its schedule allows; manual sources never are.
         /// </summary>
         internal static bool IsDue(ContactSource source, DateTime now)
         {
@@ -272,20 +272,21 @@ namespace QUAROZO.Domain.Services.Contacts
             {
                 return false;
             }
-            if (source.LastRun == DateTime.MinValue)
+            var lastRun = source.LastRunFailed && source.LastRunFailedTimestamp > source.LastRun ? source.LastRunFailedTimestamp : source.LastRun;
+            if (lastRun == DateTime.MinValue)
             {
                 return true;
             }
             return source.ReplicationSchedule switch
             {
-                ReplicationSchedule.Daily => source.LastRun.Date < now.Date,
-                ReplicationSchedule.Weekly => source.LastRun.AddDays(7) <= now,
-                ReplicationSchedule.Monthly => source.LastRun.AddMonths(1) <= now,
+                ReplicationSchedule.Daily => lastRun.Date < now.Date,
+                ReplicationSchedule.Weekly => lastRun.AddDays(7) <= now,
+                ReplicationSchedule.Monthly => lastRun.AddMonths(1) <= now,
                 ReplicationSchedule.Periodic => source.ReplicationCyclicUnit switch
                 {
-                    ReplicationCyclicUnit.Minutes => source.LastRun.AddMinutes(source.ReplicationCyclicValue),
-                    ReplicationCyclicUnit.Hours => source.LastRun.AddHours(source.ReplicationCyclicValue),
-                    _ => source.LastRun.AddDays(source.ReplicationCyclicValue)
+                    ReplicationCyclicUnit.Minutes => lastRun.AddMinutes(source.ReplicationCyclicValue),
+                    ReplicationCyclicUnit.Hours => lastRun.AddHours(source.ReplicationCyclicValue),
+                    _ => lastRun.AddDays(source.ReplicationCyclicValue)
                 } <= now,
                 _ => false
             };
@@ -335,8 +336,6 @@ namespace QUAROZO.Domain.Services.Contacts
                 log.Error("Replication of contact source " + source.UniqueId + " failed", e);
                 source.LastRunFailed = true;
                 source.LastRunFailedTimestamp = DateTime.Now;
-                // A failed run waits for the next schedule like a successful one.
-                source.LastRun = DateTime.Now;
             }
             finally
             {
