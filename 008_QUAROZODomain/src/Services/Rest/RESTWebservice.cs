@@ -10,6 +10,7 @@ using QUAROZO.Domain.Services.AutoUpdate;
 using QUAROZO.Domain.Services.Logging;
 using QUAROZO.Domain.Utilities;
 using QUAROZO.Language;
+using QUAROZO.NewFramework.ExtensionMethods;
 using QUAROZO.Utilities;
 using SfTechGrp.Utils.Utils;
 using System;
