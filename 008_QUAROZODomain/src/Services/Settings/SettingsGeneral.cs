@@ -101,15 +101,15 @@ namespace QUAROZO.Domain.Services.Settings
     [SettingsKey("useLocationInfo"), SettingsDefaultValue(false), SettingsStoreTarget(StoreTargetType.DatabaseServer), SettingsValueType(typeof(bool))]
     public class SettingUseLocationInfo { }
 
-    [SettingsKey("windowHeight"), SettingsDefaultValue(700), SettingsStoreTarget(StoreTargetType.DatabaseLocal), SettingsValueType(typeof(int))]
+    [SettingsKey("windowHeight"), SettingsDefaultValue(null), SettingsStoreTarget(StoreTargetType.DatabaseLocal), SettingsValueType(typeof(int))]
     public class SettingWindowHeight { }
 
-    [SettingsKey("windowLeft"), SettingsDefaultValue(int.MinValue), SettingsStoreTarget(StoreTargetType.DatabaseLocal), SettingsValueType(typeof(int))]
+    [SettingsKey("windowLeft"), SettingsDefaultValue(null), SettingsStoreTarget(StoreTargetType.DatabaseLocal), SettingsValueType(typeof(int))]
     public class SettingWindowLeft { }
 
-    [SettingsKey("windowTop"), SettingsDefaultValue(int.MinValue), SettingsStoreTarget(StoreTargetType.DatabaseLocal), SettingsValueType(typeof(int))]
+    [SettingsKey("windowTop"), SettingsDefaultValue(null), SettingsStoreTarget(StoreTargetType.DatabaseLocal), SettingsValueType(typeof(int))]
     public class SettingWindowTop { }
 
-    [SettingsKey("windowWidth"), SettingsDefaultValue(400), SettingsStoreTarget(StoreTargetType.DatabaseLocal), SettingsValueType(typeof(int))]
+    [SettingsKey("windowWidth"), SettingsDefaultValue(null), SettingsStoreTarget(StoreTargetType.DatabaseLocal), SettingsValueType(typeof(int))]
     public class SettingWindowWidth { }
 }
