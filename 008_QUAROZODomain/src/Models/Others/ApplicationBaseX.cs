@@ -17,7 +17,6 @@ using QUAROZO.Domain.Services.Sip;
 using QUAROZO.Domain.Services.Speeddials;
 using QUAROZO.Domain.Services.Tapi;
 using QUAROZO.Domain.Utilities;
-using SfTechGrp.Headsets;
 using CallCenterService = QUAROZO.Domain.Services.CallCenter.CallCenter;
 using CallHistoryService = QUAROZO.Domain.Services.CallHistory.CallHistory;
 using SettingsService = QUAROZO.Domain.Services.Settings.Settings;
