@@ -13,7 +13,7 @@ namespace Backend.Tests
 {
     public class FenviVexTests : IDisposable
     {
-        private readonly string[] _newKeys = new[] { @"Software\Quarolin", @"Software\Quarolin\TeamSIP 2go", @"Software\Quarolin\TeamSIP 2go\NET" }
+        private readonly string[] _newKeys = new[] { @"Software\Quarolin", @"Software\Quarolin\TeamSIP2go", @"Software\Quarolin\TeamSIP2go\NET" }
             .Where(k => Registry.CurrentUser.OpenSubKey(k) == null).ToArray();
         private readonly Application _outlook = new Application();
         private readonly TfAddIn _addIn = new TfAddIn();
