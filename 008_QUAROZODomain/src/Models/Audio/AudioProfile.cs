@@ -232,6 +232,44 @@ public class AudioProfile : INotifyPropertyChanged
     }
 
     /// <summary>
+    /// A profile as stored in the database; the fields are set directly, so nothing is saved.
+    /// </summary>
+    public AudioProfile(SettingsModel.AudioProfile dbProfile) : this()
+    {
+        Id = dbProfile.Id;
+        _name = dbProfile.Name;
+        _renderDeviceId = dbProfile.RenderDevice;
+        _renderDeviceName = dbProfile.RenderDeviceName;
+        _renderVolume = (int)(dbProfile.RenderVolume ?? 0);
+        _captureDeviceId = dbProfile.CaptureDevice;
+        _captureDeviceName = dbProfile.CaptureDeviceName;
+        _captureVolume = (int)(dbProfile.CaptureVolume ?? 0);
+        _ringtoneDeviceId = dbProfile.RingtoneDevice;
+        _ringtoneDeviceName = dbProfile.RingtoneDeviceName;
+        _ringtoneVolume = (int)(dbProfile.RingtoneVolume ?? 0);
+        _active = dbProfile.Active == 1;
+        _isDefault = dbProfile.IsDefault == 1;
+    }
+
+    /// <summary>
+    /// Clears the active flag of every stored profile but the given one.
+    /// </summary>
+    public static void DeactivateAllAudioProfilesExcept(AudioProfile profile)
+    {
+        using (var sContext = new SettingsModel.SettingsContext())
+        {
+            try
+            {
+                sContext.AudioProfiles.Where(s => s.Id != profile.Id).ExecuteUpdate(s => s.SetProperty(a => a.Active, (long?)0));
+            }
+            catch (Exception ex)
+            {
+                log.Error("Unable deactivating audio profiles", ex);
+            }
+        }
+    }
+
+    /// <summary>
     /// Copies state from another instance that has the same database Id. Values are written to the
     /// fields so that no per-property Save or default event fires, then everything is refreshed and
     /// saved once.

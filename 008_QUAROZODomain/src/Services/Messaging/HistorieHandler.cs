@@ -500,7 +500,7 @@ public class HistorieHandler
                 // Storage is written only when SetDisplayed reports that something changed.
                 if (chat.SetDisplayed(true))
                 {
-                    await _applicationBase.XMPPInterface.StoreChatSecureAsync(chat);
+                    await _applicationBase.XMPPInterface.StoreChatSecureAsync(chat, false);
                 }
             }
         }

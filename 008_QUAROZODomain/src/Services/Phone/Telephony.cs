@@ -178,7 +178,7 @@ namespace QUAROZO.Domain.Services.Phone
             // In CTI mode, the own phone going idle also ends the TAPI call.
             if (_applicationBase.IsCTI && state == ContactStatus.Phone.Idle)
             {
-                _ = _applicationBase.TAPI.HangupCall(null);
+                _applicationBase.TAPI.HangupCall(null);
             }
         }
 
@@ -694,7 +694,7 @@ namespace QUAROZO.Domain.Services.Phone
             // completed elsewhere or ended by a user.
             if (!_applicationBase.IsCTI || (((_applicationBase.Settings.GetIntValue(typeof(SettingCtiSignal)) ?? 0) & s_CtiSignalGui) != s_CtiSignalGui || (callEndReason != CallEndReason.CallEndReasonEndedByCallCompletedElsewhere && callEndReason != CallEndReason.CallEndReasonEndedByLocalOrRemoteUser)))
             {
-                _ = _applicationBase.TAPI.HangupCall(call);
+                _applicationBase.TAPI.HangupCall(call);
             }
             if (!_applicationBase.IsCTI)
             {

@@ -171,7 +171,7 @@ public class SpeeddialHandler : IDisposable
                 }
             }
 
-            await (RESTWebservice.Instance().SetProvisionedQuickdiallingsAsync(newList, _applicationBase.ApplicationShutdowncancellationToken, synchronousCall: false) ?? Task.CompletedTask);
+            await (RESTWebservice.Instance().SetProvisionedQuickdiallingsAsync(newList, _applicationBase.ApplicationShutdowncancellationToken) ?? Task.CompletedTask);
             if (!string.IsNullOrWhiteSpace(speeddial.Number))
             {
                 _applicationBase.SIPInterface.SubscribeNumber(speeddial.Number);

@@ -119,7 +119,7 @@ public class XmppLoginService : IXmppLoginService
     {
         if (_applicationBase.XMPPInterface != null)
         {
-            await _applicationBase.XMPPInterface.DisconnectAsync(immediateRetry: true);
+            await _applicationBase.XMPPInterface.DisconnectAsync(prepareForReconnect: true);
             // Short pause between the disconnect and the reconnect.
             await Task.Delay(1000);
             await _applicationBase.XMPPInterface.ReconnectAsync();
