@@ -58,7 +58,6 @@ namespace QUAROZO.Domain.Services.Contacts
         public static class Capabilities
         {
             public const int Edit = (int)PhoneBookConnectorCaps.CanAddEntry;
-            public const int Settings = (int)PhoneBookConnectorCaps.HasSettingsDialog;
             public const int GetList = (int)PhoneBookConnectorCaps.HasGetList;
         }
 
