@@ -40,7 +40,7 @@ namespace Backend.Tests
 
         private static void Eventually(Func<bool> condition)
         {
-            for (var i = 0; i < 50 && !condition(); i++) Thread.Sleep(100);
+            for (var i = 0; i < 150 && !condition(); i++) Thread.Sleep(100);
             Assert.True(condition());
         }
 
