@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using QUAROZO.Domain.Models.Messaging;
 using QUAROZO.Domain.Models.Others;
+using QUAROZO.Domain.Models.Rest;
 using static QUAROZO.Domain.Models.Others.AppEvents;
 using QUAROZO.Domain.Services.Logging;
 using QUAROZO.Domain.Services.Messaging;
