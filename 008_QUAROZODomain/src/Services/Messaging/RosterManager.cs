@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 
 using Microsoft.EntityFrameworkCore.Storage;
 
-using QUAROZO.Domain.Models.Configuration;
 using QUAROZO.Domain.Models.Messaging;
 using QUAROZO.Domain.Models.Others;
 using QUAROZO.Domain.Models.Others.Exceptions;

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 
 using Newtonsoft.Json;
 
-using QUAROZO.Domain.Models.Configuration;
 using QUAROZO.Domain.Models.Database.Settings;
 using QUAROZO.Domain.Models.Messaging;
 using QUAROZO.Domain.Models.Others;
