@@ -1,5 +1,4 @@
 using Hardcodet.Wpf.TaskbarNotification;
-using log4net;
 using Microsoft.Win32;
 using QUAROZO.Domain.Services.Logging;
 using QUAROZO.Domain.Services.Logging.Interfaces;

@@ -1,4 +1,3 @@
-using log4net;
 using Microsoft.Web.WebView2.Core;
 using QUAROZO.Domain.Services.Logging;
 using QUAROZO.Domain.Utilities;

@@ -471,7 +471,7 @@ namespace WinClient
 
         public object CurrentPage => contentHolder.Content;
 
-        public Type CurrentPageType { get; private set; }
+        public System.Type CurrentPageType { get; private set; }
 
         public void Navigate(UserControl nextPage)
         {

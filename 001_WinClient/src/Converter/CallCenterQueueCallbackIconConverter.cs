@@ -2,7 +2,7 @@ using System;
 using System.Globalization;
 using System.Windows.Data;
 using QUAROZO.Domain.Models.CallHistory;
-using WinClient.Model.SkinManager;
+using static WinClient.Model.SkinManager;
 
 namespace WinClient.Converter
 {

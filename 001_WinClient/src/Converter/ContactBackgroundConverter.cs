@@ -1,7 +1,7 @@
 using System;
 using System.Globalization;
 using System.Windows.Data;
-using QUAROZO.Domain.Models.Messaging.Kontakt;
+using static QUAROZO.Domain.Models.Messaging.Kontakt;
 
 namespace WinClient.Converter
 {

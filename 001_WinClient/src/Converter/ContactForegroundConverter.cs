@@ -1,4 +1,4 @@
-using QUAROZO.Domain.Models.Messaging.Kontakt;
+using static QUAROZO.Domain.Models.Messaging.Kontakt;
 using System;
 using System.Globalization;
 using System.Windows.Data;

@@ -1,4 +1,4 @@
-using QUAROZO.Domain.Models.Messaging.Message;
+using static QUAROZO.Domain.Models.Messaging.Message;
 using QUAROZO.Language;
 using System;
 using System.Globalization;

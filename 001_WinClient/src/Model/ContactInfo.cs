@@ -1,4 +1,4 @@
-using QUAROZO.Domain.Models.Contacts.ContactNextGeneration;
+using static QUAROZO.Domain.Models.Contacts.ContactNextGeneration;
 using QUAROZO.Domain.Models.Messaging;
 
 namespace WinClient.Model

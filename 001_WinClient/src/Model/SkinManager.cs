@@ -4,7 +4,6 @@ using System.Reflection;
 using System.Windows;
 using System.Xml.Schema;
 using System.Xml.Serialization;
-using log4net;
 using Microsoft.Win32;
 using QUAROZO.Domain.Models.Others;
 using QUAROZO.Domain.Services.Logging;

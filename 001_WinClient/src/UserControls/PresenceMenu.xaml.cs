@@ -1,10 +1,8 @@
-using QUAROZO.Domain.Models.Dialing;
 using QUAROZO.Domain.Models.Messaging;
 using QUAROZO.Domain.Models.Others;
-using QUAROZO.Domain.Models.Others.AppEvents;
+using static QUAROZO.Domain.Models.Others.AppEvents;
 using QUAROZO.Domain.Services.Logging;
 using QUAROZO.Domain.Services.Messaging;
-using QUAROZO.Domain.Services.Messaging.ServiceManager;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,7 +1,7 @@
 using Microsoft.Win32;
 using QUAROZO.Domain.Models.Messaging;
 using QUAROZO.Domain.Models.Others;
-using QUAROZO.Domain.Models.Others.AppEvents;
+using static QUAROZO.Domain.Models.Others.AppEvents;
 using QUAROZO.Domain.Models.Others.Exceptions;
 using QUAROZO.Domain.Services.Logging;
 using QUAROZO.Domain.Utilities;

@@ -17,14 +17,12 @@ using QUAROZO.Domain.Models.CallHistory;
 using QUAROZO.Domain.Models.Others;
 using QUAROZO.Domain.Models.Phone;
 using QUAROZO.Domain.Models.Contacts;
-using QUAROZO.Domain.Models.StatusMessage;
 using QUAROZO.Domain.Services.Contacts;
 using QUAROZO.Language;
 using QUAROZO.Domain.Utilities;
 using WinClient.ViewModel;
 using WinClient.Tools;
 using WinClient.Model;
-using WinClient.Model.Contacts;
 using WinClient.Model.Events;
 using WinClient.UserControls;
 

@@ -1,8 +1,6 @@
-using log4net;
 using WinClient.Controls;
 using WinClient.Helper.Extensions;
 using WinClient.Model;
-using WinClient.Phonebooks;
 using WinClient.UserControls;
 using WinClient.View.Dialogs;
 using WinClient.ViewModel;
@@ -24,7 +22,6 @@ using QUAROZO.Domain.Services.Rest;
 using QUAROZO.Utilities;
 using QUAROZO.Domain.Services.Contacts;
 using QUAROZO.Domain.Services.Logging;
-using WinClient.Helper.Controls;
 using WinClient.Tools;
 
 namespace WinClient.View

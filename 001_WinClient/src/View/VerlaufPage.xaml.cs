@@ -1,4 +1,3 @@
-using log4net;
 using QUAROZO.Domain.Models.CallHistory;
 using QUAROZO.Domain.Models.Messaging;
 using QUAROZO.Domain.Models.Others;

@@ -4,20 +4,14 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Newtonsoft.Json;
 using WinClient.Model;
-using WinClient.Model.Audio;
 using WinClient.Model.Events;
 using WinClient.Tools;
 using WinClient.UserControls;
-using WinClient.UserControls.GenericEditableListItems;
-using WinClient.UserControls.SettingListItems;
 using QUAROZO.Domain.Models.Audio;
 using QUAROZO.Domain.Models.Others;
 using QUAROZO.Domain.Services.Logging;
 using QUAROZO.Domain.Services.Rest;
-using QUAROZO.Domain.Services.Serialization;
-using QUAROZO.Domain.Services.Server;
 using QUAROZO.Domain.Services.Settings;
-using static log4net.Appender.RollingFileAppender;
 namespace WinClient.View;
 
 public partial class QuickSettings : UserControl

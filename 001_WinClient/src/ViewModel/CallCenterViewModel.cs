@@ -1,5 +1,3 @@
-using Microsoft.WindowsAPICodePack.Shell.PropertySystem;
-using QUAROZO.Domain.Manager;
 using QUAROZO.Domain.Models.CallHistory;
 using QUAROZO.Domain.Models.CallCenter;
 using QUAROZO.Domain.Models.Others;

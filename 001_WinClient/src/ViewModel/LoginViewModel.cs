@@ -9,11 +9,9 @@ using System.IO;
 using System.Reflection;
 using System.Windows.Media;
 using WinClient.Model;
-using QUAROZO.Domain.Utilities.Encoding;
 using QUAROZO.Domain.Services.Logging;
 using QUAROZO.Domain.Models.Rest;
 using System.Windows;
-using QUAROZO.Domain.Utilities.WebService;
 
 namespace WinClient.ViewModel
 {

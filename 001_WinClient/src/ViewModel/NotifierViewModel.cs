@@ -1,4 +1,3 @@
-using QUAROZO.Domain.Contracts.Services.Logging;
 using QUAROZO.Domain.Models.Contacts;
 using QUAROZO.Domain.Services.Contacts;
 using QUAROZO.Domain.Services.Logging;
@@ -13,7 +12,6 @@ using System.Windows.Data;
 using WinClient.Model;
 using WinClient.Model.Notifier;
 using WinClient.Model.Phone;
-using WinClient.view.controls;
 
 namespace WinClient.ViewModel
 {

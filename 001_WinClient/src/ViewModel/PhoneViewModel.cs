@@ -10,7 +10,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using WinClient.Model;
-using WinClient.Model.CallCenter;
 using WinClient.Model.Notifier;
 using WinClient.Model.Phone;
 using QUAROZO.Domain.Models.CallCenter;

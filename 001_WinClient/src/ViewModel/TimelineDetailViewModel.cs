@@ -1,4 +1,3 @@
-using log4net;
 using QUAROZO.Domain.Models.CallHistory;
 using QUAROZO.Domain.Models.Contacts;
 using QUAROZO.Domain.Models.Messaging;
@@ -12,7 +11,6 @@ using System.Reflection;
 using System.Web;
 using System.Windows;
 using WinClient.Model;
-using WinClient.RuntimeSettings;
 using WinClient.Tools;
 using WinClient.UserControls;
 using WinClient.View;

@@ -3,7 +3,7 @@ using System.Threading;
 using QUAROZO.Domain.Models.Contacts;
 using QUAROZO.Domain.Models.Others;
 using QUAROZO.Domain.Models.Phone;
-using QUAROZO.Domain.Services.Phone.Telephony;
+using static QUAROZO.Domain.Services.Phone.Telephony;
 using QUAROZO.Domain.Services.Settings;
 
 namespace WinClient.Model.Phone

@@ -1,4 +1,3 @@
-using log4net;
 using QUAROZO.Domain.Models.Datev;
 using QUAROZO.Domain.Models.Others;
 using QUAROZO.Domain.Services.Logging;

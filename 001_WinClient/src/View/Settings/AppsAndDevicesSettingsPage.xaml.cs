@@ -1,4 +1,3 @@
-using log4net;
 using QUAROZO.Domain.Models.Others;
 using QUAROZO.Domain.Services.Logging;
 using QUAROZO.Domain.Utilities;

@@ -5,7 +5,6 @@ using QUAROZO.Domain.Models.Audio;
 using WinClient.Model.Events;
 using WinClient.ViewModel.Settings;
 using WinClient.ViewModel;
-using WinClient.Tools.Exceptions;
 using WinClient.Tools.SettingTypes;
 using QUAROZO.Domain.Models.Others;
 

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using WinClient.Model.Events;
 using WinClient.Tools;
-using WinClient.Tools.Exceptions;
 using WinClient.Tools.SettingTypes;
 using WinClient.UserControls;
 using WinClient.ViewModel;

@@ -7,15 +7,11 @@ using System.Windows.Media.Animation;
 using QUAROZO.Language;
 using QUAROZO.Domain;
 using QUAROZO.Utilities;
-using QUAROZO.Configurations;
 using QUAROZO.Domain.Models.Plugins;
 using QUAROZO.Domain.Services.Plugins;
-using QUAROZO.Domain.Models.Plugins.Interfaces;
 
 using WinClient.Controls;
 using WinClient.ViewModel.Settings;
-using QUAROZO.Domain.Services.Headsets;
-using QUAROZO.Domain.Models.Headsets;
 using QUAROZO.Domain.Services.Logging;
 using WinClient.ViewModel;
 using WinClient.Model.Events;

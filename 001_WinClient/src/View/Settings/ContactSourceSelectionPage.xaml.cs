@@ -7,7 +7,6 @@ using System.Windows.Media.Animation;
 using QUAROZO.Language;
 using QUAROZO.Domain;
 using QUAROZO.Utilities;
-using QUAROZO.Configurations;
 
 using WinClient.Controls;
 using WinClient.ViewModel.Settings;

@@ -7,7 +7,6 @@ using System.Net.NetworkInformation;
 using System.Windows;
 using System.Windows.Controls;
 using WinClient.Model;
-using WinClient.Tools.Converter;
 using WinClient.UserControls;
 
 namespace WinClient.View.Timeline

@@ -1,4 +1,3 @@
-using log4net;
 using QUAROZO.Domain.Models.Others;
 using QUAROZO.Domain.Models.Settings;
 using QUAROZO.Domain.Services.Logging;

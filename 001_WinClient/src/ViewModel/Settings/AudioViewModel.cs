@@ -1,13 +1,8 @@
-using log4net;
 using QUAROZO.Domain.Models.Audio;
 using QUAROZO.Domain.Models.CallHistory;
-using QUAROZO.Domain.Models.Logging;
 using QUAROZO.Domain.Models.Settings;
 using QUAROZO.Domain.Services.Logging;
-using QUAROZO.Domain.Services.Map;
-using QUAROZO.Domain.Services.Map.Remote;
 using QUAROZO.Domain.Services.Settings;
-using QUAROZO.Domain.Services.SfCloud;
 using System.ComponentModel;
 using WinClient.Model;
 

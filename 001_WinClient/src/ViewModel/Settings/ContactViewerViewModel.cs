@@ -6,7 +6,6 @@ using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows;
-using log4net;
 using QUAROZO.Domain.Models.Contacts;
 using QUAROZO.Domain.Services.Contacts;
 using QUAROZO.Domain.Services.Logging;

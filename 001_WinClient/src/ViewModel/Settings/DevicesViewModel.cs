@@ -1,5 +1,4 @@
 using PluginBase;
-using QUAROZO.Domain.Contracts.Audio;
 using QUAROZO.Domain.Models.Audio;
 using QUAROZO.Domain.Models.Others;
 using QUAROZO.Domain.Models.Settings;

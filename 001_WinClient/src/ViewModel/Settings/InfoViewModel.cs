@@ -1,13 +1,8 @@
 using PluginBase;
-using QUAROZO.Domain.Contracts.Settings;
-using QUAROZO.Domain.Contracts.Telephony;
-using QUAROZO.Domain.Models.Logging;
 using QUAROZO.Domain.Models.Others;
 using QUAROZO.Domain.Models.Settings;
-using QUAROZO.Domain.Models.Telephony;
 using QUAROZO.Domain.Services.Logging;
 using QUAROZO.Domain.Services.Settings;
-using QUAROZO.Domain.Services.Telephony;
 using QUAROZO.Domain.Utilities;
 using QUAROZO.Language;
 using System;

@@ -4,7 +4,6 @@ using QUAROZO.Domain.Models.Settings;
 using QUAROZO.Domain.Models.Others;
 using QUAROZO.Domain.Services.Settings;
 using PluginBase;
-using WinClient.Service;
 using QUAROZO.Domain.Services.Logging;
 using System.Reflection;
 

@@ -15,7 +15,6 @@ using QUAROZO.Domain.Services.Logging;
 using System.Reflection;
 using QUAROZO.Domain.Services.Phone;
 using static PluginBase.PluginWinForms.UI.DesignText;
-using WinClient.Service;
 using System.Windows.Interop;
 using PluginBase;
 

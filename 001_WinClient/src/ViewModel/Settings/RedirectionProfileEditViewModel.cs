@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using QUAROZO.Domain.Models.Others;
 using QUAROZO.Domain.Services.Rest;
 using PluginBase;
-using WinClient.Service;
 using System.Reflection;
 using QUAROZO.Domain.Services.Logging;
 

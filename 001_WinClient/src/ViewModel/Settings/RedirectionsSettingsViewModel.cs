@@ -11,7 +11,6 @@ using System.Reflection;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Threading;
-using WinClient.MVVM.Controls;
 
 namespace WinClient.ViewModel.Settings
 {

@@ -3,7 +3,6 @@ using QUAROZO.Domain.Services.Settings;
 using QUAROZO.Domain.Utilities;
 using System.Collections.Generic;
 using System.ComponentModel;
-using WinClient.MVVM.Controls;
 
 namespace WinClient.ViewModel.Settings
 {

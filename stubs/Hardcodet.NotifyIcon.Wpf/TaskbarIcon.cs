@@ -1,0 +1,58 @@
+// Stand-in for Hardcodet.NotifyIcon.Wpf (the WPF tray icon, not served by NuGet): only the TaskbarIcon
+// element as MainWindow.xaml uses it (IconSource, ToolTipText, Dispose). The icon is shown through the
+// WinForms NotifyIcon.
+using System.IO;
+using System.Windows;
+using System.Windows.Markup;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+
+[assembly: XmlnsDefinition("http://www.hardcodet.net/taskbar", "Hardcodet.Wpf.TaskbarNotification")]
+
+namespace Hardcodet.Wpf.TaskbarNotification
+{
+    public class TaskbarIcon : FrameworkElement, IDisposable
+    {
+        public static readonly DependencyProperty IconSourceProperty = DependencyProperty.Register("IconSource", typeof(ImageSource), typeof(TaskbarIcon),
+            new PropertyMetadata(null, (d, e) => ((TaskbarIcon)d).SetIcon(e.NewValue as BitmapSource)));
+        public static readonly DependencyProperty ToolTipTextProperty = DependencyProperty.Register("ToolTipText", typeof(string), typeof(TaskbarIcon),
+            new PropertyMetadata(null, (d, e) => ((TaskbarIcon)d)._notifyIcon.Text = (string)e.NewValue ?? string.Empty));
+
+        private readonly System.Windows.Forms.NotifyIcon _notifyIcon = new System.Windows.Forms.NotifyIcon();
+
+        public ImageSource IconSource
+        {
+            get => (ImageSource)GetValue(IconSourceProperty);
+            set => SetValue(IconSourceProperty, value);
+        }
+
+        public string ToolTipText
+        {
+            get => (string)GetValue(ToolTipTextProperty);
+            set => SetValue(ToolTipTextProperty, value);
+        }
+
+        private void SetIcon(BitmapSource source)
+        {
+            var old = _notifyIcon.Icon;
+            _notifyIcon.Icon = null;
+            if (source != null)
+            {
+                var encoder = new PngBitmapEncoder();
+                encoder.Frames.Add(BitmapFrame.Create(source));
+                using var stream = new MemoryStream();
+                encoder.Save(stream);
+                using var bitmap = new System.Drawing.Bitmap(stream);
+                _notifyIcon.Icon = System.Drawing.Icon.FromHandle(bitmap.GetHicon());
+            }
+            old?.Dispose();
+            _notifyIcon.Visible = _notifyIcon.Icon != null;
+        }
+
+        public void Dispose()
+        {
+            _notifyIcon.Visible = false;
+            _notifyIcon.Dispose();
+        }
+    }
+}
