@@ -7,6 +7,7 @@ using QUAROZO.Domain.Models.IPC.Messages;
 using QUAROZO.Domain.Models.Messaging;
 using QUAROZO.Domain.Models.Others;
 using QUAROZO.Domain.Models.Phone;
+using QUAROZO.Domain.Models.Rest;
 using QUAROZO.Domain.Services.AutoUpdate;
 using QUAROZO.Domain.Services.Contacts;
 using QUAROZO.Domain.Services.Logging;
@@ -1648,7 +1649,7 @@ namespace WinClient
         {
             // The type is looked up by its full name string, so renaming or moving ChatPage would
             // make this always unequal and reopen the chat page each time.
-            if (Switcher.mainWindow.CurrentPageType != Type.GetType("WinClient.View.ChatPage"))
+            if (Switcher.mainWindow.CurrentPageType != System.Type.GetType("WinClient.View.ChatPage"))
             {
                 // An async lambda wrapped in Action makes Invoke return at the first await, so the
                 // page switch finishes after the window has already been brought to front.

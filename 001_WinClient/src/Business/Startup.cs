@@ -3,6 +3,8 @@ using QUAROZO.Domain.Models.Database.ContactRepository;
 using QUAROZO.Domain.Models.Database.DatevCallhistory;
 using QUAROZO.Domain.Models.Database.Settings;
 using QUAROZO.Domain.Models.Others;
+using QUAROZO.Domain.Models.Rest;
+using RedirectionProfile = QUAROZO.Domain.Models.Others.RedirectionProfile;
 using QUAROZO.Domain.Services.CallCenter;
 using QUAROZO.Domain.Services.Contacts;
 using QUAROZO.Domain.Services.Datev;

@@ -138,7 +138,7 @@ namespace  WinClient.Model
         public WindowState WindowState { get; set; }
         public bool MinimizedToTray { get; set; }        
         public bool ApplicationShutdown { get; set; }
-        public FrameworkElement MainButtonBar { get; set; }
+        public UserControls.MainButtonBar MainButtonBar { get; set; }
 
         /// <summary>
         /// Cancels long-running work and releases anything waiting on the web-service login handle

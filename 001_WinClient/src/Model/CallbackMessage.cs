@@ -12,6 +12,7 @@ using WinClient.ViewModel;
 using QUAROZO.Domain.Services.Logging;
 using System.Reflection;
 using QUAROZO.Domain.Utilities;
+using QUAROZO.Utilities;
 
 namespace WinClient.Model
 {

@@ -463,7 +463,7 @@ namespace WinClient.Model
             // includes presses swallowed while the settings page is open.
             log.Info($"Hotkey pressed: {(HotKeyActionType)id}");
             //Do not handle hotkey if settings page is open, so that hotkeys can be set in settings.
-            if (Switcher.mainWindow.CurrentPageType != Type.GetType("WinClient.View.SettingsPage"))
+            if (Switcher.mainWindow.CurrentPageType != System.Type.GetType("WinClient.View.SettingsPage"))
             {
                 // Each action is fired and forgotten. The async presence and queue calls are not
                 // awaited, so their failures never reach this method.
@@ -488,13 +488,13 @@ namespace WinClient.Model
                         _applicationBase.IsCtiActive = !_applicationBase.IsCtiActive;
                         break;
                     case HotKeyActionType.HOT_KEY_FUNC_PRESENCE_AVAILABLE:
-                        PEPStatusHandler.Instance().SetPEPStateAsync(PresenceStateType.AVAILABLE);
+                        PEPStatusHandler.Instance().SetPEPStateAsync(PresenceDefines.PEP_STATE_AVAILABLE, string.Empty, PresenceStateSourceType.Manually);
                         break;
                     case HotKeyActionType.HOT_KEY_FUNC_PRESENCE_AWAY:
-                        PEPStatusHandler.Instance().SetPEPStateAsync(PresenceStateType.AWAY);
+                        PEPStatusHandler.Instance().SetPEPStateAsync(PresenceDefines.PEP_STATE_AWAY, string.Empty, PresenceStateSourceType.Manually);
                         break;
                     case HotKeyActionType.HOT_KEY_FUNC_PRESENCE_DND:
-                        PEPStatusHandler.Instance().SetPEPStateAsync(PresenceStateType.DND);
+                        PEPStatusHandler.Instance().SetPEPStateAsync(PresenceDefines.PEP_STATE_DND, string.Empty, PresenceStateSourceType.Manually);
                         break;
                     case HotKeyActionType.HOT_KEY_FUNC_QUEUE_LOGIN:
                         CallCenter.SetQueueStatusAsync(0, CallCenterAgentStatusType.Active, _applicationBase.ApplicationShutdowncancellationToken);
@@ -700,7 +700,7 @@ namespace WinClient.Model
                 clipboardString = Utils.SanitisePhonenumber(clipboardString);
 
                 if (!String.IsNullOrWhiteSpace(clipboardString))
-                    _applicationBase.EVENTS.RaiseMakeCall(new AppEvents.MakeCallEventArgs(clipboardString));
+                    _applicationBase.EVENTS.RaiseMakeCall(new AppEvents.MakeCallEventArgs(clipboardString, string.Empty, null));
                 else
                     log.Warn("Highlighted number is empty. Possibly error while reading clipboard data");
             }

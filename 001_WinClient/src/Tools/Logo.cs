@@ -26,7 +26,7 @@ namespace WinClient.Tools
         /// The callback and the LogoLoaded event always get either the cached target path or an
         /// empty string on failure.
         /// </summary>
-        public static async Task LoadLogoAsync(string logoSource, LogoLoadedCallback callback)
+        public static async Task LoadLogoAsync(string logoSource, LogoLoadedCallback callback = null)
         {
             try
             {

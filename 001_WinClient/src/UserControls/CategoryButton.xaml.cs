@@ -1,4 +1,4 @@
-using WinClient.Tools.SettingTypes;
+using static WinClient.Tools.SettingTypes;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;

@@ -89,7 +89,7 @@ namespace WinClient.UserControls
 		/// </summary>
 		private void OnMyPEPStateChanged(object sender, EventArgs e)
 		{
-			ViewModel.OnPropertyChanged(propertyName: nameof(ViewModel.PresenceText));
+			ViewModel.OnPropertyChanged(propertyName: nameof(ViewModel.PresenceMessage));
 		}
 
 		/// <summary>

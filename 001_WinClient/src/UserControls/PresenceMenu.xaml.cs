@@ -240,7 +240,7 @@ namespace WinClient.UserControls {
                 ShowMenuAvailable = true;
             } else {
                 CloseMenu();
-                await PEPStatusHandler.Instance().SetPEPStateAsync(1, "");
+                await PEPStatusHandler.Instance().SetPEPStateAsync(1, "", PresenceStateSourceType.Manually);
             }
             e.Handled = true;
         }
@@ -255,7 +255,7 @@ namespace WinClient.UserControls {
                 CloseMenu();
                 DeactivateAllMenuItems();
                 menuitem.Active = true;
-                await PEPStatusHandler.Instance().SetPEPStateAsync(1, menuitem.Label);
+                await PEPStatusHandler.Instance().SetPEPStateAsync(1, menuitem.Label, PresenceStateSourceType.Manually);
             }
         }
 
@@ -281,7 +281,7 @@ namespace WinClient.UserControls {
                     CloseMenu();
                     string message = ((TextBox)sender).Text;
                     this._availableCustomText = message;
-                    await PEPStatusHandler.Instance().SetPEPStateAsync(1, message);
+                    await PEPStatusHandler.Instance().SetPEPStateAsync(1, message, PresenceStateSourceType.Manually);
                     break;
             }
         }
@@ -291,7 +291,7 @@ namespace WinClient.UserControls {
         /// </summary>
         private async void btnSetAvailableMessage_Click(object sender, RoutedEventArgs e) {
             CloseMenu();
-            await PEPStatusHandler.Instance().SetPEPStateAsync(1, AvailableCustomText);
+            await PEPStatusHandler.Instance().SetPEPStateAsync(1, AvailableCustomText, PresenceStateSourceType.Manually);
         }
 
 
@@ -367,7 +367,7 @@ namespace WinClient.UserControls {
                 ShowMenuAway = true;
             } else {
                 CloseMenu();
-                await PEPStatusHandler.Instance().SetPEPStateAsync(2, "");
+                await PEPStatusHandler.Instance().SetPEPStateAsync(2, "", PresenceStateSourceType.Manually);
             }
             e.Handled = true;
         }
@@ -378,7 +378,7 @@ namespace WinClient.UserControls {
                 CloseMenu();
                 DeactivateAllMenuItems();
                 menuitem.Active = true;
-                await PEPStatusHandler.Instance().SetPEPStateAsync(2, menuitem.Label);
+                await PEPStatusHandler.Instance().SetPEPStateAsync(2, menuitem.Label, PresenceStateSourceType.Manually);
             }
         }
 
@@ -398,14 +398,14 @@ namespace WinClient.UserControls {
                     CloseMenu();
                     string message = ((TextBox)sender).Text;
                     this._awayCustomText = message;
-                    await PEPStatusHandler.Instance().SetPEPStateAsync(2, message);
+                    await PEPStatusHandler.Instance().SetPEPStateAsync(2, message, PresenceStateSourceType.Manually);
                     break;
             }
         }
 
         private async void btnSetAwayMessage_Click(object sender, RoutedEventArgs e) {
             CloseMenu();
-            await PEPStatusHandler.Instance().SetPEPStateAsync(2, AwayCustomText);
+            await PEPStatusHandler.Instance().SetPEPStateAsync(2, AwayCustomText, PresenceStateSourceType.Manually);
         }
 
         #endregion
@@ -480,7 +480,7 @@ namespace WinClient.UserControls {
                 ShowMenuDnd = true;
             } else {
                 CloseMenu();
-                await PEPStatusHandler.Instance().SetPEPStateAsync(3, "");
+                await PEPStatusHandler.Instance().SetPEPStateAsync(3, "", PresenceStateSourceType.Manually);
             }
             e.Handled = true;
         }
@@ -491,7 +491,7 @@ namespace WinClient.UserControls {
                 CloseMenu();
                 DeactivateAllMenuItems();
                 menuitem.Active = true;
-                await PEPStatusHandler.Instance().SetPEPStateAsync(3, menuitem.Label);
+                await PEPStatusHandler.Instance().SetPEPStateAsync(3, menuitem.Label, PresenceStateSourceType.Manually);
             }
         }
 
@@ -511,14 +511,14 @@ namespace WinClient.UserControls {
                     CloseMenu();
                     string message = ((TextBox)sender).Text;
                     this._dndCustomText = message;
-                    await PEPStatusHandler.Instance().SetPEPStateAsync(3, message);
+                    await PEPStatusHandler.Instance().SetPEPStateAsync(3, message, PresenceStateSourceType.Manually);
                     break;
             }
         }
 
         private async void btnSetDndMessage_Click(object sender, RoutedEventArgs e) {
             CloseMenu();
-            await PEPStatusHandler.Instance().SetPEPStateAsync(3, DndCustomText);
+            await PEPStatusHandler.Instance().SetPEPStateAsync(3, DndCustomText, PresenceStateSourceType.Manually);
         }
 
         #endregion

@@ -163,7 +163,7 @@ namespace WinClient.UserControls
 
 		private void OnMyPEPStateChanged(object sender, EventArgs e)
 		{
-			this.ViewModel.OnPropertyChanged(nameof(TimelineChatViewModel.PresenceText));
+			this.ViewModel.OnPropertyChanged(nameof(TimelineChatViewModel.PresenceMessage));
 		}
 
 		private void OnTextMessage(object sender, XmppTextMessageEventArgs args)

@@ -4,7 +4,7 @@ using WinClient.Model;
 using QUAROZO.Domain.Models.Others;
 using QUAROZO.Domain.Utilities;
 using QUAROZO.Domain.Services.Logging;
-using WinClient.Tools.SettingTypes;
+using static WinClient.Tools.SettingTypes;
 using WinClient.Model.Events;
 using WinClient.ViewModel;
 using WinClient.UserControls;

@@ -113,13 +113,13 @@ public partial class QuickSettings : UserControl
         {
           // Line breaks are replaced with spaces so that the info entry stays on one line. The
           // fields are cleared only after a successful send, which keeps the input for a retry.
-          _applicationBaseUI.AppInformationManager.Add("SmsSent", $"{QUAROZO.Language.Localization.GetString("AppInfo_SmsSent")} ({DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss")} - {textBoxSmsNumber.Text}): {text.Replace("\r\n", "   ")}", AppInformationManager.AppInformationType.Info, autoDestruction: AppInformationManager.AppInformationDestructMode.Auto);
+          _applicationBaseUI.AppInformationManager.Add("SmsSent", $"{QUAROZO.Language.Localization.GetString("AppInfo_SmsSent")} ({DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss")} - {textBoxSmsNumber.Text}): {text.Replace("\r\n", "   ")}", AppInformationManager.AppInformationType.Info, destructMode: AppInformationManager.AppInformationDestructMode.Auto);
           textBoxSmsNumber.Text = string.Empty;
           textBoxSmsText.Text = string.Empty;
         }
         else
         {
-          _applicationBaseUI.AppInformationManager.Add("SmsNotSent", QUAROZO.Language.Localization.GetString("AppInfo_SmsNotSent"), AppInformationManager.AppInformationType.Error, autoDestruction: AppInformationManager.AppInformationDestructMode.Auto);
+          _applicationBaseUI.AppInformationManager.Add("SmsNotSent", QUAROZO.Language.Localization.GetString("AppInfo_SmsNotSent"), AppInformationManager.AppInformationType.Error, destructMode: AppInformationManager.AppInformationDestructMode.Auto);
         }
       }
       catch (NotSupportedException nse)

@@ -97,7 +97,7 @@ namespace WinClient.ViewModel
         /// search. A new, different text fetches data from the repository again; otherwise the
         /// cached _searchList is only sorted and paged.
         /// </summary>
-        public async Task LoadAsync(bool reloadList, string searchText)
+        public async Task LoadAsync(bool reloadList = false, string searchText = null)
         {
             if (reloadList)
             {

@@ -188,7 +188,7 @@ namespace WinClient.ViewModel
                     // This call blocks until the speeddials have been loaded, which is why the
                     // whole body runs inside Task.Run and never on the UI thread.
                     SpeeddialHandler.SpeeddialsLoadedWaitHandle.WaitOne();
-                    List<Kurzwahl> speeddials = await _applicationBase.SpeeddialHandler.GetSpeeddialsAsync(canUpdateFromServer: true, forceToUpdateFromServer: reload);
+                    List<Kurzwahl> speeddials = await _applicationBase.SpeeddialHandler.GetSpeeddialsAsync(withPlaceholders: true, reload: reload);
 
                     if (speeddials != null)
                     {

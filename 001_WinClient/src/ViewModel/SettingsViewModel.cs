@@ -1,7 +1,7 @@
 using QUAROZO.Domain.Services.Logging;
 using QUAROZO.Domain.Services;
 using System;
-using WinClient.Tools.SettingTypes;
+using static WinClient.Tools.SettingTypes;
 using WinClient.ViewModel.Settings;
 using WinClient.Model;
 using System.ComponentModel;

@@ -468,9 +468,7 @@ namespace WinClient.ViewModel
 
             OnPropertyChanged("AktuellerKontaktInfo");
             OnPropertyChanged("Contact");
-            // "PresenceText" is not a property of this class, so bindings to it depend on what the
-            // view defines.
-            OnPropertyChanged("PresenceText");
+            OnPropertyChanged("PresenceMessage");
         }
 
         /// <summary>
@@ -616,7 +614,7 @@ namespace WinClient.ViewModel
 
             OnPropertyChanged("AktuellerKontaktInfo");
             OnPropertyChanged("Contact");
-            OnPropertyChanged("PresenceText");
+            OnPropertyChanged("PresenceMessage");
 
             Enabled = true;
             CanCompose = true;

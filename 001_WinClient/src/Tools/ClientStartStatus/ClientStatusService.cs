@@ -1,4 +1,5 @@
 using QUAROZO.Domain.Models.Others;
+using QUAROZO.Domain.Models.Rest;
 using WinClient.Model;
 using WinClient.View;
 using WinClient.View.Dialogs;

@@ -1,4 +1,5 @@
 using QUAROZO.Domain.Models.Datev;
+using Datev.Cti.Buddylib;
 using QUAROZO.Domain.Models.Others;
 using QUAROZO.Domain.Services.Logging;
 using QUAROZO.Domain.Services.Phone;
@@ -89,7 +90,7 @@ namespace WinClient.UIServices.Telephony
         /// Returns -1 when the user cancels the app-or-desk-phone dialog. Any other result comes
         /// from the telephony layer.
         /// </summary>
-        public async Task<int> MakeCallAsync(string number, string callerId, CallData datevCallData = null)
+        public async Task<int> MakeCallAsync(string number, string callerId = "", CallData datevCallData = null)
         {
             if (_applicationBase.Settings.GetBoolValue(typeof(SettingIsCti)) == true)
             {

@@ -5,7 +5,7 @@ using QUAROZO.Domain.Models.Audio;
 using WinClient.Model.Events;
 using WinClient.ViewModel.Settings;
 using WinClient.ViewModel;
-using WinClient.Tools.SettingTypes;
+using static WinClient.Tools.SettingTypes;
 using QUAROZO.Domain.Models.Others;
 
 namespace WinClient.View.Settings

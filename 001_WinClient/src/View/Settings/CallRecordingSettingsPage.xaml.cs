@@ -12,7 +12,7 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Shapes;
 using WinClient.Model.Events;
-using WinClient.Tools.SettingTypes;
+using static WinClient.Tools.SettingTypes;
 using WinClient.ViewModel;
 using WinClient.ViewModel.Settings;
 

@@ -5,7 +5,7 @@ using System.Windows.Input;
 using QUAROZO.Domain.Models.Others;
 using QUAROZO.Domain.Services.Logging;
 using WinClient.Model.Events;
-using WinClient.Tools.SettingTypes;
+using static WinClient.Tools.SettingTypes;
 using WinClient.ViewModel;
 using WinClient.ViewModel.Settings;
 

@@ -6,7 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using WinClient.Model.Events;
 using WinClient.Tools;
-using WinClient.Tools.SettingTypes;
+using static WinClient.Tools.SettingTypes;
 using WinClient.UserControls;
 using WinClient.ViewModel;
 using WinClient.ViewModel.Settings;

@@ -3,7 +3,7 @@ using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 using WinClient.Model.Events;
-using WinClient.Tools.SettingTypes;
+using static WinClient.Tools.SettingTypes;
 using WinClient.ViewModel;
 using WinClient.ViewModel.Settings;
 using QUAROZO.Domain.Models.Others;

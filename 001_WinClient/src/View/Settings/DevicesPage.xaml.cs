@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using WinClient.Model.Events;
-using WinClient.Tools.SettingTypes;
+using static WinClient.Tools.SettingTypes;
 using WinClient.UserControls;
 using WinClient.ViewModel;
 using WinClient.ViewModel.Settings;

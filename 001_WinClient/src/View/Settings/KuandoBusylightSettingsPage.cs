@@ -10,7 +10,7 @@ using System.Windows.Markup;
 using QUAROZO.Domain.Models.Others;
 using QUAROZO.Domain.Services.Logging;
 using WinClient.Model.Events;
-using WinClient.Tools.SettingTypes;
+using static WinClient.Tools.SettingTypes;
 using WinClient.ViewModel;
 using WinClient.ViewModel.Settings;
 

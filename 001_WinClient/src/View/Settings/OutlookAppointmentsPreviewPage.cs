@@ -8,7 +8,7 @@ using System.Windows.Controls;
 using System.Windows.Markup;
 using QUAROZO.Domain.Services.Logging;
 using WinClient.Model.Events;
-using WinClient.Tools.SettingTypes;
+using static WinClient.Tools.SettingTypes;
 using WinClient.ViewModel;
 using WinClient.ViewModel.Settings;
 

@@ -14,7 +14,6 @@ using Newtonsoft.Json;
 using QUAROZO.Domain.Services.Logging;
 using System.Reflection;
 using QUAROZO.Domain.Services.Phone;
-using static PluginBase.PluginWinForms.UI.DesignText;
 using System.Windows.Interop;
 using PluginBase;
 

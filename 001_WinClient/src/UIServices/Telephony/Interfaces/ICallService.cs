@@ -1,4 +1,5 @@
 using QUAROZO.Domain.Models.Datev;
+using Datev.Cti.Buddylib;
 using System;
 using System.Threading.Tasks;
 
@@ -9,6 +10,6 @@ namespace WinClient.UIServices.Telephony.Interfaces
         /// <summary>
         /// Returns the call result as an int; DATEV call data is optional.
         /// </summary>
-        Task<int> MakeCallAsync(string number, string callerId, CallData datevCallData = null);
+        Task<int> MakeCallAsync(string number, string callerId = "", CallData datevCallData = null);
     }
 }
