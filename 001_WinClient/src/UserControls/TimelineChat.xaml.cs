@@ -1,7 +1,7 @@
 using Microsoft.Win32;
 using QUAROZO.Domain.Models.Messaging;
 using QUAROZO.Domain.Models.Others;
-using QUAROZO.Domain.Models.Others.AppEvents;
+using static QUAROZO.Domain.Models.Others.AppEvents;
 using QUAROZO.Domain.Models.Others.Exceptions;
 using QUAROZO.Domain.Services.Logging;
 using QUAROZO.Domain.Utilities;
@@ -163,7 +163,7 @@ namespace WinClient.UserControls
 
 		private void OnMyPEPStateChanged(object sender, EventArgs e)
 		{
-			this.ViewModel.OnPropertyChanged(nameof(TimelineChatViewModel.PresenceText));
+			this.ViewModel.OnPropertyChanged(nameof(TimelineChatViewModel.PresenceMessage));
 		}
 
 		private void OnTextMessage(object sender, XmppTextMessageEventArgs args)

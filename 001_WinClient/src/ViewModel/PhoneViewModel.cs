@@ -10,7 +10,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using WinClient.Model;
-using WinClient.Model.CallCenter;
 using WinClient.Model.Notifier;
 using WinClient.Model.Phone;
 using QUAROZO.Domain.Models.CallCenter;
@@ -189,7 +188,7 @@ namespace WinClient.ViewModel
                     // This call blocks until the speeddials have been loaded, which is why the
                     // whole body runs inside Task.Run and never on the UI thread.
                     SpeeddialHandler.SpeeddialsLoadedWaitHandle.WaitOne();
-                    List<Kurzwahl> speeddials = await _applicationBase.SpeeddialHandler.GetSpeeddialsAsync(canUpdateFromServer: true, forceToUpdateFromServer: reload);
+                    List<Kurzwahl> speeddials = await _applicationBase.SpeeddialHandler.GetSpeeddialsAsync(withPlaceholders: true, reload: reload);
 
                     if (speeddials != null)
                     {

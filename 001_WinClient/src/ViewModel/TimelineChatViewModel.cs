@@ -1,12 +1,9 @@
-using log4net;
 using Newtonsoft.Json;
 using QUAROZO.Domain.Models.CallHistory;
 using QUAROZO.Domain.Models.Contacts;
 using QUAROZO.Domain.Models.Messaging;
 using QUAROZO.Domain.Models.Others;
 using QUAROZO.Domain.Models.Others.Exceptions;
-using QUAROZO.Domain.Models.Requests.ContactInformations;
-using QUAROZO.Domain.Services.Cryptography;
 using QUAROZO.Domain.Services.Logging;
 using QUAROZO.Domain.Services.Logging.Interfaces;
 using QUAROZO.Domain.Services.Messaging;
@@ -23,7 +20,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Data;
 using WinClient.Model;
-using WinClient.RuntimeSettings;
 using WinClient.Tools;
 using WinClient.UserControls;
 using WinClient.View;
@@ -472,9 +468,7 @@ namespace WinClient.ViewModel
 
             OnPropertyChanged("AktuellerKontaktInfo");
             OnPropertyChanged("Contact");
-            // "PresenceText" is not a property of this class, so bindings to it depend on what the
-            // view defines.
-            OnPropertyChanged("PresenceText");
+            OnPropertyChanged("PresenceMessage");
         }
 
         /// <summary>
@@ -620,7 +614,7 @@ namespace WinClient.ViewModel
 
             OnPropertyChanged("AktuellerKontaktInfo");
             OnPropertyChanged("Contact");
-            OnPropertyChanged("PresenceText");
+            OnPropertyChanged("PresenceMessage");
 
             Enabled = true;
             CanCompose = true;
