@@ -86,18 +86,20 @@ namespace QUAROZO.Domain.Models.Contacts
         }
 
         /// <summary>
-        /// Copy of another source, e.g. for a view; Active is taken over without starting the
-        /// connector again, which already runs for this UniqueId.
+        /// Copy constructor: the copy shares Id and UniqueId, so OnCloneUpdate treats both as the
+        /// same source.
         /// </summary>
         public ContactSource(ContactSource contactSource)
         {
             Id = contactSource.Id;
             UniqueId = contactSource.UniqueId;
             Name = contactSource.Name;
-            DisplayName = contactSource._displayName;
+            DisplayName = contactSource.DisplayName;
             Description = contactSource.Description;
             PluginId = contactSource.PluginId;
-            _active = contactSource.Active;
+            // Assigning Active here goes through the setter, so copying an active source starts a
+            // phonebook connector for the new instance.
+            Active = contactSource.Active;
             Type = contactSource.Type;
             SortIndex = contactSource.SortIndex;
             ReplicationSchedule = contactSource.ReplicationSchedule;

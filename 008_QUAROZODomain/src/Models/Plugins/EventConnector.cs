@@ -48,6 +48,21 @@ namespace QUAROZO.Domain.Models.Plugins
         }
 
         /// <summary>
+        /// Copy constructor sets the fields directly, so no notifications fire and no connector is
+        /// started.
+        /// </summary>
+        public EventConnector(EventConnector connector)
+        {
+            Id = connector.Id;
+            _uniqueId = connector.UniqueId;
+            _name = connector.Name;
+            _displayName = connector.DisplayName;
+            _description = connector.Description;
+            _pluginId = connector.PluginId;
+            _active = connector.Active;
+        }
+
+        /// <summary>
         /// DisplayName is not stored in the SQLite entity; Active is stored as 1 or 0.
         /// </summary>
         public Database.Settings.EventConnector GetSQLiteEntity()
