@@ -30,13 +30,11 @@ namespace PluginHost
                 if (plugin.Type == Plugin.PluginType.EventConnector)
                 {
                     manager.EventPluginManager.SetLoggerCallback(id, id, Log);
-                    manager.EventPluginManager.SetLanguage(id, id, "deu");
                     manager.EventPluginManager.Init(id, id, hostVariables);
                 }
                 else
                 {
                     manager.PhonebookPluginManager.SetLoggerCallback(id, id, Log);
-                    manager.PhonebookPluginManager.SetLanguage(id, id, "deu");
                     manager.PhonebookPluginManager.Init(id, id, hostVariables);
                 }
             }
