@@ -163,7 +163,6 @@ namespace QUAROZO.Domain.Models.Others
         {
             EVENTS = new AppEvents();
             OutlookWrapper = new OutlookWrapper();
-            OutlookSink = new SocketServer("outlookClientPort");
             OutlookPlug = new SocketClient("outlookAddinPort");
             DatevSink = new SocketServer("DatevClientPort");
             DatevPlug = new SocketClient("DatevWrapperPort");
@@ -202,6 +201,8 @@ namespace QUAROZO.Domain.Models.Others
             CallHistory = new CallHistoryService();
             VoicemessageHandler = new VoicemessageHandler();
             CallCenter = new CallCenterService();
+            // A stopped listener does not restart, so each session gets its own.
+            OutlookSink = new SocketServer("outlookClientPort");
             OutlookHandler = new OutlookHandler();
             OutlookCalendarPresence = new OutlookCalendarPresence();
             BusyLightController = new BusyLightController();
@@ -233,7 +234,7 @@ namespace QUAROZO.Domain.Models.Others
             OutlookHandler?.Dispose();
             OutlookCalendarPresence?.Dispose();
             BusyLightController?.Dispose();
-            OutlookSink.Stop();
+            OutlookSink?.Stop();
         }
     }
 }
