@@ -1,8 +1,9 @@
 // Stand-in for Hardcodet.NotifyIcon.Wpf (the WPF tray icon, not served by NuGet): only the TaskbarIcon
-// element as MainWindow.xaml uses it (IconSource, ToolTipText, Dispose). The icon is shown through the
-// WinForms NotifyIcon.
+// element as MainWindow.xaml uses it (IconSource, ToolTipText, DoubleClickCommand, Dispose). The icon is
+// shown through the WinForms NotifyIcon.
 using System.IO;
 using System.Windows;
+using System.Windows.Input;
 using System.Windows.Markup;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
@@ -18,7 +19,19 @@ namespace Hardcodet.Wpf.TaskbarNotification
         public static readonly DependencyProperty ToolTipTextProperty = DependencyProperty.Register("ToolTipText", typeof(string), typeof(TaskbarIcon),
             new PropertyMetadata(null, (d, e) => ((TaskbarIcon)d)._notifyIcon.Text = (string)e.NewValue ?? string.Empty));
 
+        public static readonly DependencyProperty DoubleClickCommandProperty = DependencyProperty.Register("DoubleClickCommand", typeof(ICommand), typeof(TaskbarIcon));
+        public static readonly DependencyProperty DoubleClickCommandParameterProperty = DependencyProperty.Register("DoubleClickCommandParameter", typeof(object), typeof(TaskbarIcon));
+
         private readonly System.Windows.Forms.NotifyIcon _notifyIcon = new System.Windows.Forms.NotifyIcon();
+
+        public TaskbarIcon()
+        {
+            _notifyIcon.DoubleClick += (sender, e) =>
+            {
+                if (DoubleClickCommand?.CanExecute(DoubleClickCommandParameter) == true)
+                    DoubleClickCommand.Execute(DoubleClickCommandParameter);
+            };
+        }
 
         public ImageSource IconSource
         {
@@ -30,6 +43,18 @@ namespace Hardcodet.Wpf.TaskbarNotification
         {
             get => (string)GetValue(ToolTipTextProperty);
             set => SetValue(ToolTipTextProperty, value);
+        }
+
+        public ICommand DoubleClickCommand
+        {
+            get => (ICommand)GetValue(DoubleClickCommandProperty);
+            set => SetValue(DoubleClickCommandProperty, value);
+        }
+
+        public object DoubleClickCommandParameter
+        {
+            get => GetValue(DoubleClickCommandParameterProperty);
+            set => SetValue(DoubleClickCommandParameterProperty, value);
         }
 
         private void SetIcon(BitmapSource source)
