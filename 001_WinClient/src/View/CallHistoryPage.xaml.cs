@@ -295,7 +295,7 @@ namespace WinClient.View
 
         private async void callHistoryList_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
-            ListView listView = (ListView)sender;
+            DataGrid listView = (DataGrid)sender;
             if (listView != null)
             {
                 // The double-clicked row is taken from SelectedItem; an empty selection does

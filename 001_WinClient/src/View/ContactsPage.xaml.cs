@@ -227,7 +227,7 @@ namespace WinClient.View
 
         private async void contactList_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
-            ListView lv = (ListView)sender;
+            DataGrid lv = (DataGrid)sender;
             if (lv != null)
             {
                 ContactNextGeneration contact = (ContactNextGeneration)lv.SelectedItem;

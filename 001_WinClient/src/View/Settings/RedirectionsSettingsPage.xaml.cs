@@ -74,7 +74,7 @@ namespace WinClient.View.Settings
 
         private void btnEditRedirectionProfile_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            var redirectionProfile = (PersistentRedirectionProfile)((IconSVG)sender).Tag;
+            var redirectionProfile = (PersistentRedirectionProfile)((FrameworkElement)sender).Tag;
 
             // The existing profile is passed to the edit page.
             _viewModel._baseViewModel.RedirectionProfileEdit.SetRedirectionProfile(redirectionProfile);
