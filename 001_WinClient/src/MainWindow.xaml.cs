@@ -1492,6 +1492,13 @@ namespace WinClient
         private void btnQuickSettings_MouseEnter(object sender, MouseEventArgs e)
         {
             _applicationBase.EVENTS.RaiseSettingsInitialized(new EventArgs());
+            // The quick settings open over the hover corner and close when the mouse leaves them.
+            SettingsFlyout.Visibility = Visibility.Visible;
+        }
+
+        private void SettingsFlyout_MouseLeave(object sender, MouseEventArgs e)
+        {
+            SettingsFlyout.Visibility = Visibility.Collapsed;
         }
 
         private void OnVolumeChange(string deviceId, float volume, bool muted)
