@@ -57,6 +57,7 @@ namespace CountdownConnector
 
         public void Exit(string context)
         {
+            _countdownHandler.CloseAllOpenDialogs();
         }
 
         public void Cleanup(string context)

@@ -24,6 +24,19 @@ namespace Backend.Tests
             Manager.EventPluginManager.Init(pluginId, context, new Dictionary<string, object> { { "language", "deu" }, { "maxInternLength", 4 } });
         }
 
+        /// <summary>Gives the countdown plug-in one countdown of 1 s and initialises it under the context. The tests remove only
+        /// Countdown_0 afterwards: the plug-in holds its settings key open for the whole process.</summary>
+        private static void InitCountdown(string context)
+        {
+            using (var key = Registry.CurrentUser.CreateSubKey($@"Software\{Company}\CountdownConnector\Countdown_0"))
+            {
+                key.SetValue("Enabled", 1, RegistryValueKind.DWord);
+                key.SetValue("CountdownSeconds", 1, RegistryValueKind.DWord);
+                key.SetValue("Text", "{0} Minuten");
+            }
+            Init(CountdownId, context);
+        }
+
         private static int CountPopups() => Application.OpenForms.Cast<Form>().Count(form => form.GetType().Name == "FormPopup");
 
         private static bool WaitFor(Func<bool> condition, int seconds)
@@ -76,13 +89,7 @@ namespace Backend.Tests
             var context = Guid.NewGuid().ToString().ToUpper();
             try
             {
-                using (var key = Registry.CurrentUser.CreateSubKey($@"Software\{Company}\CountdownConnector\Countdown_0"))
-                {
-                    key.SetValue("Enabled", 1, RegistryValueKind.DWord);
-                    key.SetValue("CountdownSeconds", 1, RegistryValueKind.DWord);
-                    key.SetValue("Text", "{0} Minuten");
-                }
-                Init(CountdownId, context);
+                InitCountdown(context);
                 var events = Manager.EventPluginManager;
 
                 // Call 2 is cleared before the countdown's check runs (every 10 s), call 1 is held.
@@ -98,7 +105,29 @@ namespace Backend.Tests
             }
             finally
             {
-                Registry.CurrentUser.DeleteSubKeyTree($@"Software\{Company}", false);
+                Registry.CurrentUser.DeleteSubKey($@"Software\{Company}\CountdownConnector\Countdown_0", false);
+            }
+        }
+
+        [Fact]
+        public void CountdownExitClosesItsOpenPopups()
+        {
+            var context = Guid.NewGuid().ToString().ToUpper();
+            var events = Manager.EventPluginManager;
+            try
+            {
+                InitCountdown(context);
+                events.OnEstablishedCall(CountdownId, context, new EventConnectorCallInfo { CallId = 3 });
+                Assert.True(WaitFor(() => CountPopups() > 0, 60));
+                Thread.Sleep(500);
+
+                events.Exit(CountdownId, context);
+                Assert.True(WaitFor(() => CountPopups() == 0, 10));
+            }
+            finally
+            {
+                events.OnClearedCall(CountdownId, context, new EventConnectorCallInfo { CallId = 3 });
+                Registry.CurrentUser.DeleteSubKey($@"Software\{Company}\CountdownConnector\Countdown_0", false);
             }
         }
     }
