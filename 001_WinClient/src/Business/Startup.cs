@@ -111,6 +111,9 @@ namespace WinClient.Business
             Splasher.SetStartupInfo(Localization.GetString("StartupInfo_Download_Voicemessages"));
             await applicationBase.VoicemessageHandler.LoadVoicemessagesAsync(applicationBase.ApplicationShutdowncancellationToken);
 
+            // The phone page, the Outlook add-in and the roster wait for this first load.
+            await applicationBase.SpeeddialHandler.LoadSpeeddialsAsync(applicationBase.ApplicationShutdowncancellationToken);
+
             await Task.Delay(1000);
 
             Splasher.SetStartupInfo(Localization.GetString("StartupInfo_Download_Callhistory"));

@@ -82,6 +82,8 @@ namespace  WinClient.Model
 
             CallService = new CallService(this, _applicationBaseX.Telephony);            
             ChatNotificationHandler = new ChatNotificationHandler(this);
+            // Must exist before the post-login tasks raise SettingsLoaded, which initialises its pages.
+            SettingsViewModel.Create(this);
             WinClient.Tools.ExtensionIconHelper.LoadExtensionsInfo();
 
             _applicationBaseX.EVENTS.OpenChat += OnOpenChat;

@@ -139,6 +139,8 @@ namespace WinClient.ViewModel
         /// </summary>
         private async void OnSettingsLoaded(object sender, EventArgs e)
         {
+            // Each session's login creates a new instance, so this one serves its own session only.
+            _applicationBase.EVENTS.SettingsLoaded -= OnSettingsLoaded;
             Common.Initialize();
             Audio.Initialize();
             Devices.Initialize();

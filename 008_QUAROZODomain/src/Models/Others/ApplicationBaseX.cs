@@ -164,7 +164,6 @@ namespace QUAROZO.Domain.Models.Others
             EVENTS = new AppEvents();
             OutlookWrapper = new OutlookWrapper();
             OutlookPlug = new SocketClient("outlookAddinPort");
-            DatevSink = new SocketServer("DatevClientPort");
             DatevPlug = new SocketClient("DatevWrapperPort");
         }
 
@@ -200,9 +199,12 @@ namespace QUAROZO.Domain.Models.Others
             SpeeddialHandler = new SpeeddialHandler();
             CallHistory = new CallHistoryService();
             VoicemessageHandler = new VoicemessageHandler();
-            CallCenter = new CallCenterService();
+            // CallCenter's Dispose stops only the fast poll; its 60-second poll and screen-lock
+            // handler run on, so one instance serves every session.
+            CallCenter ??= new CallCenterService();
             // A stopped listener does not restart, so each session gets its own.
             OutlookSink = new SocketServer("outlookClientPort");
+            DatevSink = new SocketServer("DatevClientPort");
             OutlookHandler = new OutlookHandler();
             OutlookCalendarPresence = new OutlookCalendarPresence();
             BusyLightController = new BusyLightController();
@@ -221,7 +223,7 @@ namespace QUAROZO.Domain.Models.Others
 
         /// <summary>
         /// Releases the services of the session; the Outlook listener started by OutlookHandler.Init
-        /// stops with them (the DATEV one stops when DatevController is disposed).
+        /// stops with them, and the DATEV one with DatevController (the post-login tasks make a new one).
         /// </summary>
         public void Exit(bool shutdown)
         {
@@ -235,6 +237,8 @@ namespace QUAROZO.Domain.Models.Others
             OutlookCalendarPresence?.Dispose();
             BusyLightController?.Dispose();
             OutlookSink?.Stop();
+            DatevController?.Dispose();
+            DatevController = null;
         }
     }
 }
