@@ -39,13 +39,13 @@ namespace QUAROZO.Utilities
         }
 
         /// <summary>
-        /// Sets a value in an existing key; a missing key is not created.
+        /// Sets a value, creating the key when it is missing.
         /// </summary>
         public static void SetRegistryValue(string path, string key, object value)
         {
             try
             {
-                using (RegistryKey regKeyAppRoot = Registry.CurrentUser.OpenSubKey(path, true))
+                using (RegistryKey regKeyAppRoot = Registry.CurrentUser.CreateSubKey(path))
                 {
                     regKeyAppRoot?.SetValue(key, value);
                 }

@@ -339,6 +339,9 @@ namespace WinClient.ViewModel
                 case TimelineItem.FilterType.All:
                     ret = true;
                     break;
+                case TimelineItem.FilterType.AllCalls:
+                    ret = verlaufItem.Action == VerlaufItem.ActionType.IncomingCall || verlaufItem.Action == VerlaufItem.ActionType.OutgoingCall || verlaufItem.Action == VerlaufItem.ActionType.MissedCall || verlaufItem.Action == VerlaufItem.ActionType.Voicemail;
+                    break;
                 case TimelineItem.FilterType.MissedCalls:
                     // Voicemails count as missed as well, so they show under both the Missed and
                     // Voicemail filters.

@@ -41,8 +41,8 @@ namespace QUAROZO.Domain.Utilities
         public const string NUMBER_FORMAT_PLUS = "+CAN";
         public const string NUMBER_FORMAT_E123 = "+C A N";
         public const string NUMBER_FORMAT_PLUS_ZERO = "+C0AN";
-        public const string NUMBER_FORMAT_ZERO = "0AN";
-        public const string NUMBER_FORMAT_ZERO_ZERO = "00CAN";
+        public const string NUMBER_FORMAT_ZERO = "00CAN";
+        public const string NUMBER_FORMAT_ZERO_ZERO = "00C0AN";
         public const string NUMBER_FORMAT_PLUS_ZERO_BRACKET = "+C (0)A N";
         public const string NUMBER_FORMAT_DEFAULT = NUMBER_FORMAT_PLUS;
     }

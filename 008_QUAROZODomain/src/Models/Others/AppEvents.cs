@@ -22,11 +22,6 @@ namespace QUAROZO.Domain.Models.Others;
 /// </summary>
 public class AppEvents
 {
-    /// <summary>Kept for callers that import it; no event carries it yet.</summary>
-    public enum ValueChangedState
-    {
-    }
-
     #region SIP
 
     public event OnSIPIncomingEventHandler OnSIPIncoming;

@@ -18,7 +18,6 @@ using ElapsedEventArgs = System.Timers.ElapsedEventArgs;
 using ElapsedEventHandler = System.Timers.ElapsedEventHandler;
 using QUAROZO.Domain.Services.Outlook;
 using QUAROZO.Domain.Models.Messaging;
-using ValueChangedState = QUAROZO.Domain.Models.Others.AppEvents.ValueChangedState;
 using Microsoft.Win32;
 using QUAROZO.Language;
 

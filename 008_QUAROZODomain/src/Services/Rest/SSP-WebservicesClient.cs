@@ -1644,7 +1644,7 @@ namespace QUAROZO.Domain.Services.Rest
 				request.Headers.Accept.Add(System.Net.Http.Headers.MediaTypeWithQualityHeaderValue.Parse("application/json"));
 				if (!string.IsNullOrEmpty(UAProductName))
 				{
-					request.Headers.TryAddWithoutValidation("User-Agent", UAProductName + "/" + UAProductVersion + (string.IsNullOrEmpty(UAComment) ? "" : " (" + UAComment + ")"));
+					request.Headers.TryAddWithoutValidation("User-Agent", UAProductName + "/" + UAProductVersion + (string.IsNullOrEmpty(UAComment) ? "" : " " + UAComment));
 				}
 
 				using (var response = await _httpClient.SendAsync(request, System.Net.Http.HttpCompletionOption.ResponseHeadersRead, cancellationToken).ConfigureAwait(false))
