@@ -1,25 +1,27 @@
-using System;
+using Microsoft.AppCenter;
+using Microsoft.AppCenter.Analytics;
+using Microsoft.AppCenter.Crashes;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Threading.Tasks;
 
 namespace QUAROZO.Domain.Utilities
 {
     /// <summary>
-    /// Usage events of the client (calls, messages, pages). The App Center analytics service they
-    /// were sent to is an outside service and is not rebuilt: events go to the trace.
+    /// Usage events of the client (calls, messages, pages), sent to App Center's analytics; crashes
+    /// are reported through App Center as well.
     /// </summary>
     public class AppCenterHelper
     {
         public Task InitAsync()
         {
+            // The product names no app secret, so none is passed.
+            AppCenter.Start(typeof(Analytics), typeof(Crashes));
             return Task.CompletedTask;
         }
 
         public static void TrackEvent(string name, IDictionary<string, string> properties = null)
         {
-            string details = properties == null ? string.Empty : " " + string.Join(", ", properties);
-            Trace.TraceInformation("Event {0}{1}", name, details);
+            Analytics.TrackEvent(name, properties);
         }
     }
 }
