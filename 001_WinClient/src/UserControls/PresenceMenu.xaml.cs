@@ -12,7 +12,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using System.Windows.Input;
-using static QUAROZO.Domain.Models.Others.UCISExtended;
 
 namespace WinClient.UserControls {
     /// <summary>
