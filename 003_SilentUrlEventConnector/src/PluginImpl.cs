@@ -43,7 +43,6 @@ namespace SilentUrlEventConnector
         public static CultureInfo Culture { get; set; } = null;
 
         private bool _isInitialized = false;
-        private int _maxInternLength = 4;
         private readonly string _moduleName = "Silent URL event connector";
 
         public void Init(string context, Dictionary<string, object> config)
@@ -55,9 +54,6 @@ namespace SilentUrlEventConnector
 
             config.TryGetValue("language", out object lang);
             var language = lang != null ? (string)lang : string.Empty;
-
-            config.TryGetValue("maxInternLength", out object val);
-            _maxInternLength = val != null ? (int)val : 4;
 
             if (string.IsNullOrWhiteSpace(language))
             {

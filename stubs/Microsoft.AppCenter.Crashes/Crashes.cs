@@ -7,7 +7,7 @@ namespace Microsoft.AppCenter.Crashes
     {
         public static void TrackError(Exception exception, IDictionary<string, string> properties = null)
         {
-            System.Diagnostics.Trace.TraceError("{0}", exception);
+            System.Diagnostics.Trace.TraceError("Crashes.TrackError {0} {1}", exception, properties == null ? string.Empty : string.Join(", ", properties));
         }
     }
 }

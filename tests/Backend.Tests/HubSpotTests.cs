@@ -76,11 +76,12 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void MatchedIncomingCallOpensContactAndLogsTheClearedCallOnce()
+        public void MatchedIncomingCallFillsTheContactUrlAndLogsTheClearedCallOnce()
         {
             const string id = "A514C8A4-7F8B-43D1-98CA-0401CB22D9B2";
-            // A fake xdg-open on PATH records the URL if Mono hands it on; Mono 6.8 does not, and the
-            // plug-in then logs the URL it failed to open. Either way no real browser starts.
+            // The test checks the contact URL the plug-in fills, not that a browser opens it: a fake xdg-open on
+            // PATH records the URL if Mono hands it on; Mono 6.8 does not, and the plug-in then logs the URL it
+            // failed to open. Either way no real browser starts.
             var bin = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "xdg-" + Guid.NewGuid())).FullName;
             var opened = Path.Combine(bin, "opened");
             File.WriteAllText(Path.Combine(bin, "xdg-open"), "#!/bin/sh\necho \"$1\" >> '" + opened + "'\n");
@@ -94,15 +95,15 @@ namespace Backend.Tests
                 var events = LoadPlugins("010_HubSpotEventConnector", @"HubSpotEventConnector\" + _context).EventPluginManager;
                 events.SetLoggerCallback(id, _context, (c, text) => { lock (log) log.Add(text); });
                 events.Init(id, _context, new Dictionary<string, object> { { "language", "enu" }, { "maxInternLength", 4 } });
-                Func<bool> wasOpened = () =>
+                Func<bool> urlFilled = () =>
                 {
                     lock (log) if (log.Any(l => l.Contains("opening " + url))) return true;
                     return File.Exists(opened) && File.ReadAllText(opened).Contains(url);
                 };
 
                 var call = new EventConnectorCallInfo { CallId = 7, CallerNumber = "+4930100042", MyNumber = "200", CallDirection = EventConnectorCallDirection.Incoming };
-                // Init fetches the account details in the background; the call opens the page once they are there.
-                Assert.True(SpinWait.SpinUntil(() => { events.OnIncomingCall(id, _context, call); return SpinWait.SpinUntil(wasOpened, 200); }, 10000));
+                // Init fetches the account details in the background; the call fills the page's URL once they are there.
+                Assert.True(SpinWait.SpinUntil(() => { events.OnIncomingCall(id, _context, call); return SpinWait.SpinUntil(urlFilled, 200); }, 10000));
 
                 call.CallStartTime = DateTime.Now.AddSeconds(-42);
                 call.Duration = 42;

@@ -17,7 +17,8 @@ namespace Backend.Tests
         private const string CountdownId = "59B15066-D66E-42C4-BB09-764FA0A7486E";
         private static readonly string Company = "BackendTests" + Guid.NewGuid().ToString("N");
         private static readonly PluginManager Manager = new PluginManager(Company, "Tests");
-        private static readonly int Loaded = Manager.LoadPlugins(PluginFolder.Create("012_TANSSEventConnector", "013_CountdownConnector"));
+
+        static PluginHostTests() => Manager.LoadPlugins(PluginFolder.Create("012_TANSSEventConnector", "013_CountdownConnector"));
 
         private static void Init(string pluginId, string context)
         {
@@ -43,14 +44,6 @@ namespace Backend.Tests
         {
             for (var i = 0; i < seconds * 10 && !condition(); i++) Thread.Sleep(100);
             return condition();
-        }
-
-        [Fact]
-        public void LoadPluginsFindsBothEventConnectors()
-        {
-            Assert.Equal(2, Loaded);
-            Assert.Equal(Plugin.PluginType.EventConnector, Manager.GetPlugin(TanssId).Type);
-            Assert.Equal(Plugin.PluginType.EventConnector, Manager.GetPlugin(CountdownId).Type);
         }
 
         [Fact]

@@ -104,7 +104,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void UrlOpensTheFilledIncomingUrlWithTheShell()
+        public void UrlFillsTheIncomingUrlWithTheCallsData()
         {
             var events = Start(UrlId, "URLEventConnector", new Dictionary<string, string>
             {
@@ -119,7 +119,7 @@ namespace Backend.Tests
             {
                 if (line == expected) return;
             }
-            Assert.Fail("not opened: " + expected);
+            Assert.Fail("not filled: " + expected);
         }
 
         public void Dispose()

@@ -590,7 +590,7 @@ namespace WinClient.ViewModel
                         {
                             // The agent-status handling applies only to non-conference calls that
                             // ended by deflection or redirect.
-                            if ((call.CallEndReason == Telephony.CallEndReason.CallEndReasonEndedByCallForwarded) || (call.CallEndReason == Telephony.CallEndReason.CallEndReasonEndedByCallForwarded))
+                            if (call.CallEndReason == Telephony.CallEndReason.CallEndReasonEndedByCallForwarded)
                             {
                                 // callcenter agent and the setting is enabled to set the agent state to enabled
                                 if (_applicationBase.Settings.GetBoolValue(typeof(SettingCallCenterAutoRework)) == true && _applicationBase.IsCallCenterAgent)

@@ -345,7 +345,7 @@ namespace WinClient.ViewModel
                 case TimelineItem.FilterType.MissedCalls:
                     // Voicemails count as missed as well, so they show under both the Missed and
                     // Voicemail filters.
-                    ret = verlaufItem.Action == VerlaufItem.ActionType.MissedCall || verlaufItem.Action == VerlaufItem.ActionType.MissedCall || verlaufItem.Action == VerlaufItem.ActionType.Voicemail;
+                    ret = verlaufItem.Action == VerlaufItem.ActionType.MissedCall || verlaufItem.Action == VerlaufItem.ActionType.Voicemail;
                     break;
                 case TimelineItem.FilterType.Voicemail:
                     ret = verlaufItem.Action == VerlaufItem.ActionType.Voicemail;

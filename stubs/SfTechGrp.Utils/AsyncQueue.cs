@@ -1,3 +1,4 @@
+// Stand-in for SfTechGrp.Utils (the vendor's utility library): only its work queue AsyncQueue, which 008's Telephony and RESTWebservice derive from.
 using System;
 using System.Threading.Channels;
 using System.Threading.Tasks;
