@@ -155,7 +155,7 @@ namespace WinClient.View
         private void filterAll_MouseDown(object sender, MouseButtonEventArgs e)
         {
             // Setting the filter on the view model is enough; the grid follows through its
-            // CallHistoryItems binding.
+            // Callhistory binding.
             _viewModel.CallHistoryFilter = CallHistory.FilterType.All;
         }
 
