@@ -40,6 +40,17 @@ namespace WinClient.Dictionaries
             this._applicationBase.DatevController?.DatevKlick(item?.Call, datevNotes);
         }
 
+        private void datevNotes_GotFocus(object sender, RoutedEventArgs e)
+        {
+            // while the notes box has the focus, typed digits are neither dialled nor sent as DTMF
+            this._applicationBase.IgnoreKeyPress = true;
+        }
+
+        private void datevNotes_LostFocus(object sender, RoutedEventArgs e)
+        {
+            this._applicationBase.IgnoreKeyPress = false;
+        }
+
         private void btnPhoneOn_Click(object sender, AppButtonClickedEventArgs? e)
         {
             CallControlItem? item = (CallControlItem?)((SVGButton?)sender)?.Tag;

@@ -84,24 +84,24 @@ public partial class PhonePage : UserControl
     _applicationBase = QUAROZO.Domain.Models.Others.ApplicationBaseX.Instance();
 
     // The view model is cached separately from the page, under its own type name. A freshly built
-    // page therefore reuses the existing view model and only refreshes its layout.
+    // page therefore reuses the existing view model; either way its layout is refreshed.
     var className = typeof(PhoneViewModel).FullName;
 
     if (applicationBase.ViewModelCache.TryGetValue(className, out var value))
     {
       ViewModel = (PhoneViewModel)value;
-      ViewModel.RefreshSpeeddialRepresentation(
-          SPEEDDIAL_WIDTH,
-          SPEEDDIAL_HEIGHT,
-          SPEEDDIAL_HORIZONTAL_SPACING,
-          SPEEDDIAL_VERTICAL_SPACING
-        );
     }
     else
     {
       ViewModel = await PhoneViewModel.CreateAsync(_applicationBaseUI);
       applicationBase.ViewModelCache.Add(className, ViewModel);
     }
+    ViewModel.RefreshSpeeddialRepresentation(
+        SPEEDDIAL_WIDTH,
+        SPEEDDIAL_HEIGHT,
+        SPEEDDIAL_HORIZONTAL_SPACING,
+        SPEEDDIAL_VERTICAL_SPACING
+      );
 
     // InitializeComponent runs after ViewModel is assigned. The XAML bindings go through
     // ViewModel, so they find it set on their first evaluation.
