@@ -1,8 +1,9 @@
 // Stand-in for Hardcodet.NotifyIcon.Wpf (the WPF tray icon, not served by NuGet): only the TaskbarIcon
-// element as MainWindow.xaml uses it (IconSource, ToolTipText, DoubleClickCommand, Dispose). The icon is
-// shown through the WinForms NotifyIcon.
+// element as MainWindow.xaml uses it (IconSource, ToolTipText, DoubleClickCommand, ContextMenu, Dispose).
+// The icon is shown through the WinForms NotifyIcon; a right click on it opens the element's ContextMenu.
 using System.IO;
 using System.Windows;
+using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Markup;
 using System.Windows.Media;
@@ -30,6 +31,14 @@ namespace Hardcodet.Wpf.TaskbarNotification
             {
                 if (DoubleClickCommand?.CanExecute(DoubleClickCommandParameter) == true)
                     DoubleClickCommand.Execute(DoubleClickCommandParameter);
+            };
+            _notifyIcon.MouseUp += (sender, e) =>
+            {
+                if (e.Button != System.Windows.Forms.MouseButtons.Right || ContextMenu == null)
+                    return;
+                ContextMenu.DataContext ??= DataContext;
+                ContextMenu.Placement = PlacementMode.MousePoint;
+                ContextMenu.IsOpen = true;
             };
         }
 

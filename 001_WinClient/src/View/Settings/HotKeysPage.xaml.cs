@@ -63,6 +63,7 @@ namespace WinClient.View.Settings
 		{
 			Grid keyGrid = (Grid)sender;
 			_selectedHotKey = (HotKey)((Grid)sender).Tag;
+			_viewModel.CurrentHotKey = _selectedHotKey;
 			// Shows the current shortcut of the chosen entry. Keys typed afterwards apply to this
 			// entry.
 			_viewModel.Shortcut = _selectedHotKey.Shortcut;
