@@ -10,7 +10,8 @@ namespace QUAROZO.Utilities
         /// </summary>
         public static string ComputeSha256Hash(string text)
         {
-            return Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(text))).ToLowerInvariant();
+            using var sha256 = SHA256.Create();
+            return string.Concat(sha256.ComputeHash(Encoding.UTF8.GetBytes(text)).Select(b => b.ToString("x2")));
         }
     }
 }
