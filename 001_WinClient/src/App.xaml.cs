@@ -145,15 +145,6 @@ namespace WinClient
       // running instance.
       HandleAppParameters(e.Args);
 
-      if (_applicationBase.ARGS.ContainsKey("minimize"))
-      {
-        _applicationBaseUI.WindowState = WindowState.Minimized;
-      }
-      else if (_applicationBase.ARGS.ContainsKey("micromize"))
-      {
-        _applicationBaseUI.MinimizedToTray = true;
-      }
-
       string productCode = Utils.GetProductCode();
 
       // Forwarding order matters: the parameter file is written before the event is set, because
@@ -235,6 +226,15 @@ namespace WinClient
       log.Info("Running on windows version " + Environment.OSVersion.VersionString);
 
       _applicationBaseUI.FirstAndOnlyOneInitialization();
+      if (_applicationBase.ARGS.ContainsKey("minimize"))
+      {
+        _applicationBaseUI.WindowState = WindowState.Minimized;
+      }
+      else if (_applicationBase.ARGS.ContainsKey("micromize"))
+      {
+        _applicationBaseUI.MinimizedToTray = true;
+      }
+
       _applicationBase.EVENTS.UpdateStartupInfo += OnUpdateStartupInfo;
 
       _applicationBase.EVENTS.SettingsLoaded += OnSettingsLoaded;

@@ -767,7 +767,8 @@ namespace WinClient
             {
                 log.Debug("trying shutdown");
                 // Only a real shutdown can be turned into hide-to-tray. CloseIgnoreMinimizeToTray
-                // sets _ignoreMinimizeToTray so that a logout or an explicit quit always proceeds.
+                // and CloseApp set _ignoreMinimizeToTray so that a logout, an explicit quit, an
+                // update, a client lock or a force-quit always proceeds.
                 if (!_ignoreMinimizeToTray)
                 {
                     bool? minimize = _applicationBase.Settings.GetBoolValue(typeof(SettingMinimizeInsteadOfClose));
@@ -862,6 +863,7 @@ namespace WinClient
         public void CloseApp()
         {
             log.Info("Closing app");
+            _ignoreMinimizeToTray = true;
             // 61536 is passed to Utils.SendAppMessage as the message that makes the window close
             // itself through the normal Closing path.
             Utils.SendAppMessage(this, 61536);

@@ -354,8 +354,9 @@ namespace WinClient.View
 
             if (loginProfile is not null)
             {
+                ViewModel.CurrentLoginProfile = loginProfile;
                 ViewModel.Server = loginProfile.Server;
-                ViewModel.Username = loginProfile.Username;
+                ViewModel.Username = loginProfile.LoginUsername;
                 // The saved password is taken only when the profile stored it. Otherwise it is
                 // cleared so the previous profile's password does not carry over.
                 ViewModel.SavedPassword = loginProfile.SavePassword ? loginProfile.Password : string.Empty;

@@ -326,6 +326,7 @@ namespace WinClient.ViewModel
 			LoginProfile currentLoginProfile = LoginProfile.GetCurrentLoginProfile();
 			if (currentLoginProfile != null)
 			{
+				_currentLoginProfile = currentLoginProfile;
 				_server = currentLoginProfile.Server;
 				_username = currentLoginProfile.LoginUsername;
 				_useHttpProxy = currentLoginProfile.UseHttpProxy;

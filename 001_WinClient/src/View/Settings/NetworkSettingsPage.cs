@@ -122,11 +122,11 @@ public class NetworkSettingsPage : ResourceDictionary, IComponentConnector, ISty
 			SettingsViewModel settingsViewModel = (SettingsViewModel)((FrameworkElement)(sender as Control)).DataContext;
 			try
 			{
-				settingsViewModel.Network.RtpPortTo = Convert.ToInt32(text);
+				settingsViewModel.Network.SipProxyPort = Convert.ToInt32(text);
 			}
 			catch (Exception)
 			{
-				settingsViewModel.Network.RtpPortTo = 0;
+				settingsViewModel.Network.SipProxyPort = 0;
 			}
 		}
 	}
