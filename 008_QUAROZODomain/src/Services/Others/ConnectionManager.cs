@@ -111,8 +111,8 @@ namespace QUAROZO.Domain.Services.Others
     {
       _xmppConnected = false;
       _applicationBase.EVENTS.RaiseXmppDisconnected(reason, reasonCode);
-      // Contact history is cleared on every disconnect. The warning is suppressed while the app is
-      // closing, so a normal shutdown shows no warning.
+      // Contact history is cleared on every disconnect and rebuilt on connect. The warning is
+      // suppressed while the app is closing, so a normal shutdown shows no warning.
       if (_applicationBase.KontaktVerlaufHandler != null) await _applicationBase.KontaktVerlaufHandler.ClearAsync();
       if (!_applicationBase.AppClosing) _applicationBase.EVENTS.RaiseDisplayWarning("XmppNotConnected", Language.Localization.GetString("AppInfo_XmppNotConnected"));
     }
@@ -120,6 +120,7 @@ namespace QUAROZO.Domain.Services.Others
     private async void XMPPConnectedCallback(Jid jid)
     {
       _xmppConnected = true;
+      if (_applicationBase.KontaktVerlaufHandler != null) await _applicationBase.KontaktVerlaufHandler.InitAsync();
       // Post-login tasks run before XmppConnected is raised, so listeners see the presence already
       // restored.
       await DoPostXMPPLoginTasksAsync(jid);
