@@ -331,6 +331,8 @@ namespace WinClient.ViewModel
         /// <returns></returns>
         private bool VerlaufFilter(object item)
         {
+            // A contact row (Action Contact) passes when one of the entries it holds passes.
+            if (item is VerlaufKontaktItem verlaufKontaktItem) return verlaufKontaktItem.VerlaufList.Any(VerlaufFilter);
             // The cast throws if an item in the backing list is not a VerlaufItem.
             VerlaufItem verlaufItem = (VerlaufItem)item;
             bool ret = false;
