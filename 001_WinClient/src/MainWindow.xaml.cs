@@ -1083,7 +1083,7 @@ namespace WinClient
 
         private async void btnChat_Click(object sender, AppButtonClickedEventArgs e)
         {
-            Switcher.Switch(await ChatPage.CreateAsync(_applicationBaseUI, null));
+            Switcher.Switch(await (ChatPage.CreateAsync(_applicationBaseUI, null) ?? Task.FromResult<ChatPage>(null)));
         }
 
         private async void btnPhone_Click(object sender, AppButtonClickedEventArgs e)
@@ -1664,7 +1664,7 @@ namespace WinClient
                 // page switch finishes after the window has already been brought to front.
                 Application.Current.Dispatcher.Invoke(new Action(async () =>
                 {
-                    Switcher.Switch(await ChatPage.CreateAsync(_applicationBaseUI, args?.OtherParty));
+                    Switcher.Switch(await (ChatPage.CreateAsync(_applicationBaseUI, args?.OtherParty) ?? Task.FromResult<ChatPage>(null)));
                 }));
                 Utilities.BringToFront(Switcher.mainWindow);
             }

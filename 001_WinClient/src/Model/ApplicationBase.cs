@@ -159,7 +159,7 @@ namespace  WinClient.Model
             {
                 // This async lambda becomes an Action, so Invoke returns before the page is
                 // created and exceptions are not observed here.
-                Application.Current.Dispatcher.Invoke(new Action(async () => { Switcher.Switch(await ChatPage.CreateAsync(this, args?.OtherParty, "")); }));
+                Application.Current.Dispatcher.Invoke(new Action(async () => { Switcher.Switch(await (ChatPage.CreateAsync(this, args?.OtherParty, "") ?? Task.FromResult<ChatPage>(null))); }));
             }
         }
 

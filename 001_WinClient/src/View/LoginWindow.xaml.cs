@@ -212,10 +212,10 @@ namespace WinClient.View
         {
             _applicationBaseUI.AppInformationManager.RemoveAll();
 
-            // Server and Username are assumed non-null and would throw here if they were null.
-            // Password may be null.
-            ViewModel.Server = ViewModel.Server.Trim();
-            ViewModel.Username = ViewModel.Username.Trim();
+            // Server, Username and Password are null until something is typed; the empty check
+            // below reports them.
+            ViewModel.Server = ViewModel.Server?.Trim();
+            ViewModel.Username = ViewModel.Username?.Trim();
             ViewModel.Password = ViewModel.Password?.Trim();
             ViewModel.Error = string.Empty;
 

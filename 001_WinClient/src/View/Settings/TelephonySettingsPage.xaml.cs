@@ -181,13 +181,14 @@ namespace WinClient.View.Settings
         private void CheckboxCodec_Checked(object sender, RoutedEventArgs e)
         {
             // Checking and unchecking both save the whole codec list, so enabled state is stored
-            // right away.
-            _viewModel.SaveAudioCodecs();
+            // right away. The binding checks the boxes while the list is laid out, before
+            // baseGrid_Loaded sets the view model; nothing has changed then.
+            _viewModel?.SaveAudioCodecs();
         }
 
         private void CheckboxCodec_Unchecked(object sender, RoutedEventArgs e)
         {
-            _viewModel.SaveAudioCodecs();
+            _viewModel?.SaveAudioCodecs();
         }
 
         private void ButtonUp_Click(object sender, RoutedEventArgs e)

@@ -230,19 +230,19 @@ public class CommonViewModel : INotifyPropertyChanged
     {
         // Here and in ImFeatureModeFull a null value counts as Full; in ImFeatureModeOnlyStatus it
         // counts as OnlyStatus.
-        get { return ((ChatHandler.ImFeatureMode?)_imFeatureMode!.Value ?? ChatHandler.ImFeatureMode.Full) == ChatHandler.ImFeatureMode.None; }
+        get { return ((ChatHandler.ImFeatureMode?)(int?)_imFeatureMode!.Value ?? ChatHandler.ImFeatureMode.Full) == ChatHandler.ImFeatureMode.None; }
         set { if (value) { _imFeatureMode!.UIValue = 0; OnPropertyChanged("ImFeatureModeNone"); _applicationBase!.Settings.SetValue(typeof(SettingImFeatureMode), _imFeatureMode.Value); } }
     }
 
     public bool ImFeatureModeOnlyStatus
     {
-        get { return ((ChatHandler.ImFeatureMode?)_imFeatureMode!.Value ?? ChatHandler.ImFeatureMode.OnlyStatus) == ChatHandler.ImFeatureMode.OnlyStatus; }
+        get { return ((ChatHandler.ImFeatureMode?)(int?)_imFeatureMode!.Value ?? ChatHandler.ImFeatureMode.OnlyStatus) == ChatHandler.ImFeatureMode.OnlyStatus; }
         set { if (value) { _imFeatureMode!.UIValue = 1; OnPropertyChanged("ImFeatureModeOnlyStatus"); _applicationBase!.Settings.SetValue(typeof(SettingImFeatureMode), _imFeatureMode.Value); } }
     }
 
     public bool ImFeatureModeFull
     {
-        get { return ((ChatHandler.ImFeatureMode?)_imFeatureMode!.Value ?? ChatHandler.ImFeatureMode.Full) == ChatHandler.ImFeatureMode.Full; }
+        get { return ((ChatHandler.ImFeatureMode?)(int?)_imFeatureMode!.Value ?? ChatHandler.ImFeatureMode.Full) == ChatHandler.ImFeatureMode.Full; }
         set { if (value) { _imFeatureMode!.UIValue = 2; OnPropertyChanged("ImFeatureModeFull"); _applicationBase!.Settings.SetValue(typeof(SettingImFeatureMode), _imFeatureMode.Value); } }
     }
 
