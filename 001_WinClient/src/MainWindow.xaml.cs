@@ -1236,9 +1236,9 @@ namespace WinClient
 
         private void OnNumpadClick(object sender, NumPadButtonClickedEventArgs e)
         {
-            // DTMF is attempted only when the phone is neither connected nor idle. If sending
-            // fails, or the state is connected or idle, the digit goes into the dial box instead.
-            if (_applicationBase.Telephony.CurrentState != CallStateType.Active && _applicationBase.Telephony.CurrentState != CallStateType.Idle)
+            // DTMF is attempted in a connected call, as for typed digits (HandleTextInput). If
+            // sending fails, or no call is connected, the digit goes into the dial box instead.
+            if (_applicationBase.Telephony.HasActiveCall())
             {
                 if (_applicationBase.Telephony.SendDTMF(e.Value))
                 {

@@ -66,10 +66,12 @@ namespace WinClient.View.Settings
 
         private void enableOutlookPresence_Checked(object sender, RoutedEventArgs e)
         {
+            _ = this._applicationBase.OutlookCalendarPresence.ActivateCalendarPresenceAsync(true);
         }
 
         private void enableOutlookPresence_Unchecked(object sender, RoutedEventArgs e)
         {
+            _ = this._applicationBase.OutlookCalendarPresence.ActivateCalendarPresenceAsync(false);
         }
     }
 }

@@ -96,7 +96,8 @@ public class VoicemessageItem : TimelineItem
     }
 
     /// <summary>
-    /// Fills only blank fields from the parsed caller id, so values that are already set win.
+    /// Fills only blank fields from the parsed caller id, so values that are already set win,
+    /// then gives the holder's Name and Number the caller's, as call-history items have theirs.
     /// </summary>
     public void FallbackFillNameAndNumber()
     {
@@ -110,5 +111,8 @@ public class VoicemessageItem : TimelineItem
         {
             CallerNumber = callerIdTuple.Item2;
         }
+
+        Name = CallerName;
+        Number = CallerNumber;
     }
 }

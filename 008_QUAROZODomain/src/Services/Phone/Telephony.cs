@@ -1137,6 +1137,24 @@ namespace QUAROZO.Domain.Services.Phone
         public void EndConference()
         {
             log.Debug("EndConference");
+
+            lock (s_calllistLock)
+            {
+                foreach (var cid in _conferenceCalls)
+                {
+                    if (!_applicationBase.SIPInterface.RemoveFromConference(cid))
+                    {
+                        log.Error("Error removing call (id=" + Convert.ToString(cid) + ") from conference");
+                    }
+                    Call call = GetCall(cid);
+                    if (call != null)
+                    {
+                        call.IsConference = false;
+                    }
+                }
+                _conferenceCalls.Clear();
+            }
+
             _applicationBase.EVENTS.RaiseConferenceStatusUpdate();
         }
 

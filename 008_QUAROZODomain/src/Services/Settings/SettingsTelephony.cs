@@ -104,7 +104,7 @@ namespace QUAROZO.Domain.Services.Settings
     [SettingsKey("numcallhistoryitems"), SettingsDefaultValue(200), SettingsStoreTarget(StoreTargetType.DatabaseServer), SettingsValueType(typeof(int))]
     public class SettingNumCallhistoryItems { }
 
-    [SettingsKey("pickupPrefix"), SettingsDefaultValue(""), SettingsStoreTarget(StoreTargetType.DatabaseServer), SettingsValueType(typeof(string))]
+    [SettingsKey("pickupPrefix"), SettingsDefaultValue("*8"), SettingsStoreTarget(StoreTargetType.DatabaseServer), SettingsValueType(typeof(string))]
     public class SettingPickupPrefix { }
 
     [SettingsKey("playNotifySound"), SettingsDefaultValue(true), SettingsStoreTarget(StoreTargetType.DatabaseServer), SettingsValueType(typeof(bool))]
