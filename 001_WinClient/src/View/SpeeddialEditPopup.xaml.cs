@@ -100,8 +100,9 @@ namespace WinClient.View
             }
             else if (e.Key == Key.Escape)
             {
-                // Unlike btnCancel_Click, Escape leaves IgnoreKeyPress unchanged.
+                // Like btnCancel_Click, Escape gives the key presses back to the main window.
                 Visibility = Visibility.Collapsed;
+                _applicationBase.IgnoreKeyPress = false;
                 e.Handled = true;
             }
         }

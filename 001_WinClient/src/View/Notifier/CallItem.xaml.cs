@@ -27,6 +27,17 @@ namespace WinClient.View.Notifier
             ApplicationBaseX.Instance().DatevController?.DatevKlick(requestInfo?.CallControlItem?.Call, datevNotes);
         }
 
+        private void datevNotes_GotFocus(object sender, RoutedEventArgs e)
+        {
+            // while the notes box has the focus, typed text neither drives the call nor the dial box
+            ApplicationBaseX.Instance().IgnoreKeyPress = true;
+        }
+
+        private void datevNotes_LostFocus(object sender, RoutedEventArgs e)
+        {
+            ApplicationBaseX.Instance().IgnoreKeyPress = false;
+        }
+
         private void btnPhoneOn_Click(object sender, AppButtonClickedEventArgs e)
         {
             var item = (CallNotifierItem)((UserControls.SVGButton)sender).Tag;

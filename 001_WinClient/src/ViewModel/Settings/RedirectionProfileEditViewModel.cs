@@ -75,6 +75,9 @@ namespace WinClient.ViewModel.Settings
             get { return _redirectionProfile; }
             set { _redirectionProfile = value; OnPropertyChanged("RedirectionProfile"); }
         }
+        // The choices the edit page offers for the profile's actions and its unaccessible timing.
+        public Array RedirectionActions => Enum.GetValues(typeof(RedirectionProfile.RedirectionAction));
+        public Array RedirectionTimes => Enum.GetValues(typeof(RedirectionProfile.RedirectionTime));
         public bool HasVoicemailBox
         {
             get { return _hasVoicemailBox; }
