@@ -527,8 +527,8 @@ namespace QUAROZO.Domain.Services.Contacts
             {
                 return null;
             }
-            return (adressaten ?? new List<Models.Datev.Adressat>()).Select(a => ToDatevContact(a, "Adressaten"))
-                .Concat((institutionen ?? new List<Models.Datev.Institution>()).Select(i => ToDatevContact(i, "Institutionen"))).ToList();
+            return (adressaten ?? new List<Models.Datev.Adressat>()).Select(a => ToDatevContact(a, Datev.DatevHelper.DATASOURCE_ADRESSATEN))
+                .Concat((institutionen ?? new List<Models.Datev.Institution>()).Select(i => ToDatevContact(i, Datev.DatevHelper.DATASOURCE_INSTITUTIONEN))).ToList();
         }
 
         private static ContactNextGeneration ToDatevContact(Models.Datev.Contact datevContact, string dataSource)

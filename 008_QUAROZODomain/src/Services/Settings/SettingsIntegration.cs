@@ -62,9 +62,9 @@ namespace QUAROZO.Domain.Services.Settings
     [SettingsKey("kuandoPlayRingingSound"), SettingsDefaultValue(false), SettingsStoreTarget(StoreTargetType.DatabaseLocal), SettingsValueType(typeof(bool))]
     public class SettingKuandoPlayRingingSound { }
 
-    [SettingsKey("kuandoRingingSound"), SettingsDefaultValue(""), SettingsStoreTarget(StoreTargetType.DatabaseLocal), SettingsValueType(typeof(string))]
+    [SettingsKey("kuandoRingingSound"), SettingsDefaultValue("OpenOffice"), SettingsStoreTarget(StoreTargetType.DatabaseLocal), SettingsValueType(typeof(string))]
     public class SettingKuandoRingingSound { }
 
-    [SettingsKey("kuandoRingingSoundVolume"), SettingsDefaultValue(50), SettingsStoreTarget(StoreTargetType.DatabaseLocal), SettingsValueType(typeof(int))]
+    [SettingsKey("kuandoRingingSoundVolume"), SettingsDefaultValue(2), SettingsStoreTarget(StoreTargetType.DatabaseLocal), SettingsValueType(typeof(int))]
     public class SettingKuandoRingingSoundVolume { }
 }

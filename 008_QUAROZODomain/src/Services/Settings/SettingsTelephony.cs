@@ -38,7 +38,7 @@ namespace QUAROZO.Domain.Services.Settings
     [SettingsKey("callhistoryFilter"), SettingsDefaultValue(0), SettingsStoreTarget(StoreTargetType.DatabaseLocal), SettingsValueType(typeof(int))]
     public class SettingCallhistoryFilter { }
 
-    [SettingsKey("calllistRefreshDelay"), SettingsDefaultValue(5), SettingsStoreTarget(StoreTargetType.DatabaseServer), SettingsValueType(typeof(int))]
+    [SettingsKey("calllistRefreshDelay"), SettingsDefaultValue(5000), SettingsStoreTarget(StoreTargetType.DatabaseServer), SettingsValueType(typeof(int))]
     public class SettingCallhistoryRefreshDelay { }
 
     [SettingsKey("connectionType"), SettingsDefaultValue("UDP"), SettingsStoreTarget(StoreTargetType.DatabaseServer), SettingsValueType(typeof(string))]
@@ -146,7 +146,7 @@ namespace QUAROZO.Domain.Services.Settings
     [SettingsKey("tapiNumberFormat"), SettingsDefaultValue(""), SettingsStoreTarget(StoreTargetType.DatabaseServer), SettingsValueType(typeof(string))]
     public class SettingTapiNumberFormat { }
 
-    [SettingsKey("timecallhistoryitems"), SettingsDefaultValue(30), SettingsStoreTarget(StoreTargetType.DatabaseServer), SettingsValueType(typeof(int))]
+    [SettingsKey("timecallhistoryitems"), SettingsDefaultValue(-1), SettingsStoreTarget(StoreTargetType.DatabaseServer), SettingsValueType(typeof(int))]
     public class SettingTimeCallhistoryItems { }
 
     [SettingsKey("timeToReRegister"), SettingsDefaultValue(300), SettingsStoreTarget(StoreTargetType.DatabaseServer), SettingsValueType(typeof(int))]
