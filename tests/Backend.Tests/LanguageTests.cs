@@ -17,6 +17,21 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void TextsHoldThePlaceholdersTheCodeFillsIn()
+        {
+            Localization.Culture = Localization.GetCultureFrom3LetterAcronym("deu");
+
+            Assert.Contains("%progress", Localization.GetString("AppInfo_DownloadUpdate"));
+            Assert.Contains("%version", Localization.GetString("AppInfo_UpdateAvailable"));
+            Assert.Contains("%d", Localization.GetString("AppInfo_VolumeLow"));
+            Assert.Contains("%d", Localization.GetString("AppInfo_CaptureVolumeLow"));
+            Assert.Contains("%error", Localization.GetString("Login_Failed"));
+            Assert.Contains("%number", Localization.GetString("Error_NoValidCallTarget"));
+            Assert.Contains("%t", Localization.GetString("Message_QuickLogin_ReceivedNotYetLoggedIn"));
+            Assert.Contains("%s", Localization.GetString("Message_QuickLogin_ReceivedNotYetLoggedIn"));
+        }
+
+        [Fact]
         public void IsNumericTakesTheStoredNegativeRedirectionIdsButNotALoneSign()
         {
             Assert.True("-1".IsNumeric());

@@ -50,12 +50,14 @@ namespace WinClient.View.Settings
         {
             if (!_alreadySaved)
             {
+                _applicationBase.EVENTS.RaiseCloneUpdate(_viewModel.ContactSource, null);
                 _viewModel.ContactSource.Save();
             }
         }
 
         private void btnBack_Click(object sender, AppButtonClickedEventArgs e)
         {
+            _applicationBase.EVENTS.RaiseCloneUpdate(_viewModel.ContactSource, null);
             _viewModel.ContactSource.Save();
             _alreadySaved = true;
 

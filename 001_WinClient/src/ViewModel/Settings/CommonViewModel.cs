@@ -217,6 +217,8 @@ public class CommonViewModel : INotifyPropertyChanged
         set { _speeddialsOrientation = value; OnPropertyChanged("SpeeddialsOrientation"); _applicationBase!.Settings.SetValue(typeof(SettingSpeeddialsOrientation), (int)value); }
     }
 
+    public Array SpeeddialsOrientations => Enum.GetValues(typeof(SpeeddialsOrientationType));
+
     public Setting? ImFeatureMode
     {
         get { return _imFeatureMode; }

@@ -1,6 +1,8 @@
+using System;
 using System.ComponentModel;
 using System.Reflection;
 using QUAROZO.Domain.Models.Contacts;
+using QUAROZO.Domain.Services.Contacts;
 using QUAROZO.Domain.Services.Logging;
 using WinClient.Model;
 
@@ -40,6 +42,9 @@ public class ContactSourcePropertiesViewModel : INotifyPropertyChanged
             OnPropertyChanged("ContactSource");
         }
     }
+
+    public Array ReplicationSchedules => Enum.GetValues(typeof(ContactRepository.ReplicationSchedule));
+    public Array ReplicationCyclicUnits => Enum.GetValues(typeof(ContactRepository.ReplicationCyclicUnit));
 
     public event PropertyChangedEventHandler PropertyChanged;
 
