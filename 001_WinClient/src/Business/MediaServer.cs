@@ -63,7 +63,8 @@ namespace WinClient.Business
                             }
                             finally
                             {
-                                ctx.Response.OutputStream.Close();
+                                try { ctx.Response.OutputStream.Close(); }
+                                catch { }
                             }
                         }, _listener.GetContext());
                     }
