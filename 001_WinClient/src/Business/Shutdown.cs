@@ -68,7 +68,7 @@ namespace WinClient.Business
                 }
             }
 
-            EventConnectorManager.Instance().NotifyShutDownAsync(applicationBase);
+            await EventConnectorManager.Instance().NotifyShutDownAsync(applicationBase);
             EventConnectorManager.ExitEventConnectors(applicationBase);
             PhonebookConnectorManager.ExitPhonebookConnectors(applicationBase);
 
