@@ -54,10 +54,12 @@ namespace WinClient.Controls
 
         private void OnPasswordChanged(string password)
         {
-            // Clearing only empties the editors. IsPseudoPasswordPresent and CanRevealPassword
-            // keep their last values.
+            // Clearing empties the editors and resets IsPseudoPasswordPresent and
+            // CanRevealPassword.
             if (string.IsNullOrEmpty(password))
             {
+                IsPseudoPasswordPresent = false;
+                CanRevealPassword = false;
                 if (Editor != null)
                 {
                     Editor.Password = string.Empty;
