@@ -29,9 +29,9 @@ namespace WinClient.CustomControls
                         Brushes.Black, 
                         VisualTreeHelper.GetDpi(this).PixelsPerDip);
 
-                // Compares Minimum with the offset, so only a zero Minimum resets the first label
-                // to x 0.
-                if (Minimum == i)
+                // The first offset is always zero, so the first label is placed
+                // at x 0.
+                if (i == 0.0)
                 {
                     start = 0;
                 }
