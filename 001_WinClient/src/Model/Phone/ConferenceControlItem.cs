@@ -135,7 +135,7 @@ namespace WinClient.Model.Phone
         public void StopCallTimer()
         {
             _stopwatch.Stop();
-            if (_timer != null) { _timer.Dispose(); }
+            if (_timer != null) { _timer.Dispose(); _timer = null; }
         }
 
         private void CallTimerTick(Object? o)
