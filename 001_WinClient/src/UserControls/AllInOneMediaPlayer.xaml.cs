@@ -77,6 +77,8 @@ namespace WinClient.UserControls
             timer.Interval = TimeSpan.FromSeconds(1);
             timer.Tick += timer_Tick;
             timer.Start();
+            Loaded += (s, e) => timer.Start();
+            Unloaded += (s, e) => timer.Stop();
         }
 
 
