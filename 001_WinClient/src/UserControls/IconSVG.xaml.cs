@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Markup;
 using System.Windows.Media;
 using System.Windows.Shapes;
 
@@ -131,8 +132,9 @@ namespace WinClient.UserControls
 
             if (icon != null)
             {
-                // The resource object itself becomes the Viewbox child, so the brushes set on it
-                // change that shared resource.
+                // A copy of the resource becomes the Viewbox child, so each control has its own
+                // Path and the brushes set on it stay with this control.
+                icon = (Path)XamlReader.Parse(XamlWriter.Save(icon));
                 iconTextButton.iconContainer.Child = icon;
 
                 // The cached brushes are only there after a change callback has run; if IconColor
