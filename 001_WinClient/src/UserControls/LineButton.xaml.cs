@@ -176,11 +176,11 @@ namespace WinClient.UserControls
                     path.Fill = @this._cachedIconColor;
                 }
 
-                // The highlight colour is applied after the icon colour, so whenever both are
-                // cached the icon ends up in the highlight colour.
+                // The highlight colour belongs to the marker, so the icon keeps the icon colour
+                // whatever order the properties are set in.
                 if (@this._cachedHighlightColor != null)
                 {
-                    path.Fill = @this._cachedHighlightColor;
+                    @this.Marker.Fill = @this._cachedHighlightColor;
                 }
             }
         }
