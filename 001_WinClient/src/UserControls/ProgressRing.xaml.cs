@@ -58,9 +58,9 @@ namespace WinClient.UserControls {
 
         private void Stop() {
             _animationTimer.Stop();
-            // Every Stop, including the one on Unload, resets the whole application's cursor
-            // override to Arrow. This also overrides any cursor that other code has set.
-            Mouse.OverrideCursor = Cursors.Arrow;
+            // Every Stop, including the one on Unload, clears the whole application's cursor
+            // override. This also clears any override cursor that other code has set.
+            Mouse.OverrideCursor = null;
             _animationTimer.Tick -= HandleAnimationTick;
         }
 
