@@ -46,23 +46,27 @@ namespace WinClient.View
         }
 
         /// <summary>
-        /// A cached page is returned as is; the page is added to the cache before InitializeAsync
-        /// finishes, so a second call during startup gets the same instance, possibly before its
-        /// view model is set.
+        /// A cached page is returned as is; the page is added to the cache only after InitializeAsync
+        /// finishes, so a cached page always has its view model and a failed startup caches nothing.
         /// </summary>
-        public static Task<CallHistoryPage> CreateAsync(ApplicationBase applicationBase)
+        public static async Task<CallHistoryPage> CreateAsync(ApplicationBase applicationBase)
         {
             AppCenterHelper.TrackEvent("OpenPageCallhistory");
 
             string cacheKey = typeof(CallHistoryPage).FullName;
             if (applicationBase.PageCache.TryGetValue(cacheKey, out var cachedPage))
             {
-                return Task.FromResult<CallHistoryPage>((CallHistoryPage)cachedPage);
+                return (CallHistoryPage)cachedPage;
             }
 
             var newPage = new CallHistoryPage();
+            await newPage.InitializeAsync(applicationBase);
+            if (applicationBase.PageCache.TryGetValue(cacheKey, out var startedPage))
+            {
+                return (CallHistoryPage)startedPage;
+            }
             applicationBase.PageCache.Add(cacheKey, newPage);
-            return newPage.InitializeAsync(applicationBase);
+            return newPage;
         }
 
         private async Task<CallHistoryPage> InitializeAsync(ApplicationBase applicationBase)
