@@ -41,20 +41,20 @@ namespace WinClient.View
         private bool _contactsListLoaded;
         private Model.Other.SortBy _lastSortBy;
 
-        public static Task<ContactsPage> CreateAsync(ApplicationBase applicationBase)
+        public static async Task<ContactsPage> CreateAsync(ApplicationBase applicationBase)
         {
             AppCenterHelper.TrackEvent("OpenPageContacts");
 
             string className = typeof(ContactsPage).FullName;
             if (applicationBase.PageCache.TryGetValue(className, out object pageObject))
             {
-                return Task.FromResult((ContactsPage)pageObject);
+                return (ContactsPage)pageObject;
             }
 
-            ContactsPage contactsPage = new ContactsPage();
-            applicationBase.PageCache.Add(className, contactsPage);
+            ContactsPage contactsPage = await new ContactsPage().InitializeAsync(applicationBase);
+            applicationBase.PageCache[className] = contactsPage;
 
-            return contactsPage.InitializeAsync(applicationBase);
+            return contactsPage;
         }
 
         private async Task<ContactsPage> InitializeAsync(ApplicationBase applicationBase)
