@@ -146,9 +146,11 @@ namespace WinClient.View.Dialogs.CallCenter
             }
             else if (errorType == CallHistoryInfoErrorType.VersionMismatch)
             {
-                // The return value is ignored, so the save continues even when the agent cancels
-                // the merge dialog or the reload fails.
-                await HandleVersionMismatchAsync();
+                // The save stops when the agent cancels the merge dialog or the reload fails.
+                if (!await HandleVersionMismatchAsync())
+                {
+                    return;
+                }
             }
 
             // Overwrites the local record with the server copy, then reapplies the agent's status
@@ -169,7 +171,7 @@ namespace WinClient.View.Dialogs.CallCenter
 
         /// <summary>
         /// Saves the comment and status when Close is clicked. The window closes at the end unless
-        /// a read error occurs and the agent chooses to stay.
+        /// a read error occurs and the agent chooses to stay, or a version mismatch is not resolved.
         /// </summary>
         private async Task UpdateDataOnClosingWindowAsync()
         {
@@ -197,7 +199,10 @@ namespace WinClient.View.Dialogs.CallCenter
                 }
                 else if (errorType == CallHistoryInfoErrorType.VersionMismatch)
                 {
-                    await HandleVersionMismatchAsync();
+                    if (!await HandleVersionMismatchAsync())
+                    {
+                        return;
+                    }
                 }
                 PropertyCopier<CallHistoryInfo>.CopyProperties(callHistoryInfo, _queueCallHistoryItem.InfoData);
 
