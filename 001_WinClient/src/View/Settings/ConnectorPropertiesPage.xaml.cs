@@ -59,6 +59,7 @@ namespace WinClient.View.Settings
             {
                 _viewModel.Connector.Save(_applicationBase);
             }
+            _alreadySaved = false;
         }
 
         /// <summary>
