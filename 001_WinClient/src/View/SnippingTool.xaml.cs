@@ -13,6 +13,9 @@ namespace WinClient.View
     public partial class SnippingTool : Window
     {
         private static readonly LoggerService log = LoggerService.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
+
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(System.IntPtr hObject);
         
         public SnippingTool()
         {
@@ -89,7 +92,15 @@ namespace WinClient.View
                     // CopyFromScreen.
                     System.Windows.Point pointScreen = snipper.PointToScreen(new System.Windows.Point(1, 1));
                     gfxScreenshot.CopyFromScreen((int)pointScreen.X, (int)pointScreen.Y, 0, 0, bmpScreenshot.Size);
-                    bmSource = Imaging.CreateBitmapSourceFromHBitmap(bmpScreenshot.GetHbitmap(), System.IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                    System.IntPtr hBitmap = bmpScreenshot.GetHbitmap();
+                    try
+                    {
+                        bmSource = Imaging.CreateBitmapSourceFromHBitmap(hBitmap, System.IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                    }
+                    finally
+                    {
+                        DeleteObject(hBitmap);
+                    }
                 }
                 Utils.SaveImageToFile(bmSource, "bmp", @"C:\tmp\" + "screenshot.png");
             }
