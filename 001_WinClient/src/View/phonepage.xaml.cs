@@ -29,6 +29,7 @@ public partial class PhonePage : UserControl
 
   private ApplicationBase _applicationBaseUI;
   private QUAROZO.Domain.Models.Others.ApplicationBaseX _applicationBase;
+  private Task<PhonePage> _initializeTask;
   public const int
     SPEEDDIAL_WIDTH = 220,
     SPEEDDIAL_HEIGHT = 50,
@@ -53,7 +54,7 @@ public partial class PhonePage : UserControl
   /// Returns the cached page when there is one, so handlers and view state stay with a single
   /// instance. Only the speed-dial layout is recomputed from the grid constants on each open.
   /// </summary>
-  public static Task<PhonePage> CreateAsync(ApplicationBase applicationBase)
+  public static async Task<PhonePage> CreateAsync(ApplicationBase applicationBase)
   {
     AppCenterHelper.TrackEvent("OpenPagePhone");
 
@@ -62,20 +63,30 @@ public partial class PhonePage : UserControl
     if (applicationBase.PageCache.TryGetValue(key, out var cachedUserControl))
     {
       var cachedSpeedDial = (PhonePage)cachedUserControl;
+      await cachedSpeedDial._initializeTask;
       cachedSpeedDial.ViewModel.RefreshSpeeddialRepresentation(
           SPEEDDIAL_WIDTH,
           SPEEDDIAL_HEIGHT,
           SPEEDDIAL_HORIZONTAL_SPACING,
           SPEEDDIAL_VERTICAL_SPACING
         );
-      return Task.FromResult(cachedSpeedDial);
+      return cachedSpeedDial;
     }
 
     var speedDialPage = new PhonePage();
     // The page is cached before initialization has finished. A second call that arrives while
-    // InitializeAsync is still running gets this instance with ViewModel still unset.
+    // InitializeAsync is still running waits for that initialization to complete.
     applicationBase.PageCache.Add(key, speedDialPage);
-    return speedDialPage.InitializeAsync(applicationBase);
+    speedDialPage._initializeTask = speedDialPage.InitializeAsync(applicationBase);
+    try
+    {
+      return await speedDialPage._initializeTask;
+    }
+    catch
+    {
+      applicationBase.PageCache.Remove(key);
+      throw;
+    }
   }
 
   async Task<PhonePage> InitializeAsync(ApplicationBase applicationBase)
