@@ -159,10 +159,16 @@ namespace WinClient.ViewModel
                 return;
             }
 
-            // The refresh re-reads as many entries as the pages loaded so far hold, not counting
-            // the current one. For example, with _currentPage at 2 it requests 40 items. The size
-            // is capped at 500, which is reached once _currentPage is 25.
-            int newPagesize = _currentPage * CALLLOGS_PAGESIZE;
+            // Entries of another queue do not belong in a list filtered to a single queue.
+            if (_currentQueueFilter != null && _currentQueueFilter.Id != 0 && _currentQueueFilter.Id != queue.Id)
+            {
+                return;
+            }
+
+            // The refresh re-reads as many entries as the pages loaded so far hold, including
+            // the current one. For example, with _currentPage at 2 it requests 60 items. The size
+            // is capped at 500, which is reached once _currentPage is 24.
+            int newPagesize = (_currentPage + 1) * CALLLOGS_PAGESIZE;
             // This asks for page 0, restricted to the changed queue only, but the current time and
             // callback filters still apply. Items already in the list are updated in place by
             // CallLogId; new ones are added.
