@@ -348,6 +348,8 @@ namespace WinClient.ViewModel
                 // The lock is held across the server calls, so fills and badge resets wait until
                 // every deletion has finished.
                 s_mutexCallhistory.Wait();
+                try
+                {
                 if (deleteOlderItems)
                 {
                     CallHistoryItem? _item = _callhistoryRaw.FirstOrDefault(k => k.Id == id);
@@ -385,7 +387,11 @@ namespace WinClient.ViewModel
                         _callhistoryRaw.Remove(item);
                     }
                 }
-                s_mutexCallhistory.Release();
+                }
+                finally
+                {
+                    s_mutexCallhistory.Release();
+                }
             });
         }
 
@@ -394,6 +400,8 @@ namespace WinClient.ViewModel
             await Task.Run(async () =>
             {
                 await _s_mutexVoicemessages.WaitAsync();
+                try
+                {
                 if (deleteOlderItems)
                 {
                     VoicemessageItem? _item = _voicemessagesRaw.FirstOrDefault(c => c.Id == id);
@@ -426,7 +434,11 @@ namespace WinClient.ViewModel
                         _voicemessagesRaw.Remove(item);
                     }
                 }
-                _s_mutexVoicemessages.Release();
+                }
+                finally
+                {
+                    _s_mutexVoicemessages.Release();
+                }
             });
         }
 
