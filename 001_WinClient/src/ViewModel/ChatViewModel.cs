@@ -230,8 +230,8 @@ namespace WinClient.ViewModel
         {
             _currentKontakteFilter = filterText;
             _kontakte.Refresh();
-            // Refresh can hide or show rows, so ACTIVE is set again from AktuellerKontakt; every
-            // listed contact needs a Jid here.
+            // Refresh can hide or show rows, so ACTIVE is set again from AktuellerKontakt; a
+            // listed contact without a Jid is set INACTIVE.
             SetCurrentContactActive();
         }
 
@@ -239,7 +239,7 @@ namespace WinClient.ViewModel
         {
             foreach (Kontakt kontakt in _applicationBase.KontaktVerlaufHandler.Kontakte)
             {
-                if (kontakt.Jid.Bare == _applicationBase.AktuellerKontakt?.Jid?.Bare)
+                if (kontakt.Jid != null && kontakt.Jid.Bare == _applicationBase.AktuellerKontakt?.Jid?.Bare)
                 {
                     kontakt.State = Kontakt.StateType.Active;
                 }
