@@ -101,8 +101,8 @@ namespace WinClient.ViewModel
                 {
                     _numbersRaw.Add(number.Number);
                 }
-                _numbers.Refresh();
             }
+            _numbers.Refresh();
 
             // Awaited before the notices below, so the bindings read the new presence together
             // with the new contact.
@@ -195,6 +195,10 @@ namespace WinClient.ViewModel
         {
             get
             {
+                if (_presenceInfo?.Statemessage != null)
+                {
+                    return _presenceInfo.Statemessage;
+                }
                 if (_contact != null)
                 {
                     return _contact.PresenceMessage;
