@@ -75,13 +75,13 @@ namespace WinClient.ViewModel
                     {
                         TextMessageNotifierItem textMessageNotifierItem = notifierItem as TextMessageNotifierItem;
 
-                        if (textMessageNotifierItem != null)
+                        if (textMessageNotifierItem != null && ((TextMessageNotificationRequestInfo)notificationInfo).OtherParty == ((TextMessageNotificationRequestInfo)textMessageNotifierItem.NotificationInfo).OtherParty)
                         {
                             textMessageNotifierItem.UnreadMessageCount++;
 
-                            // Any text message only raises the unread count of the first
-                            // text-message item found, whatever its OtherParty, so at most one
-                            // such item is ever added this way. The finally block still releases
+                            // A text message raises the unread count of the text-message item
+                            // with the same OtherParty, so at most one such item per OtherParty
+                            // is added this way. The finally block still releases
                             // the semaphore on this return.
                             return;
                         }
