@@ -31,17 +31,19 @@ public class ConnectorsSettingsViewModel : INotifyPropertyChanged
     }
 
     /// <summary>
-    /// Loading runs on a worker thread; the collection view is also obtained there, so Connectors
-    /// stays null until this task finishes.
+    /// Loading runs on a worker thread; the collection view is obtained afterwards on the calling
+    /// thread, so Connectors stays null until this task finishes.
     /// </summary>
     public async Task InitializeAsync()
     {
         await Task.Run(() =>
         {
             LoadEventConnectors();
-
-            _connectors = (CollectionView)CollectionViewSource.GetDefaultView(_connectorsRaw);
         });
+
+        _connectors = (CollectionView)CollectionViewSource.GetDefaultView(_connectorsRaw);
+        OnPropertyChanged("Connectors");
+        OnPropertyChanged("ConnectorsLoaded");
     }
 
     public CollectionView Connectors => _connectors;
@@ -56,7 +58,7 @@ public class ConnectorsSettingsViewModel : INotifyPropertyChanged
     {
         // Reload before InitializeAsync has run must be a no-op, as there is no view to refresh
         // yet.
-        if (_connectorsRaw == null) return;
+        if (_connectors == null) return;
         _connectorsRaw.Clear();
 
         LoadEventConnectors();
