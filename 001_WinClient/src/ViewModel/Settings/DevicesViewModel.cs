@@ -400,6 +400,8 @@ namespace WinClient.ViewModel.Settings
             set
             {
                 s_renderDeviceMutex.Wait();
+                try
+                {
 
                 _currentAudioPlaybackDeviceId = value;
                 OnPropertyChanged(nameof(CurrentAudioPlaybackDeviceId));
@@ -414,7 +416,11 @@ namespace WinClient.ViewModel.Settings
                     }
                 }
 
-                s_renderDeviceMutex.Release();
+                }
+                finally
+                {
+                    s_renderDeviceMutex.Release();
+                }
             }
         }
 
@@ -434,6 +440,8 @@ namespace WinClient.ViewModel.Settings
             set
             {
                 s_captureDeviceMutex.Wait();
+                try
+                {
 
                 _currentAudioCaptureDeviceId = value;
                 OnPropertyChanged(nameof(CurrentAudioCaptureDeviceId));
@@ -448,7 +456,11 @@ namespace WinClient.ViewModel.Settings
                     }
                 }
 
-                s_captureDeviceMutex.Release();
+                }
+                finally
+                {
+                    s_captureDeviceMutex.Release();
+                }
             }
         }
 
