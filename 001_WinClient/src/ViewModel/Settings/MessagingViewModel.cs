@@ -79,9 +79,8 @@ namespace WinClient.ViewModel.Settings
             //Messaging startup
             _statusOnClose = _applicationBase.Settings.GetSetting(typeof(SettingStatusOnClose));
 
-            // Unlike the other reads this one calls .Value without a fallback, so a missing close
-            // status throws InvalidOperationException and aborts the rest of Initialize.
-            _statusOnCloseStatus = (StatusOnCloseStates)_applicationBase.Settings.GetIntValue(typeof(SettingStatusOnCloseStatus)).Value;
+            // A missing close status falls back to Unknown, so neither Away nor Dnd is selected.
+            _statusOnCloseStatus = (StatusOnCloseStates)(_applicationBase.Settings.GetIntValue(typeof(SettingStatusOnCloseStatus)) ?? (int)StatusOnCloseStates.Unknown);
             _statusOnCloseStatusSetting = _applicationBase.Settings.GetSetting(typeof(SettingStatusOnCloseStatus));
             _statusOnCloseMessage = _applicationBase.Settings.GetStringValue(typeof(SettingStatusOnCloseMessage)) ?? string.Empty;
             _statusOnCloseMessageSetting = _applicationBase.Settings.GetSetting(typeof(SettingStatusOnCloseMessage));
