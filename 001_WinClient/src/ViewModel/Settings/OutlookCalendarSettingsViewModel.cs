@@ -32,6 +32,7 @@ namespace WinClient.ViewModel.Settings
 
         StringCollection _activeCalendars = new StringCollection();
         ObservableCollection<OutlookFolderInfo> _calendars = new ObservableCollection<OutlookFolderInfo>();
+        bool _calendarsLoaded = false;
 
         public OutlookCalendarSettingsViewModel(ApplicationBaseX applicationBase, SettingsViewModel baseViewModel)
         {
@@ -58,6 +59,10 @@ namespace WinClient.ViewModel.Settings
         /// </summary>
         private void SaveValues()
         {
+            if (!_calendarsLoaded)
+            {
+                return;
+            }
             string calendars = "";
             foreach (var cal in _calendars)
             {
@@ -108,6 +113,7 @@ namespace WinClient.ViewModel.Settings
             // A null result keeps the current list as it is instead of emptying it.
             if (calendars != null)
             {
+                _calendarsLoaded = true;
                 _calendars.Clear();
                 foreach (OutlookFolderInfo folderInfo in calendars)
                 {
