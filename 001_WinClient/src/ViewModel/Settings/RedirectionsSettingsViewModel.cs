@@ -100,17 +100,17 @@ namespace WinClient.ViewModel.Settings
             {
                 foreach (RedirectionProfile rp in redirectionProfiles)
                 {
-                    // The management list holds a PersistentRedirectionProfile wrapper, while the
-                    // select list gets the original object, so the two lists hold different
-                    // instances for the same profile.
+                    // Both lists hold the same PersistentRedirectionProfile wrapper for a profile.
                     PersistentRedirectionProfile item = new PersistentRedirectionProfile(rp);
                     _redirectionProfilesRaw.Add(item);
                     // Profiles with missing input can still be managed but cannot be chosen for an
                     // event.
                     if (!rp.MissingInput)
                     {
-                        _redirectionProfilesSelectListRaw.Add(rp);
+                        _redirectionProfilesSelectListRaw.Add(item);
                     }
+                    // Only the wrapper is kept, so the loaded original is released from CloneUpdate.
+                    rp.Dispose();
                 }
             }
 
@@ -133,8 +133,7 @@ namespace WinClient.ViewModel.Settings
         }
 
         /// <summary>
-        /// Disposes every entry in both lists, including the reset and no-op entries and the
-        /// unwrapped originals in the select list.
+        /// Disposes every entry in both lists, including the reset and no-op entries.
         /// </summary>
         public async System.Threading.Tasks.Task Leave()
         {
@@ -329,7 +328,7 @@ namespace WinClient.ViewModel.Settings
                     }
                 }
 
-                // Unlike Enter, the same wrapper instance goes into both lists.
+                // As in Enter, the same wrapper instance goes into both lists.
                 PersistentRedirectionProfile item = new PersistentRedirectionProfile(redirectionProfile);
 
                 _redirectionProfilesRaw.Add(item);
