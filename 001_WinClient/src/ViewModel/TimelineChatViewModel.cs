@@ -562,8 +562,11 @@ namespace WinClient.ViewModel
         private void AddTimelineItem(TimelineItem timelineItem, bool delayLoad = false)
         {
             // The whole add is done under the collection lock, including building the formatted
-            // text. The lock is not reentrant, so code called here must not take it again.
+            // text. The lock is not reentrant, so code called here must not take it again; it is
+            // released in a finally block.
             _timelineItemCollectionMutex.Wait();
+            try
+            {
             if (timelineItem is TextMessage tm)
             {
                 // build formatted text
@@ -580,8 +583,11 @@ namespace WinClient.ViewModel
             {
                 _itemsRaw.Add(timelineItem);    
             }
-
-            _timelineItemCollectionMutex.Release();
+            }
+            finally
+            {
+                _timelineItemCollectionMutex.Release();
+            }
         }
 
         public void RemoveMessage(Message message)
@@ -602,9 +608,11 @@ namespace WinClient.ViewModel
                 return;
             }
 
-            // Only one chat load runs at a time. The lock is released at the end without
-            // try/finally, so an exception before that point leaves it held.
+            // Only one chat load runs at a time. The lock is released in a finally block, so an
+            // exception while loading does not leave it held.
             await _displayChatMutex.WaitAsync();
+            try
+            {
 
             log.Debug("Show chat for contact: " + jid?.Bare);
             await DisplayChatMessagesAsync(jid, reloadItems);
@@ -625,7 +633,11 @@ namespace WinClient.ViewModel
                 _userControl.ScrollToEnd();
             }
             
-            _displayChatMutex.Release();
+            }
+            finally
+            {
+                _displayChatMutex.Release();
+            }
         }
 
         #endregion Public Methods
