@@ -26,6 +26,7 @@ namespace WinClient.ViewModel
         private ViewModeType _viewMode = ViewModeType.Contacts;
         private List<VerlaufKontaktItem> verlaufKontakte = new List<VerlaufKontaktItem>();
         private List<VerlaufItem> _verlaufRaw = new List<VerlaufItem>();
+        private int _fillGeneration = 0;
         VerlaufKontaktItem _kontakt;
         bool _isNotComposing = false;
         bool _isComposing = false;
@@ -105,6 +106,7 @@ namespace WinClient.ViewModel
         /// </summary>
         public async Task FillVerlaufAsync(bool reload)
         {
+            var generation = ++_fillGeneration;
             // Every rebuild resets the UI to the contact overview with no filter and no selected
             // contact, even when the user was in a detail view. Setting Filter also writes back to
             // ApplicationBaseX.AktuellerVerlaufFilter and refreshes the view.
@@ -190,6 +192,7 @@ namespace WinClient.ViewModel
                     }
                 }
 
+                if (generation != _fillGeneration) return;
                 verlaufKontakte.Clear();
                 foreach (var kontaktVerlaufItem in kontaktVerlauf.Values)
                 {
@@ -282,6 +285,7 @@ namespace WinClient.ViewModel
         /// <param name="verlaufKontaktItem"></param>
         public void DisplayVerlaufForContact(VerlaufKontaktItem verlaufKontaktItem)
         {
+            _fillGeneration++;
             ViewMode = ViewModeType.Details;
             Kontakt = verlaufKontaktItem;
             _verlaufRaw.Clear();
