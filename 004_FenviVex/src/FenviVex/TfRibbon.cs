@@ -598,7 +598,7 @@ namespace FenviVex
             sb.Append("\"");
 
             sb.Append(" label=\"");
-            sb.Append(name);
+            sb.Append(System.Security.SecurityElement.Escape(name));
             sb.Append("\"");
 
             sb.Append(">");
