@@ -189,6 +189,7 @@ namespace WinClient.Service.IPC
                             if (_callback != null)
                                 _callback(id, content);
                         }
+                        handler.Close();
                     }
                     else
                     {
@@ -197,10 +198,15 @@ namespace WinClient.Service.IPC
                         new AsyncCallback(ReceiveCallback), state);
                     }
                 }
+                else
+                {
+                    handler.Close();
+                }
             }
             catch (Exception ex)
             {
                 TfUtils.Log(ex.Message);
+                if (state.workSocket != null) { state.workSocket.Close(); }
             }
         }
 
