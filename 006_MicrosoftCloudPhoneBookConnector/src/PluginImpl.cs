@@ -350,6 +350,7 @@ namespace MicrosoftCloudPhoneBookConnector
 					// list built for the first.
 					if (_contacts.Count == 0)
 					{
+						await ConnectAsync();
 						var contacts = await GetContactsAsync();
 						if (contacts?.Value != null)
 							foreach (var contact in contacts.Value)
@@ -473,19 +474,29 @@ namespace MicrosoftCloudPhoneBookConnector
 			return address.ToString();
 		}
 
-		private Task<ContactCollectionResponse> GetContactsAsync()
+		private async Task<ContactCollectionResponse> GetContactsAsync()
 		{
 			if (_userClient == null)
 			{
 				throw new NullReferenceException("Graph has not been initialized for user auth");
 			}
 
-			// Requests only the fields mapped into PhonebookEntry; the result is a single response
-			// page.
-			return _userClient.Me.Contacts.GetAsync((config) =>
+			// Requests only the fields mapped into PhonebookEntry; all response pages are
+			// collected into the first one.
+			var result = await _userClient.Me.Contacts.GetAsync((config) =>
 			{
 				config.QueryParameters.Select = new string[] { "Surname", "GivenName", "BusinessAddress", "CompanyName", "EmailAddresses", "PersonalNotes", "HomePhones", "MobilePhone", "BusinessPhones" };
 			});
+			var page = result;
+			while (!string.IsNullOrEmpty(page?.OdataNextLink))
+			{
+				page = await _userClient.Me.Contacts.WithUrl(page.OdataNextLink).GetAsync();
+				if (page?.Value != null && result.Value != null)
+				{
+					result.Value.AddRange(page.Value);
+				}
+			}
+			return result;
 		}
 
 		public List<PhonebookEntry> Search(string context, string searchParams)
