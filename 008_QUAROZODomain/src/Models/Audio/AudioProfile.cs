@@ -391,7 +391,7 @@ public class AudioProfile : INotifyPropertyChanged
                     // flag is cleared on all rows before this row writes its own value.
                     if (_isDefault)
                     {
-                        sContext.AudioProfiles.ForEachAsync(a => a.IsDefault = 0);
+                        sContext.AudioProfiles.ToList().ForEach(a => a.IsDefault = 0);
                     }
 
                     // An unsaved profile (Id 0) finds no row and is inserted; after that Id holds
