@@ -70,13 +70,12 @@ public class VoicemessageItem : TimelineItem
         {
             foreach (var number in _mergedContact.Numbers)
             {
-                // With exactly one number present, only its Type is updated from a matching
-                // number; nothing is added. With any other count, every merged number is appended,
-                // duplicates included.
-                if (_numbers.Count == 1)
+                // A number already present only has its Type updated from the matching merged
+                // number; numbers not yet present are appended.
+                var firstNumber = _numbers.FirstOrDefault(s => s.Number == number.Number);
+                if (firstNumber != null)
                 {
-                    var firstNumber = _numbers.FirstOrDefault(s => s.Number == number.Number);
-                    if (firstNumber != null && !string.IsNullOrWhiteSpace(firstNumber.Number))
+                    if (!string.IsNullOrWhiteSpace(firstNumber.Number))
                     {
                         firstNumber.Type = number.Type;
                     }
