@@ -53,22 +53,22 @@ namespace QUAROZO.Domain.Models.Contacts
 
         /// <summary>
         /// Combines the fields and number texts into a value for detecting content changes; a null
-        /// field makes the lifted sum null, which resets the running hash to 31.
+        /// field contributes 31 in place of its hash.
         /// </summary>
         public int GetCustomHashCode()
         {
             var hash = 13;
             hash = (hash * 7) + _id.GetHashCode();
-            hash = ((hash * 7) + _lastname?.GetHashCode()) ?? 31;
-            hash = ((hash * 7) + _firstname?.GetHashCode()) ?? 31;
-            hash = ((hash * 7) + _company?.GetHashCode()) ?? 31;
-            hash = ((hash * 7) + _city?.GetHashCode()) ?? 31;
-            hash = ((hash * 7) + _email?.GetHashCode()) ?? 31;
-            hash = ((hash * 7) + _jid?.GetHashCode()) ?? 31;
+            hash = (hash * 7) + (_lastname?.GetHashCode() ?? 31);
+            hash = (hash * 7) + (_firstname?.GetHashCode() ?? 31);
+            hash = (hash * 7) + (_company?.GetHashCode() ?? 31);
+            hash = (hash * 7) + (_city?.GetHashCode() ?? 31);
+            hash = (hash * 7) + (_email?.GetHashCode() ?? 31);
+            hash = (hash * 7) + (_jid?.GetHashCode() ?? 31);
 
             foreach (var number in _numbers)
             {
-                hash = ((hash * 7) + number.Number?.GetHashCode()) ?? 31;
+                hash = (hash * 7) + (number.Number?.GetHashCode() ?? 31);
             }
 
             return hash;
