@@ -199,7 +199,7 @@ namespace QUAROZO.Domain.Models.Messaging
         }
 
         /// <summary>
-        /// Copy constructor; the message type is not copied and keeps its default.
+        /// Copy constructor.
         /// </summary>
         public Message(Message message)
             : base(message)
@@ -211,6 +211,7 @@ namespace QUAROZO.Domain.Models.Messaging
             _secure = message._secure;
             _sibling = message._sibling;
             _messageId = message._messageId;
+            _type = message._type;
             _error = message.Error;
         }
 
