@@ -37,8 +37,8 @@ namespace QUAROZO.Domain.Models.Others
         /// </summary>
         public override int GetHashCode()
         {
-            // Throws NullReferenceException when Server, Username or Password is null.
-            return ((13 * 7 + this.Server.GetHashCode()) * 7 + this.Username.GetHashCode()) * 7 + this.Password.GetHashCode();
+            // Uses only Server and Username, matching Equals; a null value contributes 0.
+            return (13 * 7 + (this.Server == null ? 0 : this.Server.GetHashCode())) * 7 + (this.Username == null ? 0 : this.Username.GetHashCode());
         }
         /// <summary>
         /// Overloaded '=='-Operator
