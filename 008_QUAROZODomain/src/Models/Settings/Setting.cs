@@ -110,6 +110,7 @@ namespace QUAROZO.Domain.Models.Settings
 
         public Setting(string key)
         {
+            KeyName = key;
             AttachStoreTargetType(key);
         }
 
