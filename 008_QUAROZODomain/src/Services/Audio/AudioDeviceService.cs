@@ -42,6 +42,7 @@ namespace QUAROZO.Domain.Services.Audio
         private MMDeviceEnumerator _deviceEnum = new MMDeviceEnumerator();
 
         private Dictionary<string, WaveOut> _runningWavPlaybacks = new Dictionary<string, WaveOut>();
+        private Dictionary<string, WaveFileReader> _runningWavReaders = new Dictionary<string, WaveFileReader>();
 
         private DeviceVolumeNotificationHandler _currentRenderDeviceHandler = null;
         private DeviceVolumeNotificationHandler _currentCaptureDeviceHandler = null;
@@ -438,20 +439,19 @@ namespace QUAROZO.Domain.Services.Audio
 
                         // Playback goes through LoopStream regardless of the loop argument, so the
                         // loop flag has no effect here.
-                        var lStream = new LoopStream(new WaveFileReader(filepath));
+                        var reader = new WaveFileReader(filepath);
+                        var lStream = new LoopStream(reader);
 
                         WaveOut waveOut;
-                        // A running playback with the same id is reused and re-initialised rather
-                        // than added twice, so the dictionary holds at most one WaveOut per id.
+                        // A running playback with the same id is stopped and released before a new
+                        // one is added, so the dictionary holds at most one WaveOut per id.
                         if (_runningWavPlaybacks.ContainsKey(id))
                         {
-                            waveOut = _runningWavPlaybacks[id];
+                            Stop(id);
                         }
-                        else
-                        {
-                            waveOut = new WaveOut();
-                            _runningWavPlaybacks.Add(id, waveOut);
-                        }
+                        waveOut = new WaveOut();
+                        _runningWavPlaybacks.Add(id, waveOut);
+                        _runningWavReaders[id] = reader;
 
                         if (audioDeviceIndex >= 0)
                         {
@@ -478,13 +478,19 @@ namespace QUAROZO.Domain.Services.Audio
                 if (_runningWavPlaybacks.TryGetValue(id, out WaveOut waveOut))
                 {
                     waveOut.Stop();
+                    waveOut.Dispose();
                     _runningWavPlaybacks.Remove(id);
+                }
+                if (_runningWavReaders.TryGetValue(id, out WaveFileReader reader))
+                {
+                    reader.Dispose();
+                    _runningWavReaders.Remove(id);
                 }
             }
         }
 
         /// <summary>
-        /// Each tone uses a fixed id, so a second play call for the same tone reuses its WaveOut
+        /// Each tone uses a fixed id, so a second play call for the same tone replaces its WaveOut
         /// and stop finds it again. Play and Stop are marshalled to the WPF dispatcher thread.
         /// </summary>
         public void PlayDialtone(bool play = true)
@@ -738,10 +744,15 @@ namespace QUAROZO.Domain.Services.Audio
         {
             s_mutex.Wait();
 
-            UpdateDevices();
-            Task.Run(_applicationBase.EVENTS.RaiseAudioDeviceListChange);
-
-            s_mutex.Release();
+            try
+            {
+                UpdateDevices();
+                Task.Run(_applicationBase.EVENTS.RaiseAudioDeviceListChange);
+            }
+            finally
+            {
+                s_mutex.Release();
+            }
         }
 
         /// <summary>
@@ -769,6 +780,7 @@ namespace QUAROZO.Domain.Services.Audio
             {
                 CalculateCurrentDeviceIds(true);
                 newDefault.Active = true;
+                AudioProfile.DeactivateAllAudioProfilesExcept(newDefault);
                 _applicationBase.EVENTS.RaiseCloneUpdate(newDefault, null);
             }
             else
@@ -781,10 +793,14 @@ namespace QUAROZO.Domain.Services.Audio
         public void ActivateDefaultAudioProfile()
         {
             s_mutex.Wait();
-            
-            InternalActivateDefaultAudioProfile();
-            
-            s_mutex.Release();
+            try
+            {
+                InternalActivateDefaultAudioProfile();
+            }
+            finally
+            {
+                s_mutex.Release();
+            }
         }
 
         /// <summary>
@@ -1058,13 +1074,17 @@ namespace QUAROZO.Domain.Services.Audio
         public void UpdateDefaultCommunicationDevice()
         {
             s_mutex.Wait();
-
-            log.Debug("Default communication device changed");
-            _lastSetCaptureDeviceId = null;
-            _lastSetRenderDeviceId = null;
-            UpdateDevices();
-
-            s_mutex.Release();
+            try
+            {
+                log.Debug("Default communication device changed");
+                _lastSetCaptureDeviceId = null;
+                _lastSetRenderDeviceId = null;
+                UpdateDevices();
+            }
+            finally
+            {
+                s_mutex.Release();
+            }
         }
 
         public string GetSettingsRenderDeviceId()
