@@ -74,10 +74,14 @@ public class DatevController : IDisposable
     {
         string prog = Path.Combine("DatevWrapper.exe");
 
-        // A fixed path, when it exists, takes precedence over the installed location.
+        // In debug builds, a fixed path, when it exists, takes precedence over the installed location.
         string tmpPath =
             @"C:\Quarolin\client\DatevWrapper\bin\x86\Debug\net8.0-windows\DatevWrapper.exe";
-        if (File.Exists(tmpPath))
+        bool useTmpPath = false;
+#if DEBUG
+        useTmpPath = File.Exists(tmpPath);
+#endif
+        if (useTmpPath)
         {
             prog = tmpPath;
         }
@@ -214,14 +218,17 @@ public class DatevController : IDisposable
                     continue;
                 }
 
-                if (this._adressatenList.TryGetValue(number, out var existing))
+                lock (this._sync)
                 {
-                    existing.Add(a);
-                    this._adressatenList[number] = existing;
-                }
-                else
-                {
-                    this._adressatenList.Add(number, [a]);
+                    if (this._adressatenList.TryGetValue(number, out var existing))
+                    {
+                        existing.Add(a);
+                        this._adressatenList[number] = existing;
+                    }
+                    else
+                    {
+                        this._adressatenList.Add(number, [a]);
+                    }
                 }
             }
         }
@@ -260,14 +267,17 @@ public class DatevController : IDisposable
                     continue;
                 }
 
-                if (this._institutionenList.TryGetValue(number, out var existing))
+                lock (this._sync)
                 {
-                    existing.Add(i);
-                    this._institutionenList[number] = existing;
-                }
-                else
-                {
-                    this._institutionenList.Add(number, [i]);
+                    if (this._institutionenList.TryGetValue(number, out var existing))
+                    {
+                        existing.Add(i);
+                        this._institutionenList[number] = existing;
+                    }
+                    else
+                    {
+                        this._institutionenList.Add(number, [i]);
+                    }
                 }
             }
         }
