@@ -40,9 +40,9 @@ public class ChatHandler
         var requests = _applicationBase.XMPPHandler.GetPendingSubscriptionRequests();
         foreach (var request in requests)
         {
-            // Pending requests are stored as "jid,text"; an entry whose split does not give
-            // exactly two parts, for example text containing a comma, is silently skipped.
-            var param = request.Split(',');
+            // Pending requests are stored as "jid,text"; only the first comma separates the parts,
+            // so the text may itself contain commas.
+            var param = request.Split(',', 2);
             if (param.Length == 2)
             {
                 await HandleSubscriptionRequestAsync(new Jid(param[0]), param[1]);
