@@ -627,7 +627,7 @@ public class PEPStatusHandler
 			// Roster entries may arrive with quotes around them, which are removed before building
 			// the Jid.
 			string bareJid = rosterItem.Replace("\"", "");
-			await RequestPEPStateAsync(new Jid(bareJid), string.Empty, 0);
+			await RequestPEPStateAsync(new Jid(bareJid), string.Empty, XMPP_PRESENCE_STATE_UNKNOWN);
 		}
 	}
 }
