@@ -344,9 +344,9 @@ namespace QUAROZO.Domain.Services.Others
           break;
         case (int)PresenceState.PresenceStatus.ringin :
           log.DebugEx("BusyLight: Ringing");
-          // A ringing state with PlayRingtone set goes through PlayRinging, which does nothing
-          // when the device reports no sound support, so the lamp then gets no ringing command.
-          if (PlayRingtone) {
+          // A ringing state with PlayRingtone set goes through PlayRinging only when the device
+          // reports sound support; otherwise the lamp blinks in the ringing colour.
+          if (PlayRingtone && _device.IsSoundSupported) {
             PlayRinging(true, GetBusylightColorFromColor(_colorRinging));
           } else {
             // Without a ringtone the lamp only blinks in the ringing colour, using the arguments 5
