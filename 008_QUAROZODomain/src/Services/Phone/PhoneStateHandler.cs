@@ -87,11 +87,17 @@ namespace QUAROZO.Domain.Services.Phone
         public void DumpStates()
         {
             s_stateCacheMutex.Wait();
-            foreach (var item in _phoneStateCache)
+            try
             {
-                _applicationBase.EVENTS.RaisePhoneStatusChanged(item.Key, item.Value);
+                foreach (var item in _phoneStateCache)
+                {
+                    _applicationBase.EVENTS.RaisePhoneStatusChanged(item.Key, item.Value);
+                }
             }
-            s_stateCacheMutex.Release();
+            finally
+            {
+                s_stateCacheMutex.Release();
+            }
         }
 
         /// <summary>
@@ -101,14 +107,20 @@ namespace QUAROZO.Domain.Services.Phone
         public void RequestState(string number)
         {
             s_stateCacheMutex.Wait();
-            if (!string.IsNullOrWhiteSpace(number))
+            try
             {
-                if (_phoneStateCache.TryGetValue(number, out var state))
+                if (!string.IsNullOrWhiteSpace(number))
                 {
-                    _applicationBase.EVENTS.RaisePhoneStatusChanged(number, state);
+                    if (_phoneStateCache.TryGetValue(number, out var state))
+                    {
+                        _applicationBase.EVENTS.RaisePhoneStatusChanged(number, state);
+                    }
                 }
             }
-            s_stateCacheMutex.Release();
+            finally
+            {
+                s_stateCacheMutex.Release();
+            }
         }
     }
 }
