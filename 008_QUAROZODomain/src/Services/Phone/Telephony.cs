@@ -423,7 +423,7 @@ namespace QUAROZO.Domain.Services.Phone
             // A number that starts with the pickup prefix and is longer than it is a pickup of
             // someone else's ringing call, so it counts as incoming. Example: prefix "*8" and
             // number "*8123". The prefix alone does not match.
-            if (number.Length > pickupPrefix.Length && number.Substring(0, pickupPrefix.Length) == pickupPrefix)
+            if (!string.IsNullOrEmpty(pickupPrefix) && number.Length > pickupPrefix.Length && number.Substring(0, pickupPrefix.Length) == pickupPrefix)
             {
                 call.CallDirection = CallDirectionType.Incoming;
             }
