@@ -1038,7 +1038,7 @@ namespace QUAROZO.Domain.Services.Rest
                                 Bezeichnung = responseItem.Caption,
                                 Id = (int)responseItem.ButtonId,
                                 Intern = responseItem.Internal,
-                                Number = responseItem.PhoneNumber.Trim(),
+                                Number = responseItem.PhoneNumber?.Trim() ?? string.Empty,
                                 EstimatedEmail = responseItem.EstimatedEmail,
                                 EstimatedFullNumber = responseItem.EstimatedFullNumber,
                                 Dialnow = responseItem.DiallingNow,
