@@ -419,9 +419,11 @@ namespace WinClient.ViewModel
                         foreach (VoicemessageItem item in itemlist)
                         {
                             // Voicemails are deleted on the server one at a time, in the order of
-                            // the list, each before its local removal.
-                            await (RESTWebservice.Instance().DeleteVoicemessageAsync(item.Id, _applicationBase.ApplicationShutdowncancellationToken) ?? Task.CompletedTask);
-                            _voicemessagesRaw.Remove(item);
+                            // the list, each before its local removal; one the server kept stays.
+                            if (await (RESTWebservice.Instance().DeleteVoicemessageAsync(item.Id, _applicationBase.ApplicationShutdowncancellationToken) ?? Task.FromResult(false)))
+                            {
+                                _voicemessagesRaw.Remove(item);
+                            }
                         }
                     }
                 }
@@ -430,8 +432,10 @@ namespace WinClient.ViewModel
                     VoicemessageItem? item = _voicemessagesRaw.FirstOrDefault(q => q.Id == id);
                     if (item is not null)
                     {
-                        await (RESTWebservice.Instance().DeleteVoicemessageAsync(item.Id, _applicationBase.ApplicationShutdowncancellationToken) ?? Task.CompletedTask);
-                        _voicemessagesRaw.Remove(item);
+                        if (await (RESTWebservice.Instance().DeleteVoicemessageAsync(item.Id, _applicationBase.ApplicationShutdowncancellationToken) ?? Task.FromResult(false)))
+                        {
+                            _voicemessagesRaw.Remove(item);
+                        }
                     }
                 }
                 }

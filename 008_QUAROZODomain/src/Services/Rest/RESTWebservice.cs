@@ -953,18 +953,18 @@ namespace QUAROZO.Domain.Services.Rest
         }
 
         /// <summary>
-        /// Deletes a voicemail. Failures are only logged, so the caller does not learn whether the
-        /// delete happened.
+        /// Deletes a voicemail. Failures are logged and return false, so the caller keeps a voicemail
+        /// that is still on the server.
         /// </summary>
-        public async Task DeleteVoicemessageAsync(long voicemessageId, CancellationToken cancellationToken, bool isRetrying = false)
+        public async Task<bool> DeleteVoicemessageAsync(long voicemessageId, CancellationToken cancellationToken, bool isRetrying = false)
         {
-            await Task.Run(async () =>
+            return await Task.Run(async () =>
             {
                 _applicationBase.WebserviceLoginWaitHandle.WaitOne();
 
                 if (cancellationToken.IsCancellationRequested)
                 {
-                    return;
+                    return false;
                 }
 
                 log.Debug("DeleteVoicemessageAsync");
@@ -972,6 +972,7 @@ namespace QUAROZO.Domain.Services.Rest
                 try
                 {
                     await _service.DeleteVoicemessageAsync(voicemessageId, cancellationToken).ConfigureAwait(false);
+                    return true;
                 }
                 catch (WebserviceException ex)
                 {
@@ -986,7 +987,7 @@ namespace QUAROZO.Domain.Services.Rest
                         if (!isRetrying)
                         {
                             // Wir versuchen es noch einmal - neue Tokens sind ja geholt worden
-                            await DeleteVoicemessageAsync(voicemessageId, cancellationToken, true).ConfigureAwait(false);
+                            return await DeleteVoicemessageAsync(voicemessageId, cancellationToken, true).ConfigureAwait(false);
                         }
                         else
                         {
@@ -1002,6 +1003,7 @@ namespace QUAROZO.Domain.Services.Rest
                         log.Error("Fehler beim Aufruf von DeleteVoicemessageAsync");
                     }
                 }
+                return false;
             });
         }
 

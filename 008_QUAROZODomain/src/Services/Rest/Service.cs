@@ -506,7 +506,9 @@ namespace QUAROZO.Domain.Services.Rest
 
         /// <summary>
         /// Every API wrapper below works the same way. It returns null, false or nothing when Init
-        /// has not run, or when a call failed with a non-Swagger exception. Swagger errors are not
+        /// has not run, or when a call failed with a non-Swagger exception; DeleteVoicemessageAsync
+        /// and SaveProvisionedSettingsAsync throw a CALL_FAILED WebserviceException for the latter
+        /// instead. Swagger errors are not
         /// returned; they always come out as a WebserviceException from
         /// HandleSwaggerExceptionAsync.
         /// </summary>
@@ -761,6 +763,8 @@ namespace QUAROZO.Domain.Services.Rest
                 }
                 catch (Exception e)
                 {
+                    log.Error("unable deleting voice message", e);
+                    throw new WebserviceException(WEBSERVICE_RETURN_VALUE_CALL_FAILED, null);
                 }
             }
         }
@@ -957,6 +961,8 @@ namespace QUAROZO.Domain.Services.Rest
                 }
                 catch (Exception e)
                 {
+                    log.Error("unable saving provisioned settings", e);
+                    throw new WebserviceException(WEBSERVICE_RETURN_VALUE_CALL_FAILED, null);
                 }
             }
         }
