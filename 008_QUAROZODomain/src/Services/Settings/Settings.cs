@@ -441,7 +441,7 @@ namespace QUAROZO.Domain.Services.Settings
                             && !string.Equals( kv.Value.Value as string, "true", StringComparison.OrdinalIgnoreCase )
                             && !string.Equals( kv.Value.Value as string, "false", StringComparison.OrdinalIgnoreCase ) ) )
                     {
-                        serializedValue = SerializeSettingsObject( StoreTargetType.DatabaseLocal, kv.Value.Value, true );
+                        serializedValue = SerializeSettingsObject( StoreTargetType.DatabaseLocal, kv.Value.Value is string boolString ? Convert.ToBoolean( boolString ) : kv.Value.Value, true );
                     }
 
                     SettingsController.SaveSetting( kv.Value.KeyName, serializedValue );
