@@ -153,7 +153,7 @@ namespace QUAROZO.Domain.Services.Sip
         [DllImport("SIPLib.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
         [return: MarshalAs(UnmanagedType.I1)]
         private static extern bool GetAudioDevices(
-            [MarshalAs(UnmanagedType.LPWStr)] ref StringBuilder devices,
+            [MarshalAs(UnmanagedType.LPWStr)] StringBuilder devices,
             ref int devicesCapacity);
 
         [DllImport("SIPLib.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
@@ -428,7 +428,7 @@ namespace QUAROZO.Domain.Services.Sip
         {
             var strBuff = new StringBuilder(500);
             int capacity = strBuff.Capacity;
-            while (!GetAudioDevices(ref strBuff, ref capacity))
+            while (!GetAudioDevices(strBuff, ref capacity))
             {
                 strBuff.Capacity = capacity;
             }
@@ -482,9 +482,10 @@ namespace QUAROZO.Domain.Services.Sip
         /// </summary>
         private void OnRegistered_(int successful, int statusCode, IntPtr reason, int isReregister)
         {
+            var reasonText = Marshal.PtrToStringUni(reason);
             Task.Run(() => 
             {
-                _applicationBase.ConnectionManager.SipLoginService.Registered(successful != 0, statusCode, Marshal.PtrToStringUni(reason), isReregister != 0);
+                _applicationBase.ConnectionManager.SipLoginService.Registered(successful != 0, statusCode, reasonText, isReregister != 0);
             });
         }
 
@@ -494,9 +495,10 @@ namespace QUAROZO.Domain.Services.Sip
         /// </summary>
         private void OnUnregistered_(int successful, int statusCode, IntPtr reason)
         {
+            var reasonText = Marshal.PtrToStringUni(reason);
             Task.Run(() => 
             {
-                _applicationBase.ConnectionManager.SipLoginService.Unregistered(successful != 0, statusCode, Marshal.PtrToStringUni(reason));
+                _applicationBase.ConnectionManager.SipLoginService.Unregistered(successful != 0, statusCode, reasonText);
             });
         }
 
