@@ -149,7 +149,7 @@ namespace QUAROZO.Domain.Services.Sip
                 _connectedEvt?.Invoke(isReregister, _applicationBase.MyNumber);
                 if (_applicationBase.OutlookPlug != null)
                 {
-                    _applicationBase.OutlookPlug.SendMessage(UserRegistered.ID, Newtonsoft.Json.JsonConvert.SerializeObject(new ClearCall()));
+                    _applicationBase.OutlookPlug.SendMessage(UserRegistered.ID, Newtonsoft.Json.JsonConvert.SerializeObject(new UserRegistered()));
                 }
             }
             else
