@@ -82,18 +82,24 @@ public class SpeeddialHandler : IDisposable
 
     private void SubscribeSpeeddials()
     {
-        // No try/finally here; an exception from SubscribeNumber would leave the semaphore taken.
+        // The semaphore is released in finally, even if SubscribeNumber throws.
         s_mutex.Wait();
-        log.Debug("Register speeddials for SIP presence");
-        // _speeddials can be null after a load returning no list, which would throw here.
-        foreach (Kurzwahl speeddial in _speeddials)
+        try
         {
-            if (!string.IsNullOrWhiteSpace(speeddial.Number))
+            log.Debug("Register speeddials for SIP presence");
+            // _speeddials can be null after a load returning no list, which would throw here.
+            foreach (Kurzwahl speeddial in _speeddials)
             {
-                _applicationBase.SIPInterface.SubscribeNumber(speeddial.Number);
+                if (!string.IsNullOrWhiteSpace(speeddial.Number))
+                {
+                    _applicationBase.SIPInterface.SubscribeNumber(speeddial.Number);
+                }
             }
         }
-        s_mutex.Release();
+        finally
+        {
+            s_mutex.Release();
+        }
     }
 
     public void AddSpeeddial(Kurzwahl speeddial)
@@ -101,7 +107,16 @@ public class SpeeddialHandler : IDisposable
         s_mutex.Wait();
         try
         {
-            _speeddials.Add(speeddial);
+            // Kept sorted by id: GetSpeeddialsAsync fills id gaps with placeholders in list order.
+            int index = _speeddials.FindIndex((Kurzwahl x) => x.Id > speeddial.Id);
+            if (index >= 0)
+            {
+                _speeddials.Insert(index, speeddial);
+            }
+            else
+            {
+                _speeddials.Add(speeddial);
+            }
         }
         finally
         {
@@ -146,8 +161,23 @@ public class SpeeddialHandler : IDisposable
                     {
                         newList.Add(speeddial);
                         modified = true;
-                        RemoveSpeeddial(speeddial.Id);
-                        AddSpeeddial(speeddial);
+                        s_mutex.Wait();
+                        try
+                        {
+                            int index = _speeddials.FindIndex((Kurzwahl x) => x.Id == speeddial.Id);
+                            if (index >= 0)
+                            {
+                                _speeddials[index] = speeddial;
+                            }
+                            else
+                            {
+                                _speeddials.Add(speeddial);
+                            }
+                        }
+                        finally
+                        {
+                            s_mutex.Release();
+                        }
                     }
                 }
                 else
@@ -237,6 +267,11 @@ public class SpeeddialHandler : IDisposable
         {
             // A result that is not a List, or a null task, sets _speeddials to null.
             _speeddials = (await (RESTWebservice.Instance().GetProvisionedQuickdiallingsAsync(cancellationToken, false) ?? Task.FromResult((System.Collections.Generic.ICollection<Kurzwahl>)null))) as System.Collections.Generic.List<Kurzwahl>;
+        }
+        catch
+        {
+            SpeeddialsLoadedWaitHandle.Set();
+            throw;
         }
         finally
         {
