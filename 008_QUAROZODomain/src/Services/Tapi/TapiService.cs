@@ -158,13 +158,13 @@ public class TapiService : TspClientApi
     public void HangupCall(Models.Phone.Call call)
     {
         int callId =  call == null ? _lastCallId : call.Id;
-        // Nothing is removed unless a call was tracked, even when a specific call is passed.
-        if (_lastCallId == -1) return;
+        // Nothing is removed when no call is passed and none is tracked.
+        if (callId == -1) return;
         // The client id must be translated before the mapping entry is removed, otherwise a mapped
         // call would be removed under its numeric id.
         RemoveCall(TranslateCallId(callId));
         _callIdMapping.Remove(callId);
-        _lastCallId = -1;
+        if (callId == _lastCallId) _lastCallId = -1;
     }
 
     public void SetCall(Models.Phone.Call call)
