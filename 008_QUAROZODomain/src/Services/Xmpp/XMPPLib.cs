@@ -49,7 +49,7 @@ namespace QUAROZO.Domain.Services.Xmpp
         /// callback.
         /// </summary>
         [UnmanagedFunctionPointer(CallingConvention.StdCall)]
-        public delegate void CallbackDelegateOnConnected(string myJid);
+        public delegate void CallbackDelegateOnConnected([MarshalAs(UnmanagedType.LPWStr)] string myJid);
 
         [UnmanagedFunctionPointer(CallingConvention.StdCall)]
         public delegate void CallbackDelegateOnDisconnected(IntPtr reason, int reasonCode);
