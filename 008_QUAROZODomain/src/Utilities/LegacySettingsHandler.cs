@@ -399,8 +399,9 @@ namespace QUAROZO.Domain.Utilities
                         }
 
                         // A casting (Int32) throws when the value is missing or not a DWORD, which
-                        // aborts the whole loop and drops this source and every later one; sources
-                        // added before it stay in the list.
+                        // drops only this source; the loop goes on with the next one.
+                        try
+                        {
                         _contactSourceReplicationSettings.Add(
                                 new ContactSourceReplicationSetting
                                 (
@@ -420,6 +421,11 @@ namespace QUAROZO.Domain.Utilities
                                  replicatorSettings
                                 )
                             );
+                        }
+                        catch (Exception ex)
+                        {
+                            log.Info($"Skipping contact source {regKey}: {ex.Message}");
+                        }
                     }
                 }
             }
@@ -434,8 +440,10 @@ namespace QUAROZO.Domain.Utilities
                     using var regkeyAudioProfileKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\Quarolin\TeamSIP 2go\\AudioProfiles\" + regKey);
                     if (regkeyAudioProfileKey != null)
                     {
-                        // The Int32 volume casts throw on a missing or non-DWORD value, ending the
-                        // loop, so later audio profiles are skipped while earlier ones are kept.
+                        // The Int32 volume casts throw on a missing or non-DWORD value, which
+                        // drops only this audio profile; the loop goes on with the next one.
+                        try
+                        {
                         _audioProfileSettings.Add(
                             new AudioProfileSetting
                             (
@@ -451,6 +459,11 @@ namespace QUAROZO.Domain.Utilities
                              (Int32)RegistryUtils.ReadValue(regkeyAudioProfileKey, "ringtoneVolume")
                             )
                         );
+                        }
+                        catch (Exception ex)
+                        {
+                            log.Info($"Skipping audio profile {regKey}: {ex.Message}");
+                        }
                     }
                 }
             }
@@ -462,13 +475,15 @@ namespace QUAROZO.Domain.Utilities
                 var regKeyListRedirectProfiles = RegistryUtils.GetKeyList(@"Software\Quarolin\TeamSIP 2go\\RedirectProfiles");
                 foreach (var regKey in regKeyListRedirectProfiles)
                 {
+                    try
+                    {
                     // The key name becomes the profile name; Intern or Extern stays null when that
                     // subkey does not exist.
                     var redirectProfile = new RedirectProfileSetting { Name = regKey };
                     using var regkeyRedirectProfileKeyInternal = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\Quarolin\TeamSIP 2go\\RedirectProfiles\" + regKey + @"\intern");
                     if (regkeyRedirectProfileKeyInternal != null)
                     {
-                        // A cast failure here leaves this profile unadded and ends the loop,
+                        // A cast failure here leaves this profile unadded and moves on to the next,
                         // because the add comes only after both directions are read.
                         redirectProfile.Intern =
                             new RedirectProfileData
@@ -504,6 +519,11 @@ namespace QUAROZO.Domain.Utilities
                     }
                     
                     _redirectProfileSettings.Add(redirectProfile);
+                    }
+                    catch (Exception ex)
+                    {
+                        log.Info($"Skipping redirect profile {regKey}: {ex.Message}");
+                    }
                 }
 
             }
