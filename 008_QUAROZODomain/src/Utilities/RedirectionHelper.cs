@@ -90,8 +90,17 @@ namespace QUAROZO.Domain.Utilities
         {
             // The null-coalescing to a completed null task keeps the await valid if the service
             // returns no task at all.
-            RedirectionProfile settings = await (RESTWebservice.Instance().GetRedirectSettingsAsync(_applicationBase.ApplicationShutdowncancellationToken, false) ??
-                                                 Task.FromResult<RedirectionProfile>(null));
+            RedirectionProfile settings;
+            try
+            {
+                settings = await (RESTWebservice.Instance().GetRedirectSettingsAsync(_applicationBase.ApplicationShutdowncancellationToken, false) ??
+                                  Task.FromResult<RedirectionProfile>(null));
+            }
+            catch (Exception ex)
+            {
+                log.Error("Error refreshing redirection settings", ex);
+                return;
+            }
 
             if (settings != null)
             {
