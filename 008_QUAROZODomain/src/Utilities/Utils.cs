@@ -80,6 +80,9 @@ namespace QUAROZO.Domain.Utilities
         [DllImport("user32.dll", SetLastError = true)]
         public static extern bool ShutdownBlockReasonDestroy(IntPtr hWnd);
 
+        [DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
+
         /// <summary>
         /// Get the a free tcp port.
         /// https://stackoverflow.com/a/150974
@@ -278,10 +281,18 @@ namespace QUAROZO.Domain.Utilities
                 {
                     gfx.CopyFromScreen(0, 0, 0, 0, bmp.Size);
 
-                    // The HBITMAP from GetHbitmap is passed straight into the conversion and not
-                    // released here.
-                    bmpSrc = Imaging.CreateBitmapSourceFromHBitmap(bmp.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty,
-                        BitmapSizeOptions.FromEmptyOptions());
+                    // The HBITMAP from GetHbitmap is released with DeleteObject after the
+                    // conversion.
+                    var hBitmap = bmp.GetHbitmap();
+                    try
+                    {
+                        bmpSrc = Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty,
+                            BitmapSizeOptions.FromEmptyOptions());
+                    }
+                    finally
+                    {
+                        DeleteObject(hBitmap);
+                    }
                 }
             }
             return bmpSrc;
@@ -665,9 +676,9 @@ namespace QUAROZO.Domain.Utilities
                     }
                     else if (splitted[0] == "UpdateMandatory")
                     {
-                        // Mandatory is true only for lowercase "true", but SaveUpdateInfo writes
-                        // bool.ToString(), which is "True", so a saved true reads back as false.
-                        info.Mandatory = splitted[1] == "true" ? true : false;
+                        // Mandatory is true for "true" in any letter case, since SaveUpdateInfo
+                        // writes bool.ToString(), which is "True".
+                        info.Mandatory = string.Equals(splitted[1], "true", StringComparison.OrdinalIgnoreCase) ? true : false;
                     }
                     else if (splitted[0] == "IgnoreVersions")
                     {
