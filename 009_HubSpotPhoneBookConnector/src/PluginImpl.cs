@@ -226,6 +226,11 @@ namespace HubSpotPhoneBookConnector
                             chunk.Add(CreatePhonebbokEntry(contact));
                         }
                     }
+                    else
+                    {
+                        // A failed request is reported as null, not as the end of the list.
+                        return null;
+                    }
                 }
                 catch (Exception)
                 {
