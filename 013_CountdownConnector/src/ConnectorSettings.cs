@@ -60,8 +60,8 @@ namespace CountdownConnector
                 config.Text = (string)countdownSection.GetValue("Text", "Ihr Gespräch dauert bereits {0} Minuten.");
                 // Enabled and CountdownSeconds are written as DWORD values, which GetValue returns
                 // as int.
-                config.Enabled = (int)countdownSection.GetValue("Enabled", "0") > 0;
-                config.CountdownSeconds = (uint)((int)countdownSection.GetValue("CountdownSeconds", "300"));
+                config.Enabled = (int)countdownSection.GetValue("Enabled", 0) > 0;
+                config.CountdownSeconds = (uint)((int)countdownSection.GetValue("CountdownSeconds", 300));
                 countdowns.Add(config);
             }
             return countdowns;
@@ -82,6 +82,17 @@ namespace CountdownConnector
                 subKeyName.SetValue("Text", this_countdown?.Text ?? string.Empty);
                 subKeyName.SetValue("Enabled", this_countdown?.Enabled == true ? 1 : 0, RegistryValueKind.DWord);
                 subKeyName.SetValue("CountdownSeconds", (uint)(this_countdown != null ? this_countdown.CountdownSeconds : 0), RegistryValueKind.DWord);
+            }
+            for (int i = configs.Count; ; i++)
+            {
+                using (var staleKey = _registryKey.OpenSubKey("Countdown_" + i))
+                {
+                    if (staleKey == null)
+                    {
+                        break;
+                    }
+                }
+                _registryKey.DeleteSubKeyTree("Countdown_" + i);
             }
         }
 
