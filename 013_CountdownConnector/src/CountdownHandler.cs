@@ -16,6 +16,7 @@ namespace CountdownConnector
         public string CallId;
         public DateTime EstablishedTime;
         public bool Incoming = true;
+        public bool Cleared;
         public Dictionary<string, FormPopup> ActivateCountdowns = new Dictionary<string, FormPopup>();
     }
 
@@ -65,16 +66,20 @@ namespace CountdownConnector
         /// </summary>
         private void OnTimerElapsed(object? sender, ElapsedEventArgs e)
         {
-            foreach (var callId in _dictActiveCalls.Keys)
+            List<CallInfo> activeCalls;
+            lock (_dictActiveCalls) activeCalls = _dictActiveCalls.Values.ToList();
+            foreach (var callInfo in activeCalls)
             {
-                var callInfo = _dictActiveCalls[callId];
                 if (callInfo == null)
                     continue;
+                var callId = callInfo.CallId;
                 var relevantConfigs = FindRelevantConfigsForCall(callInfo);
                 Log($"{relevantConfigs.Count()} countdowns found for call {callId}.");
                 foreach (var config in relevantConfigs)
                 {
-                    if (!callInfo.ActivateCountdowns.ContainsKey(config.Guid))
+                    bool shown;
+                    lock (callInfo.ActivateCountdowns) shown = callInfo.ActivateCountdowns.ContainsKey(config.Guid);
+                    if (!shown)
                     {
                         Log($"Countdown {config.Guid} elapsed for call {callId}. Popup will be opened with text {config.Text} ({callInfo.EstablishedTime.ToString()} - {DateTime.Now.ToString()} > {config.CountdownSeconds} s)");
                         // Every open popup of every call is closed first, so only the newest
@@ -94,12 +99,33 @@ namespace CountdownConnector
                             popup.ShowInTaskbar = false;
                             popup.Show();
                             popup.TopMost = true;
-                            callInfo.ActivateCountdowns.Add(config.Guid, popup);
+                            bool cleared;
+                            lock (callInfo.ActivateCountdowns)
+                            {
+                                // A call cleared while the popup opened has had its popups closed
+                                // already, so this one is closed here.
+                                cleared = callInfo.Cleared;
+                                if (!cleared) callInfo.ActivateCountdowns[config.Guid] = popup;
+                            }
+                            if (cleared)
+                            {
+                                popup.Close();
+                                popup.Dispose();
+                                return;
+                            }
                             System.Windows.Forms.Application.Run(popup);
                         }).Start();
                     }
                 }
 
+            }
+        }
+
+        private static List<FormPopup> SnapshotPopups(CallInfo callInfo)
+        {
+            lock (callInfo.ActivateCountdowns)
+            {
+                return callInfo.ActivateCountdowns.Values.ToList();
             }
         }
 
@@ -128,11 +154,13 @@ namespace CountdownConnector
         internal void CloseAllOpenDialogs()
         {
             Log("Try to close all open windows.");
-            foreach (var callInfo in _dictActiveCalls.Values)
+            List<CallInfo> activeCalls;
+            lock (_dictActiveCalls) activeCalls = _dictActiveCalls.Values.ToList();
+            foreach (var callInfo in activeCalls)
             {
                 if (callInfo != null)
                 {
-                    foreach (FormPopup popup in callInfo.ActivateCountdowns.Values)
+                    foreach (FormPopup popup in SnapshotPopups(callInfo))
                     {
                         Log("Window found " + popup);
                         if (popup != null && popup.Visible)
@@ -152,21 +180,40 @@ namespace CountdownConnector
             callInfo.Incoming = true;
             callInfo.EstablishedTime = DateTime.Now;
             // A callId that is already active throws ArgumentException.
-            _dictActiveCalls.Add(callId, callInfo);
+            lock (_dictActiveCalls)
+            {
+                _dictActiveCalls.Add(callId, callInfo);
+                // The timer runs only while at least one call is active.
+                _timer!.Enabled = true;
+            }
             Log("Call " + callId + " established at " + callInfo.EstablishedTime.ToString());
-            // The timer runs only while at least one call is active.
-            _timer!.Enabled = true;
         }
 
         internal void OnClearedCall(string callId)
         {
             Log($"Call {callId} finished.");
             CallInfo callInfo;
-            if (_dictActiveCalls.TryGetValue(callId, out callInfo))
+            bool found;
+            lock (_dictActiveCalls)
             {
-                _dictActiveCalls.Remove(callId);
-                Log($"Call {callId} has active popup windows: {(callInfo.ActivateCountdowns.Count > 0 ? "true" : "false")}");
-                foreach (var popup in callInfo.ActivateCountdowns.Values)
+                found = _dictActiveCalls.TryGetValue(callId, out callInfo);
+                if (found) _dictActiveCalls.Remove(callId);
+                if (_dictActiveCalls.Count <= 0)
+                {
+                    _timer!.Enabled = false;
+                }
+            }
+            if (found)
+            {
+                List<FormPopup> popups;
+                lock (callInfo.ActivateCountdowns)
+                {
+                    callInfo.Cleared = true;
+                    popups = callInfo.ActivateCountdowns.Values.ToList();
+                    callInfo.ActivateCountdowns.Clear();
+                }
+                Log($"Call {callId} has active popup windows: {(popups.Count > 0 ? "true" : "false")}");
+                foreach (var popup in popups)
                 {
                     if (popup != null && popup.Visible == true)
                     {
@@ -178,11 +225,6 @@ namespace CountdownConnector
                         Log($"Popup {popup?.ToString()} closed for call {callId}.");
                     }
                 }
-                callInfo.ActivateCountdowns.Clear();
-            }
-            if (_dictActiveCalls.Count <= 0)
-            {
-                _timer!.Enabled = false;
             }
         }
 
