@@ -41,12 +41,12 @@ namespace CountdownConnector
 
         public void DeleteKey(string Key, string? Section = null)
         {
-            Write(Key, null!, Section ?? DefaultSection);
+            WritePrivateProfileString(Section ?? DefaultSection, Key, null!, Path);
         }
 
         public void DeleteSection(string? Section = null)
         {
-            Write(null!, null!, Section ?? DefaultSection);
+            WritePrivateProfileString(Section ?? DefaultSection, null!, null!, Path);
         }
 
         public bool KeyExists(string Key, string? Section = null)
