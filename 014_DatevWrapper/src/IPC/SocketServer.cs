@@ -180,6 +180,7 @@ namespace DatevWrapper.IPC
                                 _callback.Invoke(id, content);
                             }
                         }
+                        handler.Close();
                     }
                     else
                     {
@@ -188,10 +189,15 @@ namespace DatevWrapper.IPC
                             new AsyncCallback(ReceiveCallback), state);
                     }
                 }
+                else
+                {
+                    handler.Close();
+                }
             }
             catch (Exception ex)
             {
                 Utils.Log(ex.Message);
+                if (state.workSocket != null) { state.workSocket.Close(); }
             }
         }
 
