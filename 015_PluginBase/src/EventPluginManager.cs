@@ -4,7 +4,7 @@ using System.ComponentModel.Composition;
 namespace PluginBase
 {
     /// <summary>
-    /// Keeps one live extension instance per context string and forwards each call to it. Every
+    /// Keeps one live extension instance per plugin id and context and forwards each call to it. Every
     /// method is a no-op, or returns null, when no instance can be found.
     /// </summary>
     public class EventPluginManager
@@ -25,13 +25,18 @@ namespace PluginBase
             _plugins = plugins;
         }
 
+        private static string CacheKey(string pluginId, string context)
+        {
+            return pluginId?.Length + ":" + pluginId + ":" + context;
+        }
+
         /// <summary>
-        /// The cache is keyed by context only, so pluginId is ignored once a context has an
-        /// instance. A second plugin asked for under the same context gets the first one back.
+        /// The cache is keyed by plugin id and context, so each plugin keeps its own instance
+        /// per context.
         /// </summary>
         private IEventConnector GetInstance(string pluginId, string context)
         {
-            if (_pluginInstances.TryGetValue(context, out IEventConnector PluginInstance))
+            if (_pluginInstances.TryGetValue(CacheKey(pluginId, context), out IEventConnector PluginInstance))
             {
                 return PluginInstance;
             }
@@ -49,7 +54,7 @@ namespace PluginBase
                     {
                         if (currentExport.GetPluginInfo().PluginId == pluginId)
                         {
-                            _pluginInstances[context] = currentExport;
+                            _pluginInstances[CacheKey(pluginId, context)] = currentExport;
                             // The constructor's whitelabel values are pushed once, when the
                             // instance is first cached.
                             currentExport.SetWhitelabelInfo(_whitelabelCompanyNameShort, _whitelabelProductName);
@@ -152,7 +157,7 @@ namespace PluginBase
         public void Cleanup(string pluginId, string context)
         {
             GetInstance(pluginId, context)?.Cleanup(context);
-            _pluginInstances.Remove(context);
+            _pluginInstances.Remove(CacheKey(pluginId, context));
         }
 
         public string SetLoggerCallback(string pluginId, string context, Plugin.LoggerCallBack callback = null)
