@@ -106,9 +106,9 @@ namespace PluginBase
                 // Creates one throwaway export just to read its info.
                 PluginInfo pluginInfo = new PluginInfo(phonebookexport.CreateExport().Value.GetPluginInfo());
                 pluginInfo.Type = Plugin.PluginType.PhoneBookConnector;
-                // Add throws on a duplicate PluginId, and this happens outside the try. Calling
-                // LoadPlugins twice also collides with the entries already added.
-                _plugins.Add(pluginInfo.PluginId, pluginInfo);
+                // A duplicate PluginId replaces the earlier entry. Calling LoadPlugins twice
+                // also replaces the entries already added.
+                _plugins[pluginInfo.PluginId] = pluginInfo;
                 retval++;
             }
             // The managers get the factories, not instances, so they can create their own
@@ -119,7 +119,7 @@ namespace PluginBase
             {
                 PluginInfo pluginInfo = new PluginInfo(eventexport.CreateExport().Value.GetPluginInfo());
                 pluginInfo.Type = Plugin.PluginType.EventConnector;
-                _plugins.Add(pluginInfo.PluginId, pluginInfo);
+                _plugins[pluginInfo.PluginId] = pluginInfo;
                 retval++;
             }
             EventPluginManager.SetPlugins(_eventPlugins);
