@@ -4,7 +4,7 @@ using System.ComponentModel.Composition;
 namespace PluginBase
 {
     /// <summary>
-    /// Phonebook counterpart of EventPluginManager, with the same one-instance-per-context caching.
+    /// Phonebook counterpart of EventPluginManager, with the same one-instance-per-plugin-and-context caching.
     /// </summary>
     public class PhonebookPluginManager
     {
@@ -24,12 +24,17 @@ namespace PluginBase
             _plugins = plugins;
         }
 
+        private static string CacheKey(string pluginId, string context)
+        {
+            return pluginId?.Length + ":" + pluginId + ":" + context;
+        }
+
         // Might be null
         private IPhonebookConnector GetInstance(string pluginId, string context)
         {
-            // The lookup is by context alone, so pluginId is not checked for an instance already
-            // cached.
-            if (_pluginInstances.TryGetValue(context, out IPhonebookConnector PluginInstance))
+            // The cache is keyed by plugin id and context, so each plugin keeps its own instance
+            // per context.
+            if (_pluginInstances.TryGetValue(CacheKey(pluginId, context), out IPhonebookConnector PluginInstance))
             {
                 return PluginInstance;
             }
@@ -44,7 +49,7 @@ namespace PluginBase
                     {
                         if (currentExport.GetPluginInfo().PluginId == pluginId)
                         {
-                            _pluginInstances[context] = currentExport;
+                            _pluginInstances[CacheKey(pluginId, context)] = currentExport;
                             currentExport.SetWhitelabelInfo(_whitelabelCompanyNameShort, _whitelabelProductName);
                             return currentExport;
                         }
@@ -119,7 +124,7 @@ namespace PluginBase
         public void Cleanup(string pluginId, string context)
         {
             GetInstance(pluginId, context)?.Cleanup(context);
-            _pluginInstances.Remove(context);
+            _pluginInstances.Remove(CacheKey(pluginId, context));
         }
 
         public string SetLoggerCallback(string pluginId, string context, Plugin.LoggerCallBack callback = null)
