@@ -191,6 +191,7 @@ namespace QUAROZO.Domain.Services.IPC
                             if (_callback != null)
                                 _callback(id, data);
                         }
+                        handler.Close();
                     }
                     else
                     {
@@ -198,11 +199,16 @@ namespace QUAROZO.Domain.Services.IPC
                         handler.BeginReceive(state.buffer, 0, StateObject.BufferSize, 0, new AsyncCallback(ReceiveCallback), state);
                     }
                 }
+                else
+                {
+                    handler.Close();
+                }
 
             }
             catch (Exception e)
             {
                 log.Error("", e);
+                if (state.workSocket != null) { state.workSocket.Close(); }
             }
 
         }
