@@ -477,21 +477,33 @@ public class PEPStatusHandler
 		// Synchronous Wait on a non-reentrant semaphore; NotifyState must not call back into a
 		// method that takes it.
 		s_stateCacheMutex.Wait();
-		foreach (KeyValuePair<string, PresenceInfo> item in _presenceStateCache)
+		try
 		{
-			NotifyState(Utils.CreateJid(item.Key), item.Value.Statemessage, item.Value.State, item.Value.OnPhone);
+			foreach (KeyValuePair<string, PresenceInfo> item in _presenceStateCache)
+			{
+				NotifyState(Utils.CreateJid(item.Key), item.Value.Statemessage, item.Value.State, item.Value.OnPhone);
+			}
 		}
-		s_stateCacheMutex.Release();
+		finally
+		{
+			s_stateCacheMutex.Release();
+		}
 	}
 
 	public void RequestState(Jid jid)
 	{
 		s_stateCacheMutex.Wait();
-		if (jid != null && jid.IsValid() && _presenceStateCache.TryGetValue(jid.Username + "@" + jid.Server, out var value))
+		try
 		{
-			NotifyState(jid, value.Statemessage, value.State, value.OnPhone);
+			if (jid != null && jid.IsValid() && _presenceStateCache.TryGetValue(jid.Username + "@" + jid.Server, out var value))
+			{
+				NotifyState(jid, value.Statemessage, value.State, value.OnPhone);
+			}
 		}
-		s_stateCacheMutex.Release();
+		finally
+		{
+			s_stateCacheMutex.Release();
+		}
 	}
 
 	private void NotifyState(Jid jid, string message, int state, bool onPhone)
