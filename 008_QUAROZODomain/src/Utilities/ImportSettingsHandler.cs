@@ -77,9 +77,11 @@ public class ImportSettingsHandler
                     if (tmpKey != null)
                     {
                         // The int casts unbox directly, so a missing value or one stored as a
-                        // string throws and ends this loop. "active" counts as true only when it
-                        // is exactly "true"; a missing value or any other text, including "True",
-                        // gives false.
+                        // string throws and drops only this source; the loop goes on with the next
+                        // one. "active" counts as true only when it is exactly "true"; a missing
+                        // value or any other text, including "True", gives false.
+                        try
+                        {
                         _odbcContactSourceImportSettings.Add(
                             new(
                                 id,
@@ -92,6 +94,11 @@ public class ImportSettingsHandler
                                 (int)RegistryUtils.ReadValue(tmpKey, "replicationSchedule")
                                 )
                             );
+                        }
+                        catch (Exception ex)
+                        {
+                            log.Error("Error importing ODBC contact source " + id, ex);
+                        }
                     }
                 }
             }
@@ -111,7 +118,9 @@ public class ImportSettingsHandler
                     if (tmpKey != null)
                     {
                         // The lists are never cleared, so calling ImportSettings twice appends the
-                        // same ids again.
+                        // same ids again. A bad int value drops only this source.
+                        try
+                        {
                         _outlookContactSourceImportSettings.Add(
                             new(
                                 id,
@@ -124,6 +133,11 @@ public class ImportSettingsHandler
                                 (int)RegistryUtils.ReadValue(tmpKey, "replicationSchedule")
                                 )
                             );
+                        }
+                        catch (Exception ex)
+                        {
+                            log.Error("Error importing Outlook contact source " + id, ex);
+                        }
                     }
                 }
             }
