@@ -92,6 +92,11 @@ namespace CountdownConnector
                 _iniFile.Write("Enabled", this_countdown.Enabled ? "1" : "0", subKeyName);
                 _iniFile.Write("CountdownSeconds", this_countdown.CountdownSeconds.ToString() ?? "", subKeyName);
             }
+            // Sections left from a longer list are deleted, so they do not come back on the next load.
+            for (int i = configs.Count; _iniFile.KeyExists("Guid", $"Countdown_{i}"); i++)
+            {
+                _iniFile.DeleteSection($"Countdown_{i}");
+            }
         }
     }
 
