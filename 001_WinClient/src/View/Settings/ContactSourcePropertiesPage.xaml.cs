@@ -53,6 +53,7 @@ namespace WinClient.View.Settings
                 _applicationBase.EVENTS.RaiseCloneUpdate(_viewModel.ContactSource, null);
                 _viewModel.ContactSource.Save();
             }
+            _alreadySaved = false;
         }
 
         private void btnBack_Click(object sender, AppButtonClickedEventArgs e)
