@@ -41,6 +41,7 @@ public class ContactsSettingsViewModel : INotifyPropertyChanged
         // The sort is attached only once here; calling InitializeAsync again would add a second
         // identical sort description.
         _contactSources.SortDescriptions.Add(new SortDescription("SortIndex", ListSortDirection.Descending));
+        OnPropertyChanged("ContactSources");
     }
 
     public CollectionView ContactSources => _contactSources;
