@@ -32,7 +32,7 @@ namespace WinClient.View
         /// session. A cached page skips InitializeAsync and is marked as not first-time, which
         /// makes Loaded poll at once.
         /// </summary>
-        public static Task<CallCenterPage> CreateAsync(WinClient.Model.ApplicationBase applicationBase)
+        public static async Task<CallCenterPage> CreateAsync(WinClient.Model.ApplicationBase applicationBase)
         {
             string key = typeof(CallCenterPage).FullName;
             if (applicationBase.PageCache.TryGetValue(key, out object pageObj))
@@ -41,15 +41,14 @@ namespace WinClient.View
                 // Opening the full page always hides the compact panel.
                 page.GlobalViewModel.CallCenterMiniVisible = false;
                 page._isFirstTimeOpening = false;
-                return Task.FromResult(page);
+                return page;
             }
             else
             {
-                var newPage = new CallCenterPage();
-                // Cached before initialization completes, so a second call in between gets a page
-                // whose fields may still be unset.
-                applicationBase.PageCache.Add(key, newPage);
-                return newPage.InitializeAsync(applicationBase);
+                // Cached only once initialization has completed, so a failed start caches nothing.
+                var newPage = await new CallCenterPage().InitializeAsync(applicationBase);
+                applicationBase.PageCache[key] = newPage;
+                return newPage;
             }
         }
 

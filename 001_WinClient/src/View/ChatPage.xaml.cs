@@ -77,13 +77,20 @@ namespace WinClient.View
             }
 
             ChatPage chatPage = new ChatPage();
-            // Added to the cache before the awaited initialization finishes, so a second call
-            // during that time gets the same page back before InitializeComponent has run.
-            applicationBase.PageCache.Add(className, chatPage);
-
             chatPage._initialContact = otherParty;
             chatPage._initialMessageText = messageText;
-            return chatPage.InitializeAsync(applicationBase);
+            return CacheWhenInitializedAsync(applicationBase, className, chatPage);
+        }
+
+        /// <summary>
+        /// The page is added to the cache only after the awaited initialization has finished, so a
+        /// cached page always has its view model and a failed start caches nothing.
+        /// </summary>
+        private static async Task<ChatPage> CacheWhenInitializedAsync(ApplicationBase applicationBase, string className, ChatPage chatPage)
+        {
+            await chatPage.InitializeAsync(applicationBase);
+            applicationBase.PageCache[className] = chatPage;
+            return chatPage;
         }
 
         private async Task<ChatPage> InitializeAsync(ApplicationBase applicationBase)
