@@ -1,6 +1,7 @@
 using QUAROZO.Domain.Models.Others;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Markup;
 using System.Windows.Media;
 using System.Windows.Shapes;
 
@@ -161,7 +162,8 @@ namespace WinClient.UserControls
         }
 
         /// <summary>
-        /// The Path from resources is placed in the Viewbox as is. A key that is missing, or the
+        /// A copy of the Path from resources is placed in the Viewbox, so each control has its own
+        /// Path and the brushes set on it stay with this control. A key that is missing, or the
         /// empty default, leaves the current child in place.
         /// </summary>
         private static void IconPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
@@ -171,6 +173,7 @@ namespace WinClient.UserControls
 
             if (icon != null)
             {
+                icon = (Path)XamlReader.Parse(XamlWriter.Save(icon));
                 iconTextButton.iconContainer.Child = icon;
                 if (iconTextButton._cachedBrush != null)
                 {

@@ -4,6 +4,7 @@ using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
+using System.Windows.Markup;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using System.Windows.Threading;
@@ -165,10 +166,12 @@ namespace WinClient.UserControls
 
             // The icon name is a resource key looked up from this control outward; when no
             // resource matches, the current icon is left unchanged. A resource that is not a Path
-            // throws on the cast.
+            // throws on the cast. A copy of the resource becomes the child, so each control has its
+            // own Path.
             var path = (Path)@this.TryFindResource((string)e.NewValue);
             if (path != null)
             {
+                path = (Path)XamlReader.Parse(XamlWriter.Save(path));
                 @this.iconContainer.Child = path;
 
                 if (@this._cachedIconColor != null)
