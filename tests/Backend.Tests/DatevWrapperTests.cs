@@ -85,19 +85,23 @@ namespace Backend.Tests
         {
             for (var i = 0; ; i++)
             {
+                using var client = new TcpClient();
                 try
                 {
                     var port = (int)(Registry.CurrentUser.OpenSubKey($@"Software\{whitelabel}\NET")?.GetValue("DatevWrapperPort") ?? 0);
-                    using var client = new TcpClient();
                     client.Connect(IPAddress.Loopback, port);
-                    var bytes = Encoding.UTF8.GetBytes(message);
-                    client.GetStream().Write(bytes, 0, bytes.Length);
-                    return;
                 }
                 catch (Exception) when (i < 50)
                 {
                     Thread.Sleep(100);
+                    continue;
                 }
+                var bytes = Encoding.UTF8.GetBytes(message);
+                client.GetStream().Write(bytes, 0, bytes.Length);
+                // The wrapper closes each connection once its message has come.
+                client.GetStream().ReadTimeout = 10000;
+                Assert.Equal(0, client.GetStream().Read(new byte[1], 0, 1));
+                return;
             }
         }
 

@@ -1,6 +1,7 @@
 using System.Drawing;
 using System.Net.Sockets;
 using System.Resources;
+using System.Xml.Linq;
 using FenviVex;
 using FenviVex.IPC.Messages;
 using Microsoft.Office.Interop.Outlook;
@@ -66,6 +67,17 @@ namespace Backend.Tests
 
             Assert.True(_client.Messages.TryTake(out var message, 5000));
             Assert.Equal("InviteCall:{\"Number\":\"0170 1234\"}", message);
+        }
+
+        [Fact]
+        public void MailSenderWithMarkupCharactersGetsItsNumberMenu()
+        {
+            var contact = new ContactItem { FullName = "Müller & <Söhne>", Email1Address = "ms@example.org", MobileTelephoneNumber = "0170 1234" };
+            _outlook.Session.GetDefaultFolder(OlDefaultFolders.olFolderContacts).Items.Add(contact);
+            _outlook.ActiveExplorer().AddToSelection(new MailItem { SenderName = contact.FullName, SenderEmailAddress = contact.Email1Address });
+
+            var menu = XElement.Parse((string)_ribbon.Call("dialEmailContextMenu", "getContent"));
+            Assert.Equal(contact.FullName, (string)menu.Elements().First().Attribute("label"));
         }
 
         [Fact]

@@ -76,6 +76,18 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void GetListReportsAFailedPageAsAnError()
+        {
+            const string id = "FA70CD66-4484-4ED6-A7D9-4ACC2755A87A";
+            var phonebook = LoadPlugins("009_HubSpotPhoneBookConnector", "HubSpotConnector").PhonebookPluginManager;
+            phonebook.Init(id, _context, new Dictionary<string, object> { { "language", "enu" } });
+            Assert.NotEmpty(phonebook.GetList(id, _context, true));
+
+            _server.Stop();
+            Assert.Null(phonebook.GetList(id, _context, false));
+        }
+
+        [Fact]
         public void MatchedIncomingCallFillsTheContactUrlAndLogsTheClearedCallOnce()
         {
             const string id = "A514C8A4-7F8B-43D1-98CA-0401CB22D9B2";

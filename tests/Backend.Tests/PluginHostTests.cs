@@ -77,6 +77,51 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void PluginFoundInTwoFoldersIsListedOnce()
+        {
+            var plugins = PluginFolder.Create("012_TANSSEventConnector");
+            var copy = Directory.CreateDirectory(Path.Combine(plugins, "012_copy")).FullName;
+            foreach (var file in Directory.GetFiles(Path.Combine(plugins, "012_TANSSEventConnector")))
+            {
+                File.Copy(file, Path.Combine(copy, Path.GetFileName(file)));
+            }
+            var manager = new PluginManager(Company, "Tests");
+
+            Assert.NotEqual(0, manager.LoadPlugins(plugins));
+            Assert.Equal(TanssId, Assert.Single(manager.Plugins).Key);
+        }
+
+        [Fact]
+        public void TwoPluginsUnderOneContextEachAnswerForThemselves()
+        {
+            var context = Guid.NewGuid().ToString().ToUpper();
+            var events = Manager.EventPluginManager;
+
+            Assert.Equal(TanssId, events.GetPluginInfo(TanssId, context).PluginId);
+            Assert.Equal(CountdownId, events.GetPluginInfo(CountdownId, context).PluginId);
+            events.Cleanup(TanssId, context);
+            events.Cleanup(CountdownId, context);
+        }
+
+        [Fact]
+        public void CountdownWithoutEnabledOrSecondsValuesStillStarts()
+        {
+            var context = Guid.NewGuid().ToString().ToUpper();
+            try
+            {
+                using (var key = Registry.CurrentUser.CreateSubKey($@"Software\{Company}\CountdownConnector\Countdown_0"))
+                {
+                    key.SetValue("Text", "{0} Minuten");
+                }
+                Assert.Null(Record.Exception(() => Init(CountdownId, context)));
+            }
+            finally
+            {
+                Registry.CurrentUser.DeleteSubKey($@"Software\{Company}\CountdownConnector\Countdown_0", false);
+            }
+        }
+
+        [Fact]
         public void CountdownShowsItsPopupOnlyForACallHeldPastIt()
         {
             var context = Guid.NewGuid().ToString().ToUpper();
