@@ -506,9 +506,9 @@ namespace QUAROZO.Domain.Services.Rest
 
         /// <summary>
         /// Every API wrapper below works the same way. It returns null, false or nothing when Init
-        /// has not run, or when a call failed with a non-Swagger exception; DeleteVoicemessageAsync
-        /// and SaveProvisionedSettingsAsync throw a CALL_FAILED WebserviceException for the latter
-        /// instead. Swagger errors are not
+        /// has not run, or when a call failed with a non-Swagger exception; DeleteVoicemessageAsync,
+        /// SaveProvisionedSettingsAsync and SaveProvisionedQuickDiallingsAsync throw a CALL_FAILED
+        /// WebserviceException for the latter instead. Swagger errors are not
         /// returned; they always come out as a WebserviceException from
         /// HandleSwaggerExceptionAsync.
         /// </summary>
@@ -886,6 +886,8 @@ namespace QUAROZO.Domain.Services.Rest
                 }
                 catch (Exception e)
                 {
+                    log.Error("unable saving provisioned quick diallings", e);
+                    throw new WebserviceException(WEBSERVICE_RETURN_VALUE_CALL_FAILED, null);
                 }
             }
         }
