@@ -410,27 +410,27 @@ namespace QUAROZO.Domain.Models.Others
             // if it passes do the per-case rules below decide the result.
             if (this._externActionBusy == redirectionProfile._externActionBusy && this._externActionUnaccessible == redirectionProfile._externActionUnaccessible && this._externRingAdditionalNumber == redirectionProfile._externRingAdditionalNumber && this._externTargetNumberBusy == redirectionProfile._externTargetNumberBusy && this._internActionBusy == redirectionProfile._internActionBusy && this._internActionUnaccessible == redirectionProfile._internActionUnaccessible && this._internAdditionalNumber == redirectionProfile._internAdditionalNumber && this._internRingAdditionalNumber == redirectionProfile._internRingAdditionalNumber && this._internTargetNumberBusy == redirectionProfile._internTargetNumberBusy)
             {
-                bool flag = false;
+                bool externBusyMatches = false;
                 if (this._externActionBusy == RedirectionAction.No || this._externTargetNumberBusy == redirectionProfile._externTargetNumberBusy)
-                    flag = true;
-                bool flag2 = false;
+                    externBusyMatches = true;
+                bool externUnaccessibleMatches = false;
                 // && binds tighter than ||. The unreachable case is satisfied either by action No,
                 // or by both the same target number and the same delay.
                 if (this._externActionUnaccessible == RedirectionAction.No || this._externTargetNumberUnaccessible == redirectionProfile._externTargetNumberUnaccessible && this._externDelay == redirectionProfile._externDelay)
-                    flag2 = true;
-                bool flag3 = false;
+                    externUnaccessibleMatches = true;
+                bool externAdditionalNumberMatches = false;
                 if (!this._externRingAdditionalNumber || this._externAdditionalNumber == redirectionProfile._externAdditionalNumber)
-                    flag3 = true;
-                bool flag4 = false;
+                    externAdditionalNumberMatches = true;
+                bool internBusyMatches = false;
                 if (this._internActionBusy == RedirectionAction.No || this._internTargetNumberBusy == redirectionProfile._internTargetNumberBusy)
-                    flag4 = true;
-                bool flag5 = false;
+                    internBusyMatches = true;
+                bool internUnaccessibleMatches = false;
                 if (this._internActionUnaccessible == RedirectionAction.No || this._internTargetNumberUnaccessible == redirectionProfile._internTargetNumberUnaccessible && this._internDelay == redirectionProfile._internDelay)
-                    flag5 = true;
-                bool flag6 = false;
+                    internUnaccessibleMatches = true;
+                bool internAdditionalNumberMatches = false;
                 if (!this._internRingAdditionalNumber || this._internAdditionalNumber == redirectionProfile._internAdditionalNumber)
-                    flag6 = true;
-                return flag & flag2 & flag4 & flag5 & flag3 & flag6;
+                    internAdditionalNumberMatches = true;
+                return externBusyMatches & externUnaccessibleMatches & internBusyMatches & internUnaccessibleMatches & externAdditionalNumberMatches & internAdditionalNumberMatches;
             }
             else
                 return false;
@@ -970,41 +970,41 @@ namespace QUAROZO.Domain.Models.Others
 
                 if (redirectProfils != null)
                 {
-                    foreach (RedirectionProfile redirectionProfile1 in redirectProfils)
+                    foreach (RedirectionProfile storedProfile in redirectProfils)
                     {
                         // Every stored profile is switched off first and switched back on only if
                         // it matches. More than one profile can therefore end up active when
                         // several of them equal the server settings.
-                        redirectionProfile1.Active = false;
+                        storedProfile.Active = false;
 
                         // This uses the lenient Equals, not EqualsStrict. Fields that have no
                         // effect under the current actions are ignored, so a stored profile can
                         // match even if its unused target numbers differ.
-                        if (redirectionProfile1.Equals(redirectionProfile))
+                        if (storedProfile.Equals(redirectionProfile))
                         {
-                            redirectionProfile1.Active = true;
+                            storedProfile.Active = true;
                             found = true;
                         }
 
                         // Other live instances with the same Id take these values over through
                         // OnCloneUpdate. false is passed as userdata so their own Save does not
                         // activate anything again.
-                        ApplicationBaseX.Instance().EVENTS.RaiseCloneUpdate(redirectionProfile1, false);
+                        ApplicationBaseX.Instance().EVENTS.RaiseCloneUpdate(storedProfile, false);
                         // The list entries subscribed to CloneUpdate when they were constructed.
                         // Disposing them stops them receiving later broadcasts.
-                        redirectionProfile1.Dispose();
+                        storedProfile.Dispose();
                     }
                 }
                 
                 if (!found) {                
                     // -1 means no standard profile was found or the lookup failed. In that case
                     // the server settings are not stored under any id.
-                    long num = RedirectionProfile.GetStandardProfileId();
-                    if (num >= 0L)
+                    long standardProfileId = RedirectionProfile.GetStandardProfileId();
+                    if (standardProfileId >= 0L)
                     {
                         // Taking the standard profile's id makes the following clone broadcast
                         // copy the server values into every live instance of the standard profile.
-                        redirectionProfile.Id = num;
+                        redirectionProfile.Id = standardProfileId;
                         redirectionProfile.Name = Localization.GetString("RedirectionProfile_Standardname");
                         redirectionProfile.Standard = true;
                         redirectionProfile.Active = true;                        

@@ -232,18 +232,17 @@ public class SpeeddialHandler : IDisposable
                 if (withPlaceholders)
                 {
                     i++;
-                    int num = dial.Id;
-                    if (num > i)
+                    if (dial.Id > i)
                     {
                         // Inserts placeholders for gaps in the ids, e.g. ids 1 and 4 give 1,
                         // placeholder 2, placeholder 3, 4. This assumes the list is sorted by id.
-                        for (int index = 0; index < num - i; index++)
+                        for (int index = 0; index < dial.Id - i; index++)
                         {
                             var emptyDial = new Kurzwahl { Platzhalter = true, Id = i + index };
                             speeddials.Add(emptyDial);
                         }
 
-                        i = num;
+                        i = dial.Id;
                     }
                 }
 
