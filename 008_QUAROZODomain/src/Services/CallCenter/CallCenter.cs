@@ -34,7 +34,7 @@ namespace QUAROZO.Domain.Services.CallCenter
       this._timer = new Timer(new TimerCallback(this.PollTimerChanged));
       // The permanent timer fires 3 ms after construction and then every 60 seconds, independent
       // of StartPolling and StopPolling.
-      this._permanentTimer = new Timer(new TimerCallback(this.PermanentPollTimerChanged), (object) null, 3, 60000);
+      this._permanentTimer = new Timer(new TimerCallback(this.PermanentPollTimerChanged), null, 3, 60000);
       this._applicationBase.EVENTS.SessionChanged += new AppEvents.SessionChangedEventHandler(this.OnSessionChanged);
     }
 
@@ -126,7 +126,7 @@ namespace QUAROZO.Domain.Services.CallCenter
       }
       catch (NotSupportedException ex)
       {
-        CallCenter.log.Warn((object) ex.Message);
+        CallCenter.log.Warn(ex.Message);
       }
       return isAgent;
     }
@@ -143,15 +143,14 @@ namespace QUAROZO.Domain.Services.CallCenter
         DateTimeOffset? forcedLogoutAt = queue.ForcedLogoutAt;
         if (!forcedLogoutAt.HasValue)
           return;
-        forcedLogoutAt = queue.ForcedLogoutAt;
         DateTimeOffset now = DateTimeOffset.Now;
-        // 1 only when the server's forced-logout time is in the past, e.g. 09:00 seen at 09:05
+        // True only when the server's forced-logout time is in the past, e.g. 09:00 seen at 09:05
         // raises the event and 09:10 does not.
-        int num = forcedLogoutAt.HasValue ? (forcedLogoutAt.GetValueOrDefault() < now ? 1 : 0) : 0;
+        bool forcedLogoutPassed = forcedLogoutAt.GetValueOrDefault() < now;
         EventHandler<Models.CallCenter.CallCenterQueue> forcedLogout = this.ForcedLogout;
-        if (num == 0 || forcedLogout == null)
+        if (!forcedLogoutPassed || forcedLogout == null)
           return;
-        forcedLogout((object) this, queue);
+        forcedLogout(this, queue);
       }
       catch (Exception ex)
       {
@@ -185,7 +184,7 @@ namespace QUAROZO.Domain.Services.CallCenter
       }
       catch (NotSupportedException ex)
       {
-        CallCenter.log.Warn((object) ex.Message);
+        CallCenter.log.Warn(ex.Message);
       }
       finally
       {
@@ -213,7 +212,7 @@ namespace QUAROZO.Domain.Services.CallCenter
       }
       catch (NotSupportedException ex)
       {
-        CallCenter.log.Warn((object) ex.Message);
+        CallCenter.log.Warn(ex.Message);
       }
       finally
       {
@@ -276,7 +275,7 @@ namespace QUAROZO.Domain.Services.CallCenter
       }
       catch (NotSupportedException ex)
       {
-        CallCenter.log.Warn((object) ex.Message);
+        CallCenter.log.Warn(ex.Message);
       }
       finally
       {
@@ -317,7 +316,7 @@ namespace QUAROZO.Domain.Services.CallCenter
           }
           catch (Exception ex)
           {
-            CallCenter.log.Error((object) "Error saving forced logout");
+            CallCenter.log.Error("Error saving forced logout");
             throw;
           }
         }
@@ -334,17 +333,16 @@ namespace QUAROZO.Domain.Services.CallCenter
           if (queue != null)
           {
             long? forcedLogoutAt = queue.ForcedLogoutAt;
-            long num1 = DateTimeOffset.Now.Ticks;
+            long now = DateTimeOffset.Now.Ticks;
             // Active only when a stored time exists and is not in the future; no row or a null
             // time means not active.
-            return forcedLogoutAt.GetValueOrDefault() <= num1 & forcedLogoutAt.HasValue;
+            return forcedLogoutAt.GetValueOrDefault() <= now & forcedLogoutAt.HasValue;
           }
-          int num2 = 0;
-          return num2 != 0;
+          return false;
         }
         catch (Exception ex)
         {
-          CallCenter.log.Error((object) "Error loading editable contact sources");
+          CallCenter.log.Error("Error loading editable contact sources");
           throw;
         }
       }
@@ -362,7 +360,7 @@ namespace QUAROZO.Domain.Services.CallCenter
         }
         catch (Exception ex)
         {
-          CallCenter.log.Error((object) "Error deleting forced logout entries in queues", ex);
+          CallCenter.log.Error("Error deleting forced logout entries in queues", ex);
         }
       }
     }

@@ -83,7 +83,7 @@ namespace QUAROZO.Domain.Services.CallHistory
         }
         catch (Exception ex)
         {
-          CallHistory.log.Error((object) "Error detecting new missed calls", ex);
+          CallHistory.log.Error("Error detecting new missed calls", ex);
         }
       })).ConfigureAwait(false);
     }

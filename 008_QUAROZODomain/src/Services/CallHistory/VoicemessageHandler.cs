@@ -76,7 +76,7 @@ namespace QUAROZO.Domain.Services.CallHistory
         }
         catch (Exception ex)
         {
-          VoicemessageHandler.log.Error((object) ("Error downloading voicemessage ID: " + voicemessageId.ToString()), ex);
+          VoicemessageHandler.log.Error("Error downloading voicemessage ID: " + voicemessageId.ToString(), ex);
         }
         // Removed after both success and a caught error, so the set only holds ids whose download
         // is in progress.
@@ -104,7 +104,7 @@ namespace QUAROZO.Domain.Services.CallHistory
         }
         catch (Exception ex)
         {
-          VoicemessageHandler.log.Error((object) "Error detecting new voicemessages", ex);
+          VoicemessageHandler.log.Error("Error detecting new voicemessages", ex);
         }
       })).ConfigureAwait(false);
     }
