@@ -22,9 +22,9 @@ namespace WinClient.Converter
                     return App.Current?.ApplicationBase.SKIN.Presence.PresenceOnPhoneColor ?? "Black";
                 case ContactStatus.Phone.Idle:
                     return App.Current?.ApplicationBase.SKIN.Presence.PresenceAvailableColor ?? "Black";
-                // Unavailable returns the same available colour as Available.
+                // An unreachable phone is not shown as available; it gets the unknown colour.
                 case ContactStatus.Phone.Unavailable:
-                    return App.Current?.ApplicationBase.SKIN.Presence.PresenceAvailableColor ?? "Black";
+                    return App.Current?.ApplicationBase.SKIN.Presence.PresenceUnknown ?? "Black";
                 // An unlisted phone status gets the unknown presence colour.
                 default:
                     return App.Current?.ApplicationBase.SKIN.Presence.PresenceUnknown ?? "Black";

@@ -95,8 +95,10 @@ namespace WinClient.View
             if (e.Key == Key.Enter)
             {
                 btnOk.Focus();
-                await HandleOkAsync();
+                // Marked handled before the await: the event routes on as soon as the handler
+                // yields, and the focused OK button would otherwise run the save a second time.
                 e.Handled = true;
+                await HandleOkAsync();
             }
             else if (e.Key == Key.Escape)
             {

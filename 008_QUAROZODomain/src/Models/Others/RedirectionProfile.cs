@@ -406,9 +406,9 @@ namespace QUAROZO.Domain.Models.Others
         {
             if (redirectionProfile == null)
                 return false;
-            // The first gate compares the actions, the ring flags and some numbers outright. Only
-            // if it passes do the per-case rules below decide the result.
-            if (this._externActionBusy == redirectionProfile._externActionBusy && this._externActionUnaccessible == redirectionProfile._externActionUnaccessible && this._externRingAdditionalNumber == redirectionProfile._externRingAdditionalNumber && this._externTargetNumberBusy == redirectionProfile._externTargetNumberBusy && this._internActionBusy == redirectionProfile._internActionBusy && this._internActionUnaccessible == redirectionProfile._internActionUnaccessible && this._internAdditionalNumber == redirectionProfile._internAdditionalNumber && this._internRingAdditionalNumber == redirectionProfile._internRingAdditionalNumber && this._internTargetNumberBusy == redirectionProfile._internTargetNumberBusy)
+            // The first gate compares the actions and the ring flags outright. Only if it passes
+            // do the per-case rules below decide on the numbers and delays.
+            if (this._externActionBusy == redirectionProfile._externActionBusy && this._externActionUnaccessible == redirectionProfile._externActionUnaccessible && this._externRingAdditionalNumber == redirectionProfile._externRingAdditionalNumber && this._internActionBusy == redirectionProfile._internActionBusy && this._internActionUnaccessible == redirectionProfile._internActionUnaccessible && this._internRingAdditionalNumber == redirectionProfile._internRingAdditionalNumber)
             {
                 bool externBusyMatches = false;
                 if (this._externActionBusy == RedirectionAction.No || this._externTargetNumberBusy == redirectionProfile._externTargetNumberBusy)
@@ -437,15 +437,15 @@ namespace QUAROZO.Domain.Models.Others
         }
 
         /// <summary>
-        /// Compares Id, Active, the actions, the delays, the ring flags and the target numbers.
-        /// Name, Standard, the Instant/Delay modes and the external additional number are not part
-        /// of it. OnCloneUpdate uses this to skip copying when nothing relevant differs.
+        /// Compares Id, Active, the actions, the delays, the ring flags, the target numbers and the
+        /// additional numbers. Name, Standard and the Instant/Delay modes are not part of it.
+        /// OnCloneUpdate uses this to skip copying when nothing relevant differs.
         /// </summary>
         public bool EqualsStrict(RedirectionProfile redirectionProfile)
         {
             if (redirectionProfile == null)
                 return false;
-            if (this.Id == redirectionProfile.Id && this._active == redirectionProfile.Active && this._externActionBusy == redirectionProfile._externActionBusy && this._externActionUnaccessible == redirectionProfile._externActionUnaccessible && this._externDelay == redirectionProfile.ExternDelay && this._externRingAdditionalNumber == redirectionProfile._externRingAdditionalNumber && this._externTargetNumberBusy == redirectionProfile._externTargetNumberBusy && this._externTargetNumberUnaccessible == redirectionProfile.ExternTargetNumberUnaccessible && this._internActionBusy == redirectionProfile._internActionBusy && this._internActionUnaccessible == redirectionProfile._internActionUnaccessible && this._internAdditionalNumber == redirectionProfile._internAdditionalNumber && this._internDelay == redirectionProfile.InternDelay && this._internRingAdditionalNumber == redirectionProfile._internRingAdditionalNumber && this._internTargetNumberBusy == redirectionProfile._internTargetNumberBusy && this._internTargetNumberUnaccessible == redirectionProfile.InternTargetNumberUnaccessible)
+            if (this.Id == redirectionProfile.Id && this._active == redirectionProfile.Active && this._externActionBusy == redirectionProfile._externActionBusy && this._externActionUnaccessible == redirectionProfile._externActionUnaccessible && this._externAdditionalNumber == redirectionProfile._externAdditionalNumber && this._externDelay == redirectionProfile.ExternDelay && this._externRingAdditionalNumber == redirectionProfile._externRingAdditionalNumber && this._externTargetNumberBusy == redirectionProfile._externTargetNumberBusy && this._externTargetNumberUnaccessible == redirectionProfile.ExternTargetNumberUnaccessible && this._internActionBusy == redirectionProfile._internActionBusy && this._internActionUnaccessible == redirectionProfile._internActionUnaccessible && this._internAdditionalNumber == redirectionProfile._internAdditionalNumber && this._internDelay == redirectionProfile.InternDelay && this._internRingAdditionalNumber == redirectionProfile._internRingAdditionalNumber && this._internTargetNumberBusy == redirectionProfile._internTargetNumberBusy && this._internTargetNumberUnaccessible == redirectionProfile.InternTargetNumberUnaccessible)
                 return true;
             else
                 return false;

@@ -34,11 +34,12 @@ namespace QUAROZO.Domain.Services.CallHistory
       // skipped.
       if (this._lastCalllistUpdate.AddSeconds(10.0).Ticks > DateTime.Now.Ticks)
         return;
+      // The semaphore is static, so all instances share one load at a time; the wait observes
+      // the shutdown token, not the caller's token. It is taken before the try, so a wait
+      // cancelled by shutdown releases nothing.
+      await CallHistory.s_mutex.WaitAsync(this._applicationBase.ApplicationShutdowncancellationToken);
       try
       {
-        // The semaphore is static, so all instances share one load at a time; the wait observes
-        // the shutdown token, not the caller's token.
-        await CallHistory.s_mutex.WaitAsync(this._applicationBase.ApplicationShutdowncancellationToken);
         if (this._applicationBase.ApplicationShutdowncancellationToken.IsCancellationRequested)
           return;
         CallHistory.log.Debug("LoadCallHistoryAsync");

@@ -86,8 +86,8 @@ public class HistorieHandler
             {
                 Chat? chat = await _applicationBase.XMPPInterface.LoadChatAsync(otherParty);
                 // A single-chat reload is ignored until a full load has created the history; a
-                // null chat from the loader is stored under that key as is.
-                if (_historie?.Chats != null)
+                // null chat from the loader (a failed load) leaves the chat held so far in place.
+                if (_historie?.Chats != null && chat != null)
                 {
                     _historie.Chats[otherParty.Bare] = chat;
                 }
@@ -119,8 +119,9 @@ public class HistorieHandler
             {
                 if (message.OtherParty == null) return;
 
-                // If no full load has run yet, _historie is null; the exception is logged and the
-                // message is lost.
+                // If no full load has run yet, the message starts an empty history; a later full
+                // load replaces it.
+                _historie ??= new Historie();
                 if (!_historie.Chats.TryGetValue(message.OtherParty.Bare, out Chat? chat))
                 {
                     chat = new Chat

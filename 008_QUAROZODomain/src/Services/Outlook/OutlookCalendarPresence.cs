@@ -198,11 +198,11 @@ namespace QUAROZO.Domain.Services.Outlook
         {
             await Task.Run(async () =>
             {
+                // The wait sits before the try, so if shutdown cancels it, the finally does not
+                // release a semaphore that was never acquired.
+                await s_mutexStartStop.WaitAsync(_applicationBase.ApplicationShutdowncancellationToken);
                 try
                 {
-                    // The wait sits inside try, so if shutdown cancels it, the finally still calls
-                    // Release on a semaphore that was never acquired.
-                    await s_mutexStartStop.WaitAsync(_applicationBase.ApplicationShutdowncancellationToken);
                     _isActive = activate;
 
                     if (_isActive == true)
